@@ -1,0 +1,176 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Holoville.HOTween;
+
+public class AchievementsManager : MonoBehaviourExtension
+{
+    public enum AchievementType 
+    {
+        LEVEL_WIN_WITHOUT_FAIL = 1,
+        ALL_STAR_COLLECT = 2,
+        FIND_SECRET = 3,
+        COMPLETE_ALL_LEVEL = 4,
+        CUT_ALL_PIXELS = 5,
+        RELOAD_LEVEL_WITHOUT_CUT_PIXELS = 6,
+        LEVEL_NOT_USE_BONUS = 7,
+        BUY_ITEM = 8,
+    }
+
+
+    public GameObject visualPrefab;
+    /// <summary>
+    /// Height of one notice: it starts hidden at -SIZE_Y and slides up to SIZE_Y times the number
+    /// already shown.
+    /// </summary>
+    private float SIZE_Y = 226f;
+    private float TIME_SHOW_ACHIEVEMENT = 10f;
+    private List<GameObject> _visualAchievements = new List<GameObject>();
+
+
+    private void Awake() 
+    {
+        // Survives scene loads so progress notices keep showing across levels.
+        GameObject.DontDestroyOnLoad(gameObject);
+    }
+
+
+    public void DebugResetAll()
+    {
+        Array types = Enum.GetValues(typeof(AchievementType));
+        foreach (object i in types)
+            Ref.storage.SetCryptoInt(_GetAdress((AchievementType)((int)i)), 0);
+    }
+
+
+    public void IncrementAchievement(AchievementType type, int number = 1)
+    {
+        SetAchievement(type, GetAchievement(type) + number);
+    }
+
+
+    public void SetAchievement(AchievementType type, int state)
+    {
+        // Completed achievements are frozen: values are not written and the notice is not shown
+        // again, and a reset has no effect once complete.
+        if (IsCompleteAchievement(type) == false)
+        {
+            Ref.storage.SetCryptoInt(_GetAdress(type), state);
+
+            if (IsCompleteAchievement(type))
+                _CompliteThis(type);
+        }
+    }
+
+
+    public int GetAchievement(AchievementType type)
+    {
+        return Ref.storage.GetCryptoInt(_GetAdress(type), 0);
+    }
+
+
+    public void ResetAchievement(AchievementType type)
+    {
+        SetAchievement(type, 0);
+    }
+
+
+    public bool IsCompleteAchievement(AchievementType type)
+    {
+        // The threshold below 1 absorbs division rounding, for example 29 of 30 would not count
+        // but 30 of 30 does.
+        return StateCompleteAchievement(type) >= 0.999999;
+    }
+
+
+    public double StateCompleteAchievement(AchievementType type)
+    {
+        double tmp = GetAchievement(type); 
+
+        switch (type)
+        {
+            // Progress is a fraction of a target count: 15 of 30 no-bonus levels gives 0.5; flag
+            // types are complete at any positive value.
+            case AchievementType.ALL_STAR_COLLECT: return tmp / Labels.starPerGame;
+            case AchievementType.COMPLETE_ALL_LEVEL: return tmp / Labels.levelMax;
+            case AchievementType.CUT_ALL_PIXELS: return tmp > 0 ? 1 : 0;
+            case AchievementType.FIND_SECRET: return tmp > 0 ? 1 : 0;
+            case AchievementType.LEVEL_NOT_USE_BONUS: return tmp / 30.0;
+            case AchievementType.LEVEL_WIN_WITHOUT_FAIL: return tmp / 20.0;  
+            case AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS: return tmp / 10.0;  
+            default: return 0.0;
+        }
+    }
+
+
+    private void _CompliteThis(AchievementType type)
+    {
+        GameObject i = Instantiate(visualPrefab) as GameObject;
+        i.transform.parent = transform;
+        i.transform.localPosition = Vector3.zero;
+
+        if (_visualAchievements.Count > 0) {
+            TextMesh[] texts = i.GetComponentsInChildren<TextMesh>();
+            tk2dSprite[] sprites = i.GetComponentsInChildren<tk2dSprite>();
+
+            // Each further visible notice draws 10 sorting steps higher so newer notices cover
+            // older ones.
+            foreach (tk2dSprite j in sprites)
+                j.SortingOrder += _visualAchievements.Count * 10;
+            foreach (TextMesh j in texts)
+                j.renderer.sortingOrder += _visualAchievements.Count * 10;
+        }
+
+        Transform container = i.transform.FindChild("Container");
+        container.localPosition = new Vector3(0, -SIZE_Y);
+
+        // Example: with two notices already shown, the new one rises to 2 times 226 = 452.
+        HOTween.To(container, 1f, new TweenParms()
+            .Prop("localPosition", new Vector3(0f, SIZE_Y * _visualAchievements.Count))
+            .UpdateType(UpdateType.TimeScaleIndependentUpdate)
+            .Ease(EaseType.EaseOutSine)
+            .AutoKill(true));
+
+        TextMesh[] textsContainer = container.FindChild("Text").GetComponentsInChildren<TextMesh>();
+        // Throws if no label entry matches the type, since the name of a null default is read.
+        string nameAchievement = Labels.achievements.FirstOrDefault(p => p.type == type).name;
+        foreach (TextMesh j in textsContainer)
+            j.GetComponent<TextMeshLocalization>().Force(nameAchievement);
+
+        // The notice is listed after the hide is scheduled; the hide only acts if it is still
+        // listed.
+        Invoke(_StartHide, i, TIME_SHOW_ACHIEVEMENT, false);
+        _visualAchievements.Add(i);
+    }
+
+
+    void _StartHide(object data)
+    {
+        GameObject go = data as GameObject;
+        if (_visualAchievements.Contains(go))
+        {
+            Transform container = go.transform.FindChild("Container");
+            // Kills any unfinished slide-in before sliding out; the object is destroyed when the
+            // slide-out completes.
+            HOTween.Kill(container);
+            HOTween.To(container, 1f, new TweenParms()
+                    .Prop("localPosition", new Vector3(0, -SIZE_Y))
+                    .UpdateType(UpdateType.TimeScaleIndependentUpdate)
+                    .Ease(EaseType.EaseOutSine)
+                    .OnComplete(p => { Destroy((p.parms[0] as GameObject)); }, go)
+                    .AutoKill(true));
+
+            _visualAchievements.Remove(go);
+        }
+    }
+
+
+    private string _GetAdress(AchievementType type)
+    {
+        // Storage key per type, such as "Achievement:FIND_SECRET"; renaming an enum member loses
+        // its stored progress.
+        return "Achievement:" + type;
+    }
+
+} // AchievementsManager

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty placeholder class with no members.
+/// </summary>
+public class ConfigBuild {
+}
