@@ -392,7 +392,7 @@ public class QBlockEnemy : Enemy {
     protected override void OnDie() {
         if (!_isDestroy) {
             if (Ref.levelCamera.view.Contains(transform.position)) {
-                Ref.level.AnimateDieEnemy(AppManager.DestroyPixel(_blockCenter), transform.position);
+                Ref.level.AnimateDieEnemy(AppManager.DestroyPixel(_blockCenter), transform.position, score);
             }
             DieThis();
         }

@@ -1,0 +1,6 @@
+/// <summary>
+/// A unit kind known by its type only (guardians leave it unprotected).
+/// </summary>
+public class TreeGrowEnemy : Enemy
+{
+}
