@@ -257,8 +257,8 @@ public class Enemy : MonoBehaviourExtension
 
     /// <summary>
     /// Moves the unit onto a neighbouring pixel without armor, the one facing back along its
-    /// velocity, and returns the side on which the cell it left lies; NONE (unit unmoved) if there
-    /// is none.
+    /// velocity (else onto the cell it came from this frame), and returns the side on which the
+    /// cell it left lies; NONE (unit unmoved) if there is none.
     /// </summary>
     protected SideBorder TrySnapToNearPixel()
     {
@@ -278,25 +278,29 @@ public class Enemy : MonoBehaviourExtension
         GridLevel grid = Ref.gridLevel;
         IntVector2 cell = pixelPosition;
         Vector3 velocity = rigidbody.velocity;
-        int best = -1;
+        System.Func<IntVector2, bool> isFree = x => grid.GetPixel(x).isExists && !grid.GetPixel(x).isArmor && (!isOpen || grid.IsOpenDiagonalPixel(x));
+        // A fast unit can pass a whole cell in one frame.
+        IntVector2 target = grid.GetLocalByGlobal(transform.position - velocity * Time.deltaTime);
+        bool isNear = false;
         float bestDot = float.MinValue;
-        for (int i = 0; i < NEAR.Length && !(best >= 0 && i >= 4); i++)
+        for (int i = 0; i < NEAR.Length && !(isNear && i >= 4); i++)
         {
-            GridLevel.GridPixel pixel = grid.GetPixel(cell + NEAR[i]);
             float dot = -(NEAR[i].x * velocity.x + NEAR[i].y * velocity.y);
-            if (pixel.isExists && !pixel.isArmor && (!isOpen || grid.IsOpenDiagonalPixel(pixel.pos)) && dot > bestDot)
+            if (dot > bestDot && isFree(cell + NEAR[i]))
             {
-                best = i;
+                target = cell + NEAR[i];
                 bestDot = dot;
+                isNear = true;
             }
         }
-        if (best < 0)
+        if (target == cell || !isFree(target))
         {
             return SideBorder.NONE;
         }
-        transform.position = grid.GetGlobalByLocal(cell + NEAR[best]);
-        return (NEAR[best].x > 0 ? SideBorder.LEFT : NEAR[best].x < 0 ? SideBorder.RIGHT : SideBorder.NONE) |
-               (NEAR[best].y > 0 ? SideBorder.BOTTOM : NEAR[best].y < 0 ? SideBorder.TOP : SideBorder.NONE);
+        transform.position = grid.GetGlobalByLocal(target);
+        IntVector2 left = cell - target;
+        return (left.x < 0 ? SideBorder.LEFT : left.x > 0 ? SideBorder.RIGHT : SideBorder.NONE) |
+               (left.y < 0 ? SideBorder.BOTTOM : left.y > 0 ? SideBorder.TOP : SideBorder.NONE);
     }
 
     /// <summary>
