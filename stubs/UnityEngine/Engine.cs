@@ -349,7 +349,8 @@ namespace UnityEngine
                 if (c is MonoBehaviour) CancelInvoke((MonoBehaviour)c, null);
             }
             foreach (GameObject o in objects) { o._destroyed = true; _objects.Remove(o); }
-            if (go != null) go.transform.Detach();
+            // go compares equal to null by now.
+            if ((object)go != null) go.transform.Detach();
         }
 
         internal static void DontDestroyOnLoad(Object target)
