@@ -54,6 +54,8 @@ namespace UnityEngine
             _objects.Clear(); _all.Clear(); _pendingDestroy.Clear(); _invokes.Clear(); _scenes.Clear();
             _loadedLevel = -1; _loadedLevelName = ""; _inFrame = _loading = false;
             Time._Reset();
+            // Each run draws the same random sequence, as time is simulated too.
+            Random._random = new System.Random(0);
             touches = new Touch[0]; mousePosition = Vector3.zero; mouseButton = false;
             _keysPending.Clear(); _keysDown.Clear(); _mouseHeld = _mouseDown = _mouseUp = false; _mousePosition = Vector3.zero;
             quit = false; ExceptionCount = 0; Errors = new List<string>();
