@@ -28,6 +28,12 @@ public class GridTests
         Play.Do("wait 3");
     }
 
+    static void LoadPaused(int level)
+    {
+        AppManager.LoadGame(level);
+        Play.Do("wait 0.5");
+    }
+
     /// <summary>
     /// Boots, loads the level and starts play. Units of the kinds not kept are removed
     /// first, so that no moving unit breaks a test's line.
@@ -247,6 +253,8 @@ public class GridTests
 
     static List<string> Units()
     {
+        // Read while the level is still paused, before any unit has moved.
+        Assert.Equal(0f, Time.timeScale);
         // The moving star sits on a unit picked by the star's own random, not the level's.
         return Enemy.enemyInsts.Where(e => e.GetComponent<Star>() == null || e.GetComponent<Star>().type != Star.StarType.MOVE)
             .Select(e => e.GetType().Name + " " + Cell(e).x + "," + Cell(e).y).OrderBy(s => s).ToList();
@@ -256,19 +264,19 @@ public class GridTests
     public void Generation_SameLevelGetsTheSameUnitsOnPixels()
     {
         Play.Boot();
-        LoadLevel(7);
+        LoadPaused(7);
         List<string> first = Units();
         Assert.NotEmpty(first);
         Assert.True(Enemy.enemyInsts.All(e => grid.GetPixel(Cell(e)).isExists && !grid.GetPixel(Cell(e)).isArmor));
 
         // Played again in the same run, then after a restart of the program.
-        LoadLevel(7);
+        LoadPaused(7);
         Assert.Equal(first, Units());
         Play.Boot();
-        LoadLevel(7);
+        LoadPaused(7);
         Assert.Equal(first, Units());
 
-        LoadLevel(8);
+        LoadPaused(8);
         Assert.NotEqual(first, Units());
         Play.NoErrors();
     }
