@@ -1,32 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Anchor at the centre of the camera view, with local z set to 0.
+/// Anchor at the centre of the camera view.
 /// </summary>
-public class CenterPoint : MonoBehaviourExtension {
-	private void OnAwake() {
-		Ref.mess.Listen(GameEvent.SCREEN_RESIZE, OnScreenResize);
-		OnScreenResize(null);
-	}
-
-	private void OnStart() {
-		OnScreenResize(null);
-	}
-
-	private void OnScreenResize(MessageEvent e) {
-		Vector3 min = Camera.main.ScreenToWorldPoint(new Vector2(0, 0));
-		Vector3 max = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
-		transform.position = (min + max) / 2;
-		transform.localPosition = transform.localPosition.ZeroZ();
-	}
-
-	public void OnDestroy() {
-		if (Ref.mess != null) {
-			Ref.mess.Remove(GameEvent.SCREEN_RESIZE, OnScreenResize);
-		}
-	}
-
-	public void Refresh() {
-		OnScreenResize(null);
+public class CenterPoint : ViewPoint {
+	protected override Vector3 Offset(Vector3 halfSize) {
+		return Vector3.zero;
 	}
 }
