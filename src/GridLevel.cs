@@ -34,10 +34,22 @@ public class GridLevel : MonoBehaviour
     private int _pixelCounter;
     private bool _isCutSomePixel;
 
+    /// <summary>
+    /// First levels whose field holds armor and build patches, as the editor sets them.
+    /// </summary>
+    public int levelStartShowArmorPixel;
+    public int levelStartShowBuildPixel;
+
+    /// <summary>
+    /// How far, in cells, a touch on a pixel may be moved to a free cell: a finger's reach.
+    /// </summary>
+    private const int NEAR_FREE_REACH = 8;
+
     private void Awake()
     {
         // The field fills the level view with normal pixels. From levelStartShowStrongPixel on,
-        // the map generator adds one to three square patches of strong pixels.
+        // the map generator adds one to three square patches of strong pixels, and likewise
+        // armor and build patches from their first levels.
         Rect view = Ref.levelCamera.view;
         _origin = new Vector2(view.x, view.y);
         _grid = new GridPixel[Mathf.FloorToInt(view.width / PIXEL_SIZE), Mathf.FloorToInt(view.height / PIXEL_SIZE)];
@@ -48,9 +60,20 @@ public class GridLevel : MonoBehaviour
                 _grid[x, y] = new GridPixel { pos = new IntVector2(x, y), isExists = true };
             }
         }
-        if (LevelManager.staticCurrentLevel >= Labels.levelStartShowStrongPixel)
+        if (LevelManager.staticCurrentLevel >= Mathf.Min(Labels.levelStartShowStrongPixel, Mathf.Min(levelStartShowArmorPixel, levelStartShowBuildPixel)))
         {
             System.Random rand = Labels.randomMap;
+            _AddPatches(rand, Labels.levelStartShowStrongPixel, new GridPixel { isExists = true, isStrong = true });
+            _AddPatches(rand, levelStartShowArmorPixel, new GridPixel { isExists = true, isArmor = true });
+            _AddPatches(rand, levelStartShowBuildPixel, new GridPixel { isExists = true, isBuild = true });
+        }
+        _pixelAllCounter = _pixelCounter = _grid.Length;
+    }
+
+    private void _AddPatches(System.Random rand, int levelStart, GridPixel kind)
+    {
+        if (LevelManager.staticCurrentLevel >= levelStart)
+        {
             for (int i = rand.Next(1, 4); i > 0; i--)
             {
                 int size = rand.Next(3, 7);
@@ -60,12 +83,12 @@ public class GridLevel : MonoBehaviour
                 {
                     for (int y = bottom; y < bottom + size; y++)
                     {
-                        _grid[x, y].isStrong = true;
+                        kind.pos = new IntVector2(x, y);
+                        _grid[x, y] = kind;
                     }
                 }
             }
         }
-        _pixelAllCounter = _pixelCounter = _grid.Length;
     }
 
     #region Grid and world
@@ -145,17 +168,17 @@ public class GridLevel : MonoBehaviour
     }
 
     /// <summary>
-    /// The nearest cell holding no pixel. The ring just outside the grid counts as free, so a full
-    /// field can be cut from its rim.
+    /// The nearest cell holding no pixel within a finger's reach. The ring just outside the grid
+    /// counts as free, so a full field can be cut from its rim.
     /// </summary>
     public bool GetNearFreePixel(Vector2 world, out Vector2 freeWorld)
     {
         IntVector2 local = GetLocalByGlobal(world);
         IntVector2 free = local;
         int minDistance = int.MaxValue;
-        for (int x = -1; x <= _grid.GetLength(0); x++)
+        for (int x = Mathf.Max(local.x - NEAR_FREE_REACH, -1); x <= Mathf.Min(local.x + NEAR_FREE_REACH, _grid.GetLength(0)); x++)
         {
-            for (int y = -1; y <= _grid.GetLength(1); y++)
+            for (int y = Mathf.Max(local.y - NEAR_FREE_REACH, -1); y <= Mathf.Min(local.y + NEAR_FREE_REACH, _grid.GetLength(1)); y++)
             {
                 int distance = (x - local.x) * (x - local.x) + (y - local.y) * (y - local.y);
                 if (distance < minDistance && !IsPixel(new IntVector2(x, y)))

@@ -964,6 +964,8 @@ public class LevelManager : MonoBehaviourExtension
     /// </summary>
     public void RemoveMoreOneZone()
     {
+        // Islands still queued go first, so that only what the new cut splits off is measured.
+        while (_zonesToRemove.Count > 0) _TickRemoveZone();
         _RemoveMaxZone(_gridLevel.GetZones());
     }
 

@@ -85,8 +85,8 @@ public class StorageProperty : MonoBehaviour
 
     public int getLevelCoin
     {
-        get { return ObscuredPrefs.GetInt(LEVEL_COIN_KEY, 0); }
-        set { ObscuredPrefs.SetInt(LEVEL_COIN_KEY, value); }
+        get { return ObscuredPrefs.GetInt(LEVEL_COIN_KEY + LevelManager.staticCurrentLevel, 0); }
+        set { ObscuredPrefs.SetInt(LEVEL_COIN_KEY + LevelManager.staticCurrentLevel, value); }
     }
 
 

@@ -20,7 +20,7 @@ static class Data
 		// Timed bonuses run timeWork seconds; special is the time scale of stop/slow and the factor of 2x.
 		l.bonusDetail = new[] {
 			Bonus("life", 0, 0, true, 150), Bonus("armor", 0, 0, false, 100), Bonus("stop", 5, 0.1f, false, 50),
-			Bonus("slow", 8, 0.5f, false, 50), Bonus("2x", 10, 2, false, 100), Bonus("build", 0, 0, false, 50), Bonus("des", 0, 0, false, 50),
+			Bonus("slow", 8, 0.5f, false, 50), Bonus("2x", 10, 2, false, 100),
 		};
 		l.enemyDetail = new[] {
 			Unit(Prefabs.starStand, Type.STAR_STAND, 1, 300, 0, 0), Unit(Prefabs.starMove, Type.STAR_MOVE, 1, 300, 0, 0),
@@ -46,6 +46,15 @@ static class Data
 			Item("lineRED", 10, 13), Item("lineYELLOW", 10, 14), Item("lineBLUE", 10, 15), Item("lineBROWN", 10, 16), Item("lineGREEN", 10, 17),
 			Item("location3", 50, 18), Item("location4", 75, 19), Item("location5", 100, 20),
 		};
+	}
+
+	/// <summary>
+	/// Armor patches from level 5, past the tutorials, and build patches from level 10.
+	/// </summary>
+	public static void SetGrid(GridLevel grid)
+	{
+		grid.levelStartShowArmorPixel = 5;
+		grid.levelStartShowBuildPixel = 10;
 	}
 
 	/// <summary>

@@ -39,6 +39,10 @@ public static class Host
 		// The game's own start-up state, as a new process would have it.
 		AppManager.isFirstStart = true;
 		LevelManager.staticCurrentLevel = 0;
+		foreach (string random in new[] { "_randomMap", "_randomStar" })
+		{
+			typeof(Labels).GetField(random, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		}
 		// Taps are given to the UI inside a frame, as the engine would.
 		GameObject input = new GameObject("HostInput");
 		input.AddComponent<HostInput>();

@@ -206,7 +206,7 @@ static class Prefabs
 		bonusScore = Build.Prefab("BonusScore", typeof(TextMesh));
 		chartboost = Build.Prefab("Chartboost");
 		bonus.Clear();
-		foreach (string id in new[] { "life", "armor", "stop", "slow", "2x", "build", "des" })
+		foreach (string id in new[] { "life", "armor", "stop", "slow", "2x" })
 		{
 			GameObject icon = bonus[id] = Build.Prefab("Bonus_" + id, typeof(Bonus));
 			Build.Spr(icon, "Front", 64, 64);
@@ -603,6 +603,7 @@ static class Scenes
 		GameObject level = Build.Root("Level", typeof(LevelObjects));
 		GameObject surface = Build.Obj(level, "MainSurface", typeof(RefGameObject), typeof(GridLevel));
 		surface.GetComponent<RefGameObject>().id = "MainSurface";
+		Data.SetGrid(surface.GetComponent<GridLevel>());
 		Build.Obj(surface, "Enemy", typeof(RefGameObject)).GetComponent<RefGameObject>().id = "Enemy";
 		LevelManager levelManager = Build.Root("LevelManager", typeof(LevelManager)).GetComponent<LevelManager>();
 		levelManager.pixelPoleRed = Prefabs.poleRed;

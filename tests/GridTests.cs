@@ -156,9 +156,53 @@ public class GridTests
     }
 
     [Fact]
+    public void Cut_MadeWhileAnIslandIsStillRemoved_TakesOnlyWhatItSplitsOff()
+    {
+        StartLevel(3);
+        // Columns 71-127 go 10 pixels a frame; at once a line from the left rim to that cut
+        // splits columns 0-69 at row 36.
+        CutColumn(70);
+        Line(2, 365, 695, 365);
+        Play.Do("wait 8");
+        Assert.Equal(70 * 36, grid.pixelCounter);
+        Assert.Single(grid.GetZones());
+        Assert.False(Ref.level.isWinGame);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void Map_ArmorAndBuildPatchesFromTheirLevels_ArmorStopsACutUntilTheArmorBonus()
+    {
+        System.Func<System.Func<GridLevel.GridPixel, bool>, List<IntVector2>> cells = k => grid.getNativeGrid.Cast<GridLevel.GridPixel>().Where(k).Select(p => p.pos).ToList();
+        Play.Boot();
+        LoadPaused(4);
+        Assert.Empty(cells(p => p.isArmor || p.isBuild));
+        LoadPaused(5);
+        Assert.NotEmpty(cells(p => p.isArmor));
+        Assert.Empty(cells(p => p.isBuild));
+
+        StartLevel(10);
+        Assert.NotEmpty(cells(p => p.isBuild));
+        // Not on the field's side column, which a line along the rim would pass by.
+        IntVector2 armor = cells(p => p.isArmor).First(c => c.x > 0 && c.x < 127);
+        int all = grid.pixelCounter;
+        CutColumn(armor.x);
+        Play.Do("wait 1");
+        Assert.Equal(all, grid.pixelCounter);
+
+        Ref.level.AddActiveBonus("armor", Vector2.zero);
+        CutColumn(armor.x);
+        Play.Do("wait 0.2");
+        Assert.False(grid.GetPixel(armor).isExists);
+        Assert.False(Ref.level.IsActiveBonus("armor"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void Cut_StoppedByArmorAndStrongPixels()
     {
-        // Strong patches appear from this level on, where the map puts them; armor is what a worm lays.
+        // Strong patches appear from this level on, where the map puts them (armor patches too);
+        // armor is also what a worm lays.
         StartLevel(Labels.levelStartShowStrongPixel);
         List<IntVector2> strongs = grid.getNativeGrid.Cast<GridLevel.GridPixel>().Where(p => p.isStrong).Select(p => p.pos).ToList();
         Assert.NotEmpty(strongs);
@@ -167,7 +211,7 @@ public class GridTests
         int strongX = strongs.Select(c => c.x).First(x =>
         {
             patch = grid.GetZoneByCondition(p => p.isStrong, strongs.First(c => c.x == x), int.MaxValue);
-            return strongs.Where(c => c.x == x).All(patch.Contains);
+            return strongs.Where(c => c.x == x).All(patch.Contains) && Enumerable.Range(0, 72).All(y => !grid.GetPixel(new IntVector2(x, y)).isArmor);
         });
         int armorX = Enumerable.Range(10, 108).First(x => strongs.All(c => Mathf.Abs(c.x - x) > 3) && Mathf.Abs(x - strongX) > 10);
         IntVector2 armor = new IntVector2(armorX, 40);
@@ -264,19 +308,20 @@ public class GridTests
     public void Generation_SameLevelGetsTheSameUnitsOnPixels()
     {
         Play.Boot();
-        LoadPaused(7);
+        // A level before the first armor patches: the map is random per play, units avoid armor.
+        LoadPaused(3);
         List<string> first = Units();
         Assert.NotEmpty(first);
         Assert.True(Enemy.enemyInsts.All(e => grid.GetPixel(Cell(e)).isExists && !grid.GetPixel(Cell(e)).isArmor));
 
         // Played again in the same run, then after a restart of the program.
-        LoadPaused(7);
+        LoadPaused(3);
         Assert.Equal(first, Units());
         Play.Boot();
-        LoadPaused(7);
+        LoadPaused(3);
         Assert.Equal(first, Units());
 
-        LoadPaused(8);
+        LoadPaused(2);
         Assert.NotEqual(first, Units());
         Play.NoErrors();
     }

@@ -171,7 +171,7 @@ public class LevelJobs2Tests
     // ---- A9 bonuses, question blocks, crystals ----
 
     [Fact]
-    public void TappingAClosedQuestionBlockGivesCrystals()
+    public void TappingAClosedQuestionBlockGivesCrystalsOncePerLevel()
     {
         Level(5);
         Play.Do("click " + Begin + "PlayButton", "wait 1");
@@ -185,6 +185,14 @@ public class LevelJobs2Tests
         Play.NoErrors();
         Play.Boot(restart: true);
         Assert.Contains("TotalCrystalCounter/Text: 05", Play.Screen());
+
+        // The first crystal is guaranteed once per level: another level's block pays it too.
+        AppManager.LoadGame(7);
+        Play.Do("wait 3", "click " + Begin + "PlayButton", "wait 1");
+        for (int i = 0; i < 100 && QBlockSize() > 0; i++) Play.Do("wait 0.1");
+        Play.Do("click Level/MainSurface/Enemy/QBlockRandom(Clone)", "wait 3");
+        Assert.Equal(2 * Labels.QBLOCK_CRYSTALS, Ref.storage.coin);
+        Play.NoErrors();
     }
 
     [Fact]

@@ -257,11 +257,14 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void Touch_OnFilledCell_StartsTheLineAtTheNearestFreeCell()
+    public void Touch_OnFilledCell_StartsTheLineAtTheNearestFreeCellWithinReach()
     {
         Playing();
-        // The middle of the full field: the top rim is nearest (row 72, world y 365).
+        // The middle of the full field is out of a finger's reach of any free cell: no line.
         Play.Do("down 640 360");
+        Assert.DoesNotContain("line 0", Play.Screen());
+        Play.Do("up", "down 640 650");
+        // Near the top: the top rim is nearest (row 72, world y 365).
         Assert.Matches(@"line 0 from \(5\.0, 365\.0\)", Play.Screen());
         // A line ending inside the field cuts nothing: its end also moves to a free cell, here
         // the start itself.
@@ -326,9 +329,10 @@ public class LevelJobsTests
         Assert.Contains("level 120, playing", before);
         string[] map = Map(before);
         int strong = Count(before, 'S');
-        // Edge to edge through a strong pixel, along a column or row with no unit near it.
-        System.Func<int, int, bool> isClear = (c, r) => !map.Where((l, y) => r < 0 || System.Math.Abs(y - r) <= 4)
-            .Any(l => l.Where((ch, x) => c < 0 || System.Math.Abs(x - c) <= 4).Any(ch => char.IsLower(ch) || ch == '*'));
+        // Edge to edge through a strong pixel, along a column or row with no unit near it and no armor on it.
+        System.Func<int, int, int, char[]> near = (c, r, d) => map.Where((l, y) => r < 0 || System.Math.Abs(y - r) <= d)
+            .SelectMany(l => l.Where((ch, x) => c < 0 || System.Math.Abs(x - c) <= d)).ToArray();
+        System.Func<int, int, bool> isClear = (c, r) => !near(c, r, 4).Any(ch => char.IsLower(ch) || ch == '*') && !near(c, r, 0).Contains('A');
         var cells = Enumerable.Range(0, 72).SelectMany(r => Enumerable.Range(0, 128).Where(c => map[r][c] == 'S').Select(c => new { r, c }));
         var column = cells.FirstOrDefault(p => isClear(p.c, -1));
         var row = cells.FirstOrDefault(p => isClear(-1, p.r));
