@@ -156,15 +156,12 @@ public static class Host
 	}
 
 	/// <summary>
-	/// Logged errors and exceptions, as they happen.
+	/// Every logged line as it happens, errors and exceptions marked.
 	/// </summary>
 	static void _OnLogged(string text)
 	{
-		if (Engine.Errors.Count > _errors)
-		{
-			_errors = Engine.Errors.Count;
-			_out.AppendLine("error: " + text);
-		}
+		_out.AppendLine((Engine.Errors.Count > _errors ? "error: " : "log: ") + text);
+		_errors = Engine.Errors.Count;
 	}
 
 	static string _Print(string line)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -34,8 +35,35 @@ static class View
 			tk2dUIToggleButton toggle = o.Value.GetComponent<tk2dUIToggleButton>();
 			if (o.Value.GetComponent<tk2dUIItem>() != null) sb.AppendLine("button " + o.Key + (toggle != null ? (toggle.IsOn ? " (on)" : " (off)") : "") + (isLocked ? " (locked)" : ""));
 		}
+		foreach (KeyValuePair<string, GameObject> o in objects.Where(o => SHOWN.IsMatch(o.Key)))
+		{
+			sb.AppendLine("shows " + o.Key);
+			if (o.Key.EndsWith("FailScreen(Clone)/Animate3")) _Runner(sb, o.Value.transform);
+		}
+		string music = string.Join(", ", ((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource)))
+			.Where(a => a.isPlaying && a.clip != null && a.clip.name.StartsWith("Background")).Select(a => a.clip.name));
+		sb.AppendLine("music: " + (music == "" ? "none" : music));
 		_Level(sb);
 		return sb.ToString();
+	}
+
+	/// <summary>
+	/// Sprites a player looks for beside texts and buttons: stars of the level planes and of the
+	/// win screen, locks, the secret plane, the tutorial hand and the fail screen's animation.
+	/// </summary>
+	static readonly Regex SHOWN = new Regex(@"(^|/)(Star\d|Lock|SecretPlane\(Clone\)|Finger\(Clone\)|Animate\d)$|/Star(Stand|Move)/Sprite$|/StarScore/Star$");
+
+	/// <summary>
+	/// The fail screen's runner: heights above the screen's centre, and how far ahead of the
+	/// runner each block and the Life are.
+	/// </summary>
+	static void _Runner(StringBuilder sb, Transform game)
+	{
+		Transform runner = game.Find("Packman");
+		float centre = game.parent.Find("CenterPoint").localPosition.y;
+		System.Func<Transform, string> at = t => Mathf.RoundToInt(t.localPosition.x - runner.localPosition.x) + "/" + Mathf.RoundToInt(t.localPosition.y - centre);
+		sb.AppendLine("runner: height " + Mathf.RoundToInt(runner.localPosition.y - centre) + ", blocks (ahead/height) "
+			+ string.Join(" ", game.Cast<Transform>().Where(t => t.name == "Block").Select(at)) + ", life " + at(game.Find("Life")));
 	}
 
 	/// <summary>

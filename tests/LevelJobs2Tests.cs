@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -100,8 +101,7 @@ public class LevelJobs2Tests
 
     static string Music()
     {
-        return string.Join(",", ((AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
-            .Where(a => a.isPlaying && a.clip != null && a.clip.name.StartsWith("Background")).Select(a => a.clip.name));
+        return Regex.Match(Play.Screen(), @"music: (\S+)").Groups[1].Value;
     }
 
     /// <summary>
@@ -224,7 +224,7 @@ public class LevelJobs2Tests
         Assert.True(score > 0);
         Assert.Contains(Win + "AlignContainer2/ScoreCounter/Text: " + score.ToString("0000"), screen);
         Assert.Contains(Win + "AlignContainer2/ScoreCounter/AddText: +" + score, screen);
-        bool[] stars = { Active(Win + "AlignContainer3/StarStand/Sprite"), Active(Win + "AlignContainer3/StarMove/Sprite"), Active(Win + "AlignContainer3/StarScore/Star") };
+        bool[] stars = new[] { "StarStand/Sprite", "StarMove/Sprite", "StarScore/Star" }.Select(s => screen.Contains("shows " + Win + "AlignContainer3/" + s)).ToArray();
         Assert.Equal(Enumerable.Range(0, 3).Select(i => Ref.level.GetStar(i)), stars);
         Assert.Equal(2, Ref.storage.levelComplete);
         Play.NoErrors();
@@ -232,6 +232,9 @@ public class LevelJobs2Tests
         Assert.Equal(2, Ref.storage.levelComplete);
         Assert.Equal(score, Ref.storage.GetLevelScore(1));
         Assert.Equal(stars, Enumerable.Range(0, 3).Select(i => Ref.storage.GetStar(1, i)));
+        // The level's plane in the menu shows as many stars.
+        Play.Do("wait 7", "click " + Levels + "LocationPlace(Clone)", "wait 2");
+        Assert.Equal(stars.Count(x => x), Regex.Matches(Play.Screen(), @"shows " + Regex.Escape(Levels) + @"LevelPlace\(Clone\)/LevelPlane\(Clone\)/Container/Star\d").Count);
     }
 
     [Theory]
@@ -278,8 +281,11 @@ public class LevelJobs2Tests
         {
             Lose();
             pixels = Ref.gridLevel.pixelCounter;
-            if (Active(Fail + "Animate3"))
+            string fail = Play.Screen();
+            Assert.Matches("shows " + Regex.Escape(Fail) + "Animate[0-3]", fail);
+            if (fail.Contains("shows " + Fail + "Animate3"))
             {
+                Assert.Contains("runner: height", fail);
                 PlayRunner();
                 Play.Do("wait 5");
                 if (Ref.level.isPlay) break;
@@ -332,8 +338,12 @@ public class LevelJobs2Tests
         Assert.Equal("BackgroundMenu0", Music());
         Level(1);
         Assert.Equal("Background1", Music());
+        Play.Do("click GameScreen/PlayState/UpLeftContainer/PlayButton", "wait 1");
+        Assert.Equal("none", Music());
+        Play.Do("click GameScreen/PauseState/PlayButton", "wait 1");
+        Assert.Equal("Background1", Music());
         Play.Do("click GameScreen/AllState/UpLeftContainer/LeftContainer/SoundCheck", "wait 1");
-        Assert.Equal("", Music());
+        Assert.Equal("none", Music());
         Play.NoErrors();
     }
 

@@ -75,7 +75,7 @@ public class LevelJobsTests
 
     static bool IsFingerShown()
     {
-        return Engine.Find("Finger(Clone)") != null;
+        return Play.Screen().Contains("shows Finger(Clone)");
     }
 
     // ---- Jobs ----

@@ -216,8 +216,7 @@ public class MenuJobsTests
 		Ref.storage.SetLevelScore(1, 300);
 		Ref.storage.SetLevelScore(2, 150);
 		Play.Boot(true);
-		List<string> logs = Logs("click " + Menu + "DownRightContainer/State0/ShareSocialButton");
-		Assert.Contains(logs, l => l.Contains(".share(I have 450 points. Can you beat me?)"));
+		Assert.Contains(".share(I have 450 points. Can you beat me?)", Play.Do("click " + Menu + "DownRightContainer/State0/ShareSocialButton"));
 		Play.NoErrors();
 	}
 
