@@ -18,8 +18,8 @@ public static class Host
 
 	static readonly StringBuilder _out = new StringBuilder();
 	static int _errors;
-	static Vector2 _finger;
-	static bool _isDown;
+	// The fingers down, by id, where each last was.
+	static readonly Dictionary<int, Vector2> _fingers = new Dictionary<int, Vector2>();
 
 	public static bool isQuit { get; private set; }
 
@@ -33,22 +33,26 @@ public static class Host
 		Engine.Reset(prefsFile);
 		_out.Clear();
 		_errors = 0;
-		_isDown = false;
+		_fingers.Clear();
 		isQuit = false;
 		HostInput.pending = null;
 		// The game's own start-up state, as a new process would have it.
 		AppManager.isFirstStart = true;
 		LevelManager.staticCurrentLevel = 0;
-		foreach (string random in new[] { "_randomMap", "_randomStar" })
-		{
-			typeof(Labels).GetField(random, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		}
+		_ResetStatic(typeof(AppManager), "_isMenu", true);
+		_ResetStatic(typeof(Labels), "_randomMap", null);
+		_ResetStatic(typeof(Labels), "_randomStar", null);
 		// Taps are given to the UI inside a frame, as the engine would.
 		GameObject input = new GameObject("HostInput");
 		input.AddComponent<HostInput>();
 		UnityEngine.Object.DontDestroyOnLoad(input);
 		Scenes.Register();
 		Application.LoadLevel(0);
+	}
+
+	static void _ResetStatic(Type type, string field, object value)
+	{
+		type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
 	}
 
 	public static string Do(string command)
@@ -68,7 +72,15 @@ public static class Host
 				_Touch(TouchPhase.Ended, words);
 				break;
 			case "click":
-				_Click(command.Trim().Substring(5).Trim());
+				_Click(words);
+				break;
+			case "pause":
+			case "resume":
+				Engine.Pause(words[0] == "pause");
+				break;
+			case "turn":
+				if (words.Length < 2 || words[1] != "portrait" && words[1] != "landscape") return _Print("usage: turn portrait|landscape");
+				Engine.deviceOrientation = words[1] == "portrait" ? DeviceOrientation.Portrait : DeviceOrientation.LandscapeLeft;
 				break;
 			case "back":
 				Engine.PressKey(KeyCode.Escape);
@@ -85,7 +97,7 @@ public static class Host
 				isQuit = true;
 				return _Flush();
 			default:
-				return _Print("commands: down X Y, move X Y, up, click PATH, back, wait SECONDS, screen, quit");
+				return _Print("commands: down X Y [FINGER], move X Y [FINGER], up [FINGER], click PATH|GUI-TEXT [SECONDS], back, pause, resume, turn portrait|landscape, wait SECONDS, screen, quit");
 		}
 		Engine.Run(SETTLE);
 		if (Engine.quit && !isQuit)
@@ -97,39 +109,63 @@ public static class Host
 	}
 
 	/// <summary>
-	/// One finger: its phase for the coming frame, then Stationary while it stays down.
+	/// A finger (0 unless numbered): its phase for the coming frame, then Stationary while it stays
+	/// down; the other fingers down stay Stationary.
 	/// </summary>
 	static void _Touch(TouchPhase phase, string[] words)
 	{
-		Vector2 position = _finger;
+		int finger = 0;
+		Vector2 position = Vector2.zero;
+		int fingerWord = phase == TouchPhase.Ended ? 1 : 3;
 		if (phase != TouchPhase.Ended && (words.Length < 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out position.x)
-			|| !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out position.y)))
+			|| !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out position.y))
+			|| words.Length > fingerWord && !int.TryParse(words[fingerWord], out finger))
 		{
-			_out.AppendLine("usage: " + words[0] + " X Y (screen pixels)");
+			_out.AppendLine("usage: " + words[0] + (phase == TouchPhase.Ended ? "" : " X Y (screen pixels)") + " [FINGER]");
 			return;
 		}
-		if (_isDown == (phase == TouchPhase.Began))
+		Vector2 last;
+		bool isDown = _fingers.TryGetValue(finger, out last);
+		if (isDown == (phase == TouchPhase.Began))
 		{
-			_out.AppendLine(_isDown ? "the finger is down already" : "the finger is not down");
+			_out.AppendLine(isDown ? "finger " + finger + " is down already" : "finger " + finger + " is not down");
 			return;
 		}
-		Touch touch = new Touch { fingerId = 0, phase = phase, position = position, deltaPosition = phase == TouchPhase.Moved ? position - _finger : Vector2.zero };
-		_finger = position;
-		_isDown = phase != TouchPhase.Ended;
-		Engine.touches = new[] { touch };
+		if (phase == TouchPhase.Ended) position = last;
+		_fingers.Remove(finger);
+		Touch touch = new Touch { fingerId = finger, phase = phase, position = position, deltaPosition = phase == TouchPhase.Moved ? position - last : Vector2.zero };
+		Engine.touches = _fingers.Select(f => new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value }).Append(touch).ToArray();
+		if (phase != TouchPhase.Ended) _fingers[finger] = position;
 		Engine.Frame();
-		touch.phase = TouchPhase.Stationary;
-		touch.deltaPosition = Vector2.zero;
-		Engine.touches = _isDown ? new[] { touch } : new Touch[0];
+		Engine.touches = _fingers.Select(f => new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value }).ToArray();
 	}
 
-	static void _Click(string path)
+	/// <summary>
+	/// A tap on a tk2d item by path, or on a GUI button by the start of its text; with SECONDS the
+	/// item is held down that long first.
+	/// </summary>
+	static void _Click(string[] words)
 	{
+		float hold = 0;
+		int end = words.Length > 2 && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out hold) ? words.Length - 1 : words.Length;
+		string path = string.Join(" ", words, 1, end - 1);
 		GameObject go = path.Contains("#") ? _Find(path) : Engine.Find(path);
 		tk2dUIItem item = go != null ? go.GetComponent<tk2dUIItem>() : null;
+		if (item == null && path != "" && Engine.guiButtons.Any(b => b.StartsWith(path)))
+		{
+			Engine.guiClick = path;
+			return;
+		}
 		if (item == null)
 		{
 			_out.AppendLine("no active button at " + path);
+			return;
+		}
+		if (hold > 0)
+		{
+			HostInput.pending = item.SimulateDown;
+			Engine.Run(hold);
+			HostInput.pending = item.SimulateUp;
 			return;
 		}
 		HostInput.pending = item.SimulateClick;

@@ -577,8 +577,13 @@ static class Scenes
 		Build.Obj(s, "AllState/BackgroundAnim/CenterPoint", typeof(CenterPoint));
 		Build.Obj(s, "AllState/CenterPoint", typeof(CenterPoint));
 		Build.Spr(s, "AllState/CenterPoint/Head", 600, 200);
-		GameObject area = Build.Obj(s, "AllState/CenterPoint/LevelContainer", typeof(tk2dUIScrollableArea));
-		area.GetComponent<tk2dUIScrollableArea>().contentContainer = Build.Obj(area, "ScrollContainer");
+		tk2dUIScrollableArea area = Build.Obj(s, "AllState/CenterPoint/LevelContainer", typeof(tk2dUIScrollableArea)).GetComponent<tk2dUIScrollableArea>();
+		area.contentContainer = Build.Obj(area.gameObject, "ScrollContainer");
+		// The strip's width under the planes takes the finger that swipes it.
+		area.backgroundUIItem = Build.Size(Build.Btn(area.gameObject, "Background", s, "", "_OnLevelScrollDown"), 1280, 400).GetComponent<tk2dUIItem>();
+		area.backgroundUIItem.SendMessageOnReleaseMethodName = "_OnLevelScrollRelease";
+		area.SendMessageTarget = s;
+		area.SendMessageOnScrollMethodName = "_OnLevelScroll";
 		Build.Obj(s, "AllState/UpPoint", typeof(UpPoint));
 		Build.Txt(s, "AllState/UpPoint/TotalScoreCounter/Text");
 		Build.Counter(s, "AllState/UpPoint/TotalCrystalCounter");

@@ -13,7 +13,7 @@ static class View
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
-		sb.AppendLine("scene " + Application.loadedLevelName + ", " + Time.timeSinceLevelLoad.ToString("0.0") + " s in, time scale " + Time.timeScale);
+		sb.AppendLine("scene " + Application.loadedLevelName + ", " + Time.timeSinceLevelLoad.ToString("0.0") + " s in, time scale " + Time.timeScale + ", screen " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height);
 		List<KeyValuePair<string, GameObject>> objects = new List<KeyValuePair<string, GameObject>>();
 		_Collect(Engine.Roots().Select(r => r.transform), "", objects);
 		foreach (KeyValuePair<string, GameObject> o in objects)
@@ -35,6 +35,7 @@ static class View
 			tk2dUIToggleButton toggle = o.Value.GetComponent<tk2dUIToggleButton>();
 			if (o.Value.GetComponent<tk2dUIItem>() != null) sb.AppendLine("button " + o.Key + (toggle != null ? (toggle.IsOn ? " (on)" : " (off)") : "") + (isLocked ? " (locked)" : ""));
 		}
+		foreach (string gui in Engine.guiButtons) sb.AppendLine("gui button " + gui);
 		foreach (KeyValuePair<string, GameObject> o in objects.Where(o => SHOWN.IsMatch(o.Key)))
 		{
 			sb.AppendLine("shows " + o.Key);
@@ -49,9 +50,10 @@ static class View
 
 	/// <summary>
 	/// Sprites a player looks for beside texts and buttons: stars of the level planes and of the
-	/// win screen, locks, the secret plane, the tutorial hand and the fail screen's animation.
+	/// win screen, locks, the secret plane, the rotate overlay, the tutorial hand and the fail
+	/// screen's animation.
 	/// </summary>
-	static readonly Regex SHOWN = new Regex(@"(^|/)(Star\d|Lock|SecretPlane\(Clone\)|Finger\(Clone\)|Animate\d)$|/Star(Stand|Move)/Sprite$|/StarScore/Star$");
+	static readonly Regex SHOWN = new Regex(@"(^|/)(Star\d|Lock|SecretPlane\(Clone\)|RotateSubScreen|Finger\(Clone\)|Animate\d)$|/Star(Stand|Move)/Sprite$|/StarScore/Star$");
 
 	/// <summary>
 	/// The fail screen's runner: heights above the screen's centre, and how far ahead of the

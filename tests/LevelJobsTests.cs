@@ -216,6 +216,50 @@ public class LevelJobsTests
     }
 
     [Fact]
+    public void A12_AppPause_OpensThePauseStateAndSavesTheStartBonusTimers()
+    {
+        Reached(3);
+        Open(3);
+        Play.Do("click " + BEGIN + "DownPoint/SelectBonus/life_Bonus/Button", "wait 2", "click " + BEGIN + "DownPoint/SelectBonus/PlayButton", "wait 3");
+        Play.Do("pause");
+        Assert.Contains("level 3, paused", Play.Screen());
+        Assert.NotEqual(0, Ref.storage.GetTimeBonus().First(b => b.id == "life").utcTicks);
+        Play.Do("resume", "click GameScreen/PauseState/PlayButton", "wait 0.5");
+        Assert.Contains("level 3, playing", Play.Screen());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void A7_TwoFingersDrawTwoLinesOnlyWithMultiline()
+    {
+        Play.Boot();
+        Ref.iap.BuyItem(ShopManager.ITEM_MULTILINE);
+        Play.Boot(restart: true);
+        foreach (bool isMultiline in new[] { true, false })
+        {
+            Open(1);
+            Play.Do("wait 3", "down 2 300 0", "down 2 500 1");
+            string screen = Play.Screen();
+            Assert.Contains("line 0 from", screen);
+            Assert.Equal(isMultiline, screen.Contains("line 1 from"));
+            Play.Do("up 1", "up 0");
+            Play.Boot();
+        }
+    }
+
+    [Fact]
+    public void A12_DebugFpsButtonReloadsTheLevel()
+    {
+        Playing();
+        Play.Do("down 0 480", "move 240 720", "up", "wait 3");
+        Assert.True(PixelsLeft(Play.Screen()) < 9216);
+        Assert.Contains("gui button fps: ", Play.Screen());
+        Play.Do("click fps", "wait 8");
+        Assert.Contains("level 1, playing, cut 0%", Play.Screen());
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void A13_Tutorial_Level1_FingerDragsUntilTheFirstCut()
     {
         Playing();

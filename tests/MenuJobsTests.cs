@@ -105,6 +105,36 @@ public class MenuJobsTests
 		Play.NoErrors();
 	}
 
+	[Fact]
+	public void A2_SwipingTheStripBringsLevelOneIntoViewAndItStarts()
+	{
+		Play.Boot();
+		Ref.storage.levelComplete = 20;
+		ToLocations(true);
+		Play.Do("wait 1", "click " + Strip + "LocationPlace(Clone)", "wait 2");
+		Assert.DoesNotContain(Strip + "LevelPlace(Clone)/LevelPlane(Clone)/Container/Text: 1\n", Play.Screen().Replace("\r", ""));
+		// A flick to the right: the strip follows the finger, glides on and snaps to level 1.
+		Play.Do("down 100 360", "move 1200 360", "up", "wait 4");
+		Play.Do("click " + Strip + "LevelPlace(Clone)/LevelPlane(Clone)/Container", "wait 6");
+		Assert.Contains("level 1, playing", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void A3_TurningTheDeviceShowsTheRotateOverlayAndRelaysTheMenu()
+	{
+		ToLocations();
+		Play.Do("turn portrait");
+		string screen = Play.Screen();
+		Assert.Contains("shows " + Menu + "RotateSubScreen", screen);
+		Assert.Contains("screen 720x1280", screen);
+		Play.Do("wait 1");
+		Assert.DoesNotContain("RotateSubScreen", Play.Screen());
+		Play.Do("click " + Strip + "LocationPlace(Clone)", "wait 2");
+		Assert.Contains(Strip + "LevelPlace(Clone)/LevelPlane(Clone)/Container/Text: 1", Play.Screen());
+		Play.NoErrors();
+	}
+
 	/// <summary>
 	/// Level 20 was won without the stars for level 21; the barrier opens for 5 crystals only.
 	/// </summary>
@@ -206,6 +236,9 @@ public class MenuJobsTests
 		Play.Do("click " + Sound);
 		Assert.Contains("button " + Sound + " (on)", Play.Screen());
 		Assert.True(Ref.audioManager[AudioOption.GLOBAL].active);
+		// Held for 2 s, the button shows who made the sounds.
+		Play.Do("click " + Sound + " 2");
+		Assert.Contains(Message + "Head: Sounds by contributors", Play.Screen());
 		Play.NoErrors();
 	}
 

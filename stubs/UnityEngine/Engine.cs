@@ -36,6 +36,11 @@ namespace UnityEngine
         public static int ExceptionCount;
         public static List<string> Errors = new List<string>();
         public static event Action<string> Logged;
+        // The way the device is held; Screen.orientation follows only when the game sets it.
+        public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
+        // GUI buttons drawn in the last frame's OnGUI, and the text of one to tap in the next.
+        public static List<string> guiButtons = new List<string>();
+        public static string guiClick;
 
         static readonly HashSet<KeyCode> _keysPending = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
@@ -59,6 +64,7 @@ namespace UnityEngine
             touches = new Touch[0]; mousePosition = Vector3.zero; mouseButton = false;
             _keysPending.Clear(); _keysDown.Clear(); _mouseHeld = _mouseDown = _mouseUp = false; _mousePosition = Vector3.zero;
             quit = false; ExceptionCount = 0; Errors = new List<string>();
+            deviceOrientation = DeviceOrientation.LandscapeLeft; Screen.orientation = ScreenOrientation.LandscapeLeft; guiClick = null;
             Physics._contacts.Clear();
             _prefsFile = prefsFile;
             PlayerPrefs._values = null;
@@ -124,6 +130,9 @@ namespace UnityEngine
                 foreach (MonoBehaviour b in Behaviours()) if (b._live && b._started) Call(b, "Update");
                 RunInvokes();
                 foreach (MonoBehaviour b in Behaviours()) if (b._live && b._started) Call(b, "LateUpdate");
+                guiButtons = new List<string>();
+                foreach (MonoBehaviour b in Behaviours()) if (b._live && b._started) Call(b, "OnGUI");
+                guiClick = null;
                 ProcessDestroy();
                 if (_pendingLoad.HasValue)
                 {
@@ -528,13 +537,14 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && Engine._mouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && Engine._mouseUp; }
         public static bool GetMouseButton(int button) { return button == 0 && Engine._mouseHeld; }
-        public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
+        public static DeviceOrientation deviceOrientation { get { return Engine.deviceOrientation; } }
     }
 
     public static class Screen
     {
-        public static int width { get { return 1280; } }
-        public static int height { get { return 720; } }
+        public static int width { get { return _isPortrait ? 720 : 1280; } }
+        public static int height { get { return _isPortrait ? 1280 : 720; } }
+        static bool _isPortrait { get { return orientation == ScreenOrientation.Portrait || orientation == ScreenOrientation.PortraitUpsideDown; } }
         public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout;
         public static bool showCursor = true;

@@ -169,12 +169,23 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static bool Button(Rect position, string text) { return false; }
+        // Listed for the host; true once for the button whose text starts with the host's tap.
+        public static bool Button(Rect position, string text)
+        {
+            Engine.guiButtons.Add(text);
+            if (Engine.guiClick == null || !text.StartsWith(Engine.guiClick)) return false;
+            Engine.guiClick = null;
+            return true;
+        }
     }
 
     public static class Debug
     {
+#if DEBUG
+        public static bool isDebugBuild { get { return true; } }
+#else
         public static bool isDebugBuild { get { return false; } }
+#endif
         public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString(), false); }
         public static void LogWarning(object message) { Engine.Log(message == null ? "Null" : message.ToString(), false); }
         public static void LogError(object message) { Engine.Log(message == null ? "Null" : message.ToString(), true); }

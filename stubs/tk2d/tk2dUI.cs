@@ -122,20 +122,33 @@ public class tk2dUIProgressBar : MonoBehaviour {
 /// <summary>
 /// Value 0..1 scrolls contentContainer over the part of ContentLength that does not fit in
 /// VisibleAreaLength: along x the content moves left (to -offset), along y it moves up (to +offset).
-/// No swipes are simulated, so swipeCurrVelocity stays 0.
+/// A finger that lands on backgroundUIItem's sprite presses that item and drags the content with
+/// it; after release the content glides on at the speed of the last move, decaying each frame.
+/// Each drag or glide step sends SendMessageOnScrollMethodName with the area to SendMessageTarget.
 /// </summary>
 public class tk2dUIScrollableArea : MonoBehaviour {
 	public enum Axes { XAxis, YAxis }
 
+	// Share of the glide speed kept from one frame to the next, and the speed at which it stops.
+	const float SWIPE_DECAY = 0.92f;
+	const float SWIPE_STOP = 0.05f;
+
 	public Axes scrollAxes = Axes.XAxis;
 	public GameObject contentContainer;
+	public tk2dUIItem backgroundUIItem;
+	public GameObject SendMessageTarget;
+	public string SendMessageOnScrollMethodName = "";
 
 	float _value;
 	float _contentLength;
 	float _visibleAreaLength;
+	int _fingerId = -1;
+	float _lastTouch;
+	// World units per frame along the axis.
+	float _velocity;
 
 	public float swipeCurrVelocity {
-		get { return 0; }
+		get { return _velocity; }
 	}
 
 	public float Value {
@@ -151,6 +164,47 @@ public class tk2dUIScrollableArea : MonoBehaviour {
 	public float VisibleAreaLength {
 		get { return _visibleAreaLength; }
 		set { _visibleAreaLength = value; _MoveContent(); }
+	}
+
+	void Update() {
+		if (backgroundUIItem == null) return;
+		foreach (Touch t in Input.touches) {
+			Vector3 world = Camera.main.ScreenToWorldPoint(t.position);
+			float along = scrollAxes == Axes.XAxis ? world.x : world.y;
+			if (t.phase == TouchPhase.Began && _fingerId < 0 && _IsOnBackground(world)) {
+				_fingerId = t.fingerId;
+				_lastTouch = along;
+				_velocity = 0;
+				backgroundUIItem.SimulateDown();
+			} else if (t.fingerId == _fingerId && (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)) {
+				_fingerId = -1;
+				backgroundUIItem.SimulateUp();
+			} else if (t.fingerId == _fingerId && t.phase == TouchPhase.Moved) {
+				_velocity = along - _lastTouch;
+				_lastTouch = along;
+				_Scroll(_velocity);
+			}
+		}
+		if (_fingerId < 0 && _velocity != 0) {
+			_velocity = Mathf.Abs(_velocity) < SWIPE_STOP ? 0 : _velocity * SWIPE_DECAY;
+			_Scroll(_velocity);
+		}
+	}
+
+	bool _IsOnBackground(Vector3 world) {
+		Bounds bounds = backgroundUIItem.GetComponent<tk2dBaseSprite>().GetBounds();
+		bounds.center += backgroundUIItem.transform.position;
+		return backgroundUIItem.gameObject.activeInHierarchy && world.x >= bounds.min.x && world.x <= bounds.max.x && world.y >= bounds.min.y && world.y <= bounds.max.y;
+	}
+
+	// The content follows the finger: along x a drag to the right lowers Value, along y a drag up raises it.
+	void _Scroll(float delta) {
+		float length = _contentLength - _visibleAreaLength;
+		if (delta == 0 || length <= 0) return;
+		Value = _value + (scrollAxes == Axes.XAxis ? -delta : delta) / length;
+		if (SendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnScrollMethodName)) {
+			SendMessageTarget.SendMessage(SendMessageOnScrollMethodName, this, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	void _MoveContent() {
