@@ -361,7 +361,7 @@ static class Prefabs
 
 	static void MakeDialogs()
 	{
-		message = Dialog("MessageScreen", "", "Cancel");
+		message = Dialog("MessageScreen", "", "Close");
 		quit = Dialog("QuitScreen", "Quit the game?", "Exit", "Cancel");
 		buyBarrier = Dialog("BuyBarrierScreen", "Not enough stars", "BuyBarrier", "Shop", "Cancel");
 		Build.Loc(buyBarrier, "Form/Buttons/BuyBarrierButton/TextMesh");
@@ -502,6 +502,10 @@ static class Scenes
 
 	static void Boot()
 	{
+		// Loads the texts and picks the font in its first instance only, so it is made once and kept.
+		GameObject localization = Build.Root("LocalizationManager", typeof(LocalizationManager));
+		localization.GetComponent<LocalizationManager>().fonts = Data.fonts.Select(n => new Font(n)).ToArray();
+		UnityEngine.Object.DontDestroyOnLoad(localization);
 		Build.Root("AchievementsManager", typeof(AchievementsManager)).GetComponent<AchievementsManager>().visualPrefab = Prefabs.achievement;
 		Build.Root("Config", typeof(Config));
 		Build.Activate();
@@ -522,7 +526,6 @@ static class Scenes
 		// Music long enough to be heard as playing, effects a second.
 		audio.GetComponent<Sounds>().sounds = Data.clips.Select(n => AudioClip.Create(n, 44100 * (n.StartsWith("Background") ? 120 : 1), 1, 44100, false, false)).ToArray();
 		Build.Add(audio, typeof(MusicPlayer));
-		Build.Root("LocalizationManager", typeof(LocalizationManager)).GetComponent<LocalizationManager>().fonts = Data.fonts.Select(n => new Font(n)).ToArray();
 		Build.Root("PortailScreen", typeof(PortailScreen));
 		Build.Root("tk2dUIManager", typeof(tk2dUIManager));
 		GameObject sub = Build.Root("SubScreens");

@@ -122,7 +122,7 @@ public class MenuJobsTests
 		Play.Do("click " + lockStar, "click " + Barrier + "BuyBarrierButton");
 		Assert.Equal("Not enough crystals", Text(Message + "Head"));
 		Assert.Equal(20, Ref.storage.levelComplete);
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
 		Ref.storage.coin = 5;
 		Play.Do("click " + lockStar, "click " + Barrier + "BuyBarrierButton", "wait 2");
 		Assert.Equal(0, Ref.storage.coin);
@@ -141,9 +141,11 @@ public class MenuJobsTests
 		Play.Do("click " + Location + "BuyLocationButton");
 		Assert.Equal("Not enough crystals", Text(Message + "Head"));
 		Assert.False(Ref.iap.IsItemBuyLocation(3));
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
+		// The message closes alone; the buy dialog beneath it stays open.
+		Assert.False(Shown(Message));
 		Ref.storage.coin = 50;
-		Play.Do("click " + Strip + "LocationPlace(Clone)#3", "click " + Location + "BuyLocationButton", "wait 3");
+		Play.Do("click " + Location + "BuyLocationButton", "wait 3");
 		Assert.True(Ref.iap.IsItemBuyLocation(3));
 		Assert.Equal(0, Ref.storage.coin);
 		Assert.Contains("scene Main", Play.Screen());
@@ -161,7 +163,7 @@ public class MenuJobsTests
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)/crystal0Button");
 		Assert.Equal("Purchase failed: Purchase of crystal0 was not paid", Text(Message + "Head"));
 		Assert.Equal(0, Ref.storage.coin);
-		Play.Do("click " + Message + "Buttons/CancelButton");
+		Play.Do("click " + Message + "Buttons/CloseButton");
 		Ref.storage.coin = 25;
 		Play.Do("click " + Items + "ItemShop(Clone)/multilineButton");
 		Assert.Equal("05", Text(Shop + "Head/TotalCrystalCounter/Text"));
@@ -184,7 +186,7 @@ public class MenuJobsTests
 		Play.Do(code.Select(id => "click " + Promo + id + "Button").ToArray());
 		Assert.Equal("Code accepted: +20 crystals", Text(Message + "Head"));
 		Assert.Equal("20", Text(Shop + "Head/TotalCrystalCounter/Text"));
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopPromo(Clone)/PROMOCODEButton");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopPromo(Clone)/PROMOCODEButton");
 		Play.Do(code.Select(id => "click " + Promo + id + "Button").ToArray());
 		Assert.Equal("AC↑→ABC→", Text(Promo + "Container/Enter").TrimEnd('_'));
 		Assert.Equal(20, Ref.storage.coin);
@@ -345,12 +347,12 @@ public class MenuJobsTests
 		Play.Do("click " + Menu + "DownLeftContainer/CrystalButton", "wait 1", "click " + Items + "ItemShop(Clone)/multilineButton");
 		Assert.Equal("Not enough crystals", Text(Message + "Head"));
 		Assert.False(Ref.iap.isMultiline);
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopCrystal(Clone)#4/crystal3Button");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#4/crystal3Button");
 		Assert.Equal("Purchase failed: Purchase of crystal3 was not paid", Text(Message + "Head"));
 		Assert.False(Ref.iap.isInfinityCrystals);
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
 		Assert.Equal("Offers are not available", Text(Message + "Head"));
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopCrystal(Clone)#5/crystal4Button", "wait 3");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#5/crystal4Button", "wait 3");
 		Assert.Equal("No video available", Text(Message + "Head"));
 		Assert.Equal(5, Ref.storage.coin);
 		Assert.Equal("05", Text(Shop + "Head/TotalCrystalCounter/Text"));

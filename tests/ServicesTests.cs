@@ -36,7 +36,7 @@ public class ServicesTests
 		Assert.Equal("25", Text(screen, Shop + "Head/TotalCrystalCounter/Text"));
 		Assert.False(Ref.iap.isRemoveAds);
 
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1", "click " + Items + "ItemShop(Clone)/multilineButton");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1", "click " + Items + "ItemShop(Clone)/multilineButton");
 		// Charged once by the shop, not again by ShopManager; the counter follows through SET_CRYSTAL.
 		Assert.Equal("05", Text(Play.Screen(), Shop + "Head/TotalCrystalCounter/Text"));
 		Assert.True(Ref.iap.isMultiline);
@@ -62,17 +62,17 @@ public class ServicesTests
 		Assert.Equal("Purchase failed: Purchase of crystal0 was not paid", Text(Play.Screen(), Message + "Head"));
 		Assert.Equal(0, Ref.storage.coin);
 
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
 		Billing.Store.MarkPaid("crystal0");
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)/crystal0Button");
 		Assert.Equal("10", Text(Play.Screen(), Shop + "Head/TotalCrystalCounter/Text"));
 		// The mark pays one purchase only; a second tap is unpaid again and grants nothing.
-		Play.Do("wait 1", "click " + Items + "ItemShopCrystal(Clone)/crystal0Button", "click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("wait 1", "click " + Items + "ItemShopCrystal(Clone)/crystal0Button", "click " + Message + "Buttons/CloseButton", "wait 1");
 		Assert.Equal(10, Ref.storage.coin);
 
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
 		Assert.Equal("Offers are not available", Text(Play.Screen(), Message + "Head"));
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
 
 		Billing.Store.MarkPaid("crystal3");
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)#4/crystal3Button");
@@ -101,7 +101,7 @@ public class ServicesTests
 		Play.Do("click " + Menu + "CenterPoint/LevelContainer/ScrollContainer/LocationPlace(Clone)#4", "wait 1",
 			"click SubScreens/BuyLocationSubScreen/BuyLocationScreen(Clone)/Form/Buttons/BuyLocationButton");
 		Assert.Equal("Not enough crystals", Text(Play.Screen(), Message + "Head"));
-		Play.Do("click " + Message + "Buttons/CancelButton", "click SubScreens/BuyLocationSubScreen/BuyLocationScreen(Clone)/Form/Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click SubScreens/BuyLocationSubScreen/BuyLocationScreen(Clone)/Form/Buttons/CancelButton", "wait 1");
 
 		Play.Do("click " + Menu + "CenterPoint/LevelContainer/ScrollContainer/LocationPlace(Clone)#3", "wait 1",
 			"click SubScreens/BuyLocationSubScreen/BuyLocationScreen(Clone)/Form/Buttons/BuyLocationButton", "wait 2");
