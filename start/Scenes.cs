@@ -180,7 +180,7 @@ static class Prefabs
 {
 	public static Texture2D spector;
 	public static GameObject pixel8, pixel32, pixelScore, crystal, poleRed, poleYellow, touchPoint, touchLine, touchCircle, touchNot, finger;
-	public static GameObject bonusScore, starStand, starMove, qblockRandom, qblockDestroy, qblockUnit, qblockStar, chartboost;
+	public static GameObject bonusScore, starStand, starMove, qblockRandom, qblockDestroy, qblockUnit, qblockStar, chartboost, adsEnemy;
 	public static GameObject achievement, message, quit, buyBarrier, buyLocation, recharge, promocode, shop, itemShop, itemShopCrystal, itemShopPromo;
 	public static GameObject menuPixel, levelPlace, levelPlaceLock, locationPlace, secretPlane, fail, failBlock;
 	public static readonly Dictionary<string, GameObject> units = new Dictionary<string, GameObject>();
@@ -205,6 +205,7 @@ static class Prefabs
 		Build.Obj(finger, "Tap/Tap", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>().text = "Tap";
 		bonusScore = Build.Prefab("BonusScore", typeof(TextMesh));
 		chartboost = Build.Prefab("Chartboost");
+		MakeAdsEnemy();
 		bonus.Clear();
 		foreach (string id in new[] { "life", "armor", "stop", "slow", "2x" })
 		{
@@ -415,6 +416,36 @@ static class Prefabs
 		return go;
 	}
 
+	/// <summary>
+	/// An in-play ad tile: the ad's icon and name.
+	/// </summary>
+	static GameObject AdInPlay(GameObject parent, string path)
+	{
+		GameObject ad = Build.Btn(parent, path, null, "OnClick", "OnDown", "OnUp");
+		Build.Add(Build.Spr(ad, "Icon", 160, 160), typeof(tk2dSpriteFromTexture));
+		Build.Txt(ad, "Text");
+		return Build.Add(ad, typeof(ChartboostBanner));
+	}
+
+	/// <summary>
+	/// The in-level ad creature: a body with its ad tile, six flies, and a tail of word plates.
+	/// </summary>
+	static void MakeAdsEnemy()
+	{
+		GameObject plate = Build.Prefab("AdsTail", typeof(Rigidbody2D), typeof(HingeJoint2D));
+		Build.Txt(plate, "Form/Text");
+		Build.Spr(plate, "Form/Sprite", 8, 8, typeof(tk2dSlicedSprite));
+		Build.Obj(plate, "Form/Point0");
+		Build.Obj(plate, "Form/Point1");
+		adsEnemy = Build.Prefab("LevelAds", typeof(Rigidbody));
+		for (int i = 0; i < 6; i++) Build.Spr(adsEnemy, "Flys/Fly" + i + "/Sprite", 32, 16);
+		Build.Obj(adsEnemy, "Tail", typeof(Rigidbody2D));
+		Build.Spr(adsEnemy, "Body/Head/Eye", 16, 16);
+		Build.Obj(adsEnemy, "Focus");
+		AdInPlay(adsEnemy, "Body/AdInPlay");
+		Build.Add(adsEnemy, typeof(LevelAdsController)).GetComponent<LevelAdsController>().tail = plate;
+	}
+
 	static void MakeMenu()
 	{
 		menuPixel = Sprite("MenuPixel", 10);
@@ -430,10 +461,7 @@ static class Prefabs
 
 		levelPlaceLock = Build.Prefab("LevelPlaceLock");
 		Build.Spr(levelPlaceLock, "Container/Lock/WithoutAd/Frontground", 200, 200);
-		GameObject ad = Build.Off(Build.Btn(levelPlaceLock, "Container/Lock/AdInPlay", null, "OnClick", "OnDown", "OnUp"));
-		Build.Add(Build.Spr(ad, "Icon", 160, 160), typeof(tk2dSpriteFromTexture));
-		Build.Txt(ad, "Text");
-		Build.Add(ad, typeof(ChartboostBanner));
+		Build.Off(AdInPlay(levelPlaceLock, "Container/Lock/AdInPlay"));
 		Build.Btn(levelPlaceLock, "Container/LockStar", null, "");
 		Build.Spr(levelPlaceLock, "Container/LockStar/Background", 200, 200);
 		Build.Txt(levelPlaceLock, "Container/LockStar/ScoreCounter/Text");
@@ -542,7 +570,9 @@ static class Scenes
 		cam.transform.position = new Vector3(0, 0, -10);
 		Build.Obj(cam, "Anchor (LowerLeft)", typeof(tk2dCameraAnchor)).GetComponent<tk2dCameraAnchor>().AnchorPoint = tk2dCameraAnchor.Anchor.LowerLeft;
 		Build.Obj(cam, "Anchor (UpperRight)", typeof(tk2dCameraAnchor)).GetComponent<tk2dCameraAnchor>().AnchorPoint = tk2dCameraAnchor.Anchor.UpperRight;
-		Build.Root("AdsManager", typeof(AdsManager)).GetComponent<AdsManager>().chartboostPrefab = Prefabs.chartboost;
+		AdsManager ads = Build.Root("AdsManager", typeof(AdsManager)).GetComponent<AdsManager>();
+		ads.chartboostPrefab = Prefabs.chartboost;
+		ads.chartboostInPlayEnemy = Prefabs.adsEnemy;
 		Build.Root("TapjoyManager", typeof(TapjoyManager));
 	}
 

@@ -296,18 +296,31 @@ public class LevelJobs2Tests
 
     // ---- A21 ads ----
 
+    /// <summary>
+    /// The fullscreen ad is shown as the 4th counted start loads; every level holds the ad creature.
+    /// </summary>
     [Fact]
-    public void EveryFourthCountedLevelStartAsksForAnAdAndNothingLocks()
+    public void EveryFourthCountedLevelStartShowsAnAdAndTheAdCreatureFlies()
     {
         Level(6);
-        for (int start = 1; start <= 4; start++)
+        List<string> logs = new List<string>();
+        Action<string> add = logs.Add;
+        Engine.Logged += add;
+        try
         {
-            Assert.Equal(start % 4, PlayerPrefs.GetInt("Ads:elsc", 0));
-            Assert.DoesNotContain("(locked)", Play.Screen());
-            Play.Do("click " + Begin + "PlayButton", "wait 2");
-            Assert.Contains("level 6, playing", Play.Screen());
-            Play.Do("click GameScreen/PlayState/UpLeftContainer/PlayButton", "click GameScreen/PauseState/RestartButton", "wait 3");
+            for (int start = 1; start <= 4; start++)
+            {
+                Assert.Equal(start % 4, PlayerPrefs.GetInt("Ads:elsc", 0));
+                Assert.Equal(start == 4 ? 1 : 0, logs.Count(l => l == "RevMob: fullscreen ad shown"));
+                Assert.DoesNotContain("(locked)", Play.Screen());
+                Play.Do("click " + Begin + "PlayButton", "wait 2");
+                string screen = Play.Screen();
+                Assert.Contains("level 6, playing", screen);
+                Assert.Contains("LevelAds(Clone)/Body/AdInPlay/Text: Blank ad", screen);
+                Play.Do("click GameScreen/PlayState/UpLeftContainer/PlayButton", "click GameScreen/PauseState/RestartButton", "wait 3");
+            }
         }
+        finally { Engine.Logged -= add; }
         Assert.Equal(1, PlayerPrefs.GetInt("Ads:elsc", 0));
         Play.NoErrors();
     }
@@ -321,6 +334,7 @@ public class LevelJobs2Tests
         Level(6, 0, () => Ref.iap.BuyItem(ShopManager.ITEM_REMOVE_ADS));
         Assert.Equal(6, Ref.level.currentLevel);
         Assert.Equal(0, PlayerPrefs.GetInt("Ads:elsc", 0));
+        Assert.DoesNotContain("LevelAds(Clone)", Play.Screen());
     }
 
     // ---- A17 music ----

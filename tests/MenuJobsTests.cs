@@ -293,6 +293,8 @@ public class MenuJobsTests
 		Assert.True(Shown(plane + "Star0") && Shown(plane + "Star1") && !Shown(plane + "Star2"));
 		Assert.Equal("3", Text(Strip + "LevelPlace(Clone)#3/LevelPlane(Clone)/Container/Text"));
 		Assert.True(Shown(Strip + "LevelPlaceLock(Clone)"));
+		// The last locked plane holds the in-play ad (A21).
+		Assert.Equal("Blank ad", Text(Strip + "LevelPlaceLock(Clone)/Container/Lock/AdInPlay/Text"));
 		Play.NoErrors();
 	}
 
@@ -337,10 +339,10 @@ public class MenuJobsTests
 
 	/// <summary>
 	/// Without crystals or a paid store answer nothing is bought: an item short of crystals, an
-	/// unpaid endless-crystals pack, the video (no ad) and the offer wall (unavailable).
+	/// unpaid endless-crystals pack and the offer wall (unavailable); the watched video pays.
 	/// </summary>
 	[Fact]
-	public void Shop_NothingIsGainedWithoutCrystalsOrStore()
+	public void Shop_NothingIsGainedWithoutCrystalsOrStoreButTheVideoPays()
 	{
 		ToLocations();
 		Ref.storage.coin = 5;
@@ -353,9 +355,9 @@ public class MenuJobsTests
 		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
 		Assert.Equal("Offers are not available", Text(Message + "Head"));
 		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#5/crystal4Button", "wait 3");
-		Assert.Equal("No video available", Text(Message + "Head"));
-		Assert.Equal(5, Ref.storage.coin);
-		Assert.Equal("05", Text(Shop + "Head/TotalCrystalCounter/Text"));
+		Assert.False(Shown(Message));
+		Assert.Equal(8, Ref.storage.coin);
+		Assert.Equal("08", Text(Shop + "Head/TotalCrystalCounter/Text"));
 		Play.NoErrors();
 	}
 
@@ -380,6 +382,9 @@ public class MenuJobsTests
 		Assert.Equal(30, Ref.storage.coin);
 		Play.Do("click " + Shop + "BackShopButton", "wait 1");
 		Assert.Equal("∞", Text(Counters + "TotalCrystalCounter/Text"));
+		Play.Do("click " + Strip + "LocationPlace(Clone)", "wait 3");
+		Assert.True(Shown(Strip + "LevelPlaceLock(Clone)/Container/Lock/WithoutAd"));
+		Assert.False(Shown(Strip + "LevelPlaceLock(Clone)/Container/Lock/AdInPlay"));
 		Play.NoErrors();
 	}
 

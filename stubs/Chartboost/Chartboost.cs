@@ -1,4 +1,5 @@
-// Stand-in for the Chartboost ad SDK: no ad is ever available.
+// Stand-in for the Chartboost ad SDK: each cache request gets a blank ad (an in-play ad has a blank
+// icon and a name); each show prints what is shown, then reports it displayed and closed.
 using System;
 using UnityEngine;
 
@@ -37,31 +38,49 @@ namespace ChartboostSDK {
 		public static event Action didPauseClickForConfirmation;
 		public static event Action<CBLocation> willDisplayVideo;
 
-		// Caching finds no ad and reports it, as the SDK does on a device that gets none.
+		const string AD = "Blank ad";
+
+		static bool _isInterstitial, _isRewardedVideo, _isInPlay;
+
 		public static void cacheInterstitial(CBLocation location) {
-			if (didFailToLoadInterstitial != null) didFailToLoadInterstitial(location, CBImpressionError.NoAdFound);
+			_isInterstitial = true;
+			if (didCacheInterstitial != null) didCacheInterstitial(location);
 		}
 
 		public static void cacheRewardedVideo(CBLocation location) {
-			if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, CBImpressionError.NoAdFound);
+			_isRewardedVideo = true;
+			if (didCacheRewardedVideo != null) didCacheRewardedVideo(location);
 		}
 
 		public static void cacheInPlay(CBLocation location) {
-			if (didFailToLoadInPlay != null) didFailToLoadInPlay(location, CBImpressionError.NoAdFound);
+			_isInPlay = true;
+			if (didCacheInPlay != null) didCacheInPlay(location);
 		}
 
-		public static bool hasInterstitial(CBLocation location) { return false; }
-		public static bool hasRewardedVideo(CBLocation location) { return false; }
-		public static bool hasInPlay(CBLocation location) { return false; }
-		public static CBInPlay getInPlay(CBLocation location) { return null; }
+		public static bool hasInterstitial(CBLocation location) { return _isInterstitial; }
+		public static bool hasRewardedVideo(CBLocation location) { return _isRewardedVideo; }
+		public static bool hasInPlay(CBLocation location) { return _isInPlay; }
+
+		public static CBInPlay getInPlay(CBLocation location) {
+			return _isInPlay ? new CBInPlay { appIcon = new Texture2D(80, 80) { name = AD }, appName = AD } : null;
+		}
+
 		public static bool isAnyViewVisible() { return false; }
 
 		public static void showInterstitial(CBLocation location) {
-			Debug.Log("Chartboost: showInterstitial at " + location + " (no ad)");
+			Debug.Log("Chartboost: interstitial shown at " + location + ": " + AD);
+			if (didDisplayInterstitial != null) didDisplayInterstitial(location);
+			if (didCloseInterstitial != null) didCloseInterstitial(location);
+			if (didDismissInterstitial != null) didDismissInterstitial(location);
 		}
 
+		// The video is watched to its end: it completes with its reward before it closes.
 		public static void showRewardedVideo(CBLocation location) {
-			Debug.Log("Chartboost: showRewardedVideo at " + location + " (no ad)");
+			Debug.Log("Chartboost: rewarded video shown at " + location + ": " + AD);
+			if (didDisplayRewardedVideo != null) didDisplayRewardedVideo(location);
+			if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, 1);
+			if (didCloseRewardedVideo != null) didCloseRewardedVideo(location);
+			if (didDismissRewardedVideo != null) didDismissRewardedVideo(location);
 		}
 	}
 
@@ -85,7 +104,7 @@ namespace ChartboostSDK {
 		public Texture2D appIcon;
 		public string appName;
 
-		public void show() { }
+		public void show() { Debug.Log("Chartboost: in-play ad shown: " + appName); }
 		public void click() { }
 	}
 }

@@ -1,9 +1,10 @@
-// Stand-in for the RevMob ad SDK: it starts only on Android, so here Start gives null.
+// Stand-in for the RevMob ad SDK: Start gives a session whose fullscreen ad prints when shown.
 using System.Collections.Generic;
+using UnityEngine;
 
 public class RevMob {
 	public static RevMob Start(Dictionary<string, string> appIds, string gameObjectName) {
-		return null;
+		return new RevMob();
 	}
 
 	public RevMobFullscreen CreateFullscreen() {
@@ -12,6 +13,6 @@ public class RevMob {
 }
 
 public class RevMobFullscreen {
-	public void Show() { }
+	public void Show() { Debug.Log("RevMob: fullscreen ad shown"); }
 	public void Hide() { }
 }
