@@ -223,16 +223,21 @@ public class MenuJobsTests
 		Play.NoErrors();
 	}
 
+	/// <summary>
+	/// Sign-in answers on a later frame; the total score is reported once while it is unchanged.
+	/// </summary>
 	[Fact]
-	public void A19_LeaderboardSignInFailsAndNothingOpens()
+	public void A19_LeaderboardSignsInReportsTheScoreOnceAndOpens()
 	{
-		ToLocations();
-		string before = Play.Screen();
-		List<string> logs = Logs("click " + Menu + "DownRightContainer/State0/LeaderboardButton", "wait 1");
-		Assert.DoesNotContain(logs, l => l.Contains("ShowLeaderboardUI"));
-		Assert.DoesNotContain("(open)", Play.Screen());
-		Play.Do("click " + Strip + "LocationPlace(Clone)", "wait 2");
-		Assert.True(Shown(Strip + "LevelPlace(Clone)"));
+		Play.Boot();
+		Ref.storage.SetLevelScore(1, 300);
+		Ref.storage.SetLevelScore(2, 150);
+		ToLocations(true);
+		string button = "click " + Menu + "DownRightContainer/State0/LeaderboardButton";
+		List<string> logs = Logs(button, "wait 1", button, "wait 1");
+		Assert.True(Ref.social.isAuthenticate);
+		Assert.Single(logs, l => l == "Social.ReportScore(450, " + Labels.LEADERBOARD_DEFAULT + ")");
+		Assert.Equal(2, logs.Count(l => l == "Social.ShowLeaderboardUI()"));
 		Play.NoErrors();
 	}
 
@@ -240,7 +245,7 @@ public class MenuJobsTests
 	/// All 900 stars held from earlier play: the menu completes the achievement and shows its notice.
 	/// </summary>
 	[Fact]
-	public void A20_CompletedAchievementShowsNoticeAndButtonOpensNothing()
+	public void A20_CompletedAchievementShowsNoticeAndButtonReportsIt()
 	{
 		Play.Boot();
 		for (int level = 1; level <= Labels.levelMax; level++)
@@ -252,8 +257,9 @@ public class MenuJobsTests
 		Play.Do("wait 12");
 		Assert.DoesNotContain(": Collect all stars", Play.Screen());
 		List<string> logs = Logs("click " + Menu + "DownRightContainer/State0/AchievementButton", "wait 1");
-		Assert.DoesNotContain(logs, l => l.Contains("ShowAchievementsUI"));
-		Assert.DoesNotContain("(open)", Play.Screen());
+		string id = Labels.achievements.First(p => p.type == AchievementsManager.AchievementType.ALL_STAR_COLLECT).id;
+		Assert.Contains("Social.ReportProgress(" + id + ", 1)", logs);
+		Assert.Contains("Social.ShowAchievementsUI()", logs);
 		Play.NoErrors();
 	}
 

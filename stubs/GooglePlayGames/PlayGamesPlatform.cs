@@ -1,4 +1,5 @@
-// Stand-in for the Google Play Games plug-in: activation only; sign-in fails in the engine's Social.
+// Stand-in for the Google Play Games plug-in: activation only; sign-in and reports go through the
+// engine's Social, which answers for a local player.
 namespace GooglePlayGames {
 	public class PlayGamesPlatform {
 		public static bool DebugLogEnabled;

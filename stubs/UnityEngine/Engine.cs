@@ -60,6 +60,7 @@ namespace UnityEngine
             _keysPending.Clear(); _keysDown.Clear(); _mouseHeld = _mouseDown = _mouseUp = false; _mousePosition = Vector3.zero;
             quit = false; ExceptionCount = 0; Errors = new List<string>();
             Physics._contacts.Clear();
+            Social._Reset();
             _prefsFile = prefsFile;
             PlayerPrefs._values = null;
         }
@@ -113,6 +114,7 @@ namespace UnityEngine
                 _mouseUp = !mouseButton && _mouseHeld;
                 _mouseHeld = mouseButton;
                 _mousePosition = mousePosition;
+                Social._Frame();
 
                 foreach (MonoBehaviour b in Behaviours())
                     if (b._live && !b._started) { b._started = true; Call(b, "Start"); }
