@@ -40,6 +40,7 @@ public static class Host
 		AppManager.isFirstStart = true;
 		LevelManager.staticCurrentLevel = 0;
 		_ResetStatic(typeof(AppManager), "_isMenu", true);
+		_ResetStatic(typeof(LocalizationManager), "_isLoaded", false);
 		_ResetStatic(typeof(Labels), "_randomMap", null);
 		_ResetStatic(typeof(Labels), "_randomStar", null);
 		// Taps are given to the UI inside a frame, as the engine would.

@@ -180,7 +180,7 @@ static class Prefabs
 {
 	public static Texture2D spector;
 	public static GameObject pixel8, pixel32, pixelScore, crystal, poleRed, poleYellow, touchPoint, touchLine, touchCircle, touchNot, finger;
-	public static GameObject bonusScore, starStand, starMove, qblockRandom, qblockDestroy, qblockUnit, qblockStar, chartboost;
+	public static GameObject bonusScore, starStand, starMove, qblockRandom, qblockDestroy, qblockUnit, qblockStar, chartboost, adsEnemy;
 	public static GameObject achievement, message, quit, buyBarrier, buyLocation, recharge, promocode, shop, itemShop, itemShopCrystal, itemShopPromo;
 	public static GameObject menuPixel, levelPlace, levelPlaceLock, locationPlace, secretPlane, fail, failBlock;
 	public static readonly Dictionary<string, GameObject> units = new Dictionary<string, GameObject>();
@@ -205,6 +205,7 @@ static class Prefabs
 		Build.Obj(finger, "Tap/Tap", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>().text = "Tap";
 		bonusScore = Build.Prefab("BonusScore", typeof(TextMesh));
 		chartboost = Build.Prefab("Chartboost");
+		MakeAdsEnemy();
 		bonus.Clear();
 		foreach (string id in new[] { "life", "armor", "stop", "slow", "2x" })
 		{
@@ -361,7 +362,7 @@ static class Prefabs
 
 	static void MakeDialogs()
 	{
-		message = Dialog("MessageScreen", "", "Cancel");
+		message = Dialog("MessageScreen", "", "Close");
 		quit = Dialog("QuitScreen", "Quit the game?", "Exit", "Cancel");
 		buyBarrier = Dialog("BuyBarrierScreen", "Not enough stars", "BuyBarrier", "Shop", "Cancel");
 		Build.Loc(buyBarrier, "Form/Buttons/BuyBarrierButton/TextMesh");
@@ -415,6 +416,36 @@ static class Prefabs
 		return go;
 	}
 
+	/// <summary>
+	/// An in-play ad tile: the ad's icon and name.
+	/// </summary>
+	static GameObject AdInPlay(GameObject parent, string path)
+	{
+		GameObject ad = Build.Btn(parent, path, null, "OnClick", "OnDown", "OnUp");
+		Build.Add(Build.Spr(ad, "Icon", 160, 160), typeof(tk2dSpriteFromTexture));
+		Build.Txt(ad, "Text");
+		return Build.Add(ad, typeof(ChartboostBanner));
+	}
+
+	/// <summary>
+	/// The in-level ad creature: a body with its ad tile, six flies, and a tail of word plates.
+	/// </summary>
+	static void MakeAdsEnemy()
+	{
+		GameObject plate = Build.Prefab("AdsTail", typeof(Rigidbody2D), typeof(HingeJoint2D));
+		Build.Txt(plate, "Form/Text");
+		Build.Spr(plate, "Form/Sprite", 8, 8, typeof(tk2dSlicedSprite));
+		Build.Obj(plate, "Form/Point0");
+		Build.Obj(plate, "Form/Point1");
+		adsEnemy = Build.Prefab("LevelAds", typeof(Rigidbody));
+		for (int i = 0; i < 6; i++) Build.Spr(adsEnemy, "Flys/Fly" + i + "/Sprite", 32, 16);
+		Build.Obj(adsEnemy, "Tail", typeof(Rigidbody2D));
+		Build.Spr(adsEnemy, "Body/Head/Eye", 16, 16);
+		Build.Obj(adsEnemy, "Focus");
+		AdInPlay(adsEnemy, "Body/AdInPlay");
+		Build.Add(adsEnemy, typeof(LevelAdsController)).GetComponent<LevelAdsController>().tail = plate;
+	}
+
 	static void MakeMenu()
 	{
 		menuPixel = Sprite("MenuPixel", 10);
@@ -430,10 +461,7 @@ static class Prefabs
 
 		levelPlaceLock = Build.Prefab("LevelPlaceLock");
 		Build.Spr(levelPlaceLock, "Container/Lock/WithoutAd/Frontground", 200, 200);
-		GameObject ad = Build.Off(Build.Btn(levelPlaceLock, "Container/Lock/AdInPlay", null, "OnClick", "OnDown", "OnUp"));
-		Build.Add(Build.Spr(ad, "Icon", 160, 160), typeof(tk2dSpriteFromTexture));
-		Build.Txt(ad, "Text");
-		Build.Add(ad, typeof(ChartboostBanner));
+		Build.Off(AdInPlay(levelPlaceLock, "Container/Lock/AdInPlay"));
 		Build.Btn(levelPlaceLock, "Container/LockStar", null, "");
 		Build.Spr(levelPlaceLock, "Container/LockStar/Background", 200, 200);
 		Build.Txt(levelPlaceLock, "Container/LockStar/ScoreCounter/Text");
@@ -502,6 +530,10 @@ static class Scenes
 
 	static void Boot()
 	{
+		// Loads the texts and picks the font in its first instance only, so it is made once and kept.
+		GameObject localization = Build.Root("LocalizationManager", typeof(LocalizationManager));
+		localization.GetComponent<LocalizationManager>().fonts = Data.fonts.Select(n => new Font(n)).ToArray();
+		UnityEngine.Object.DontDestroyOnLoad(localization);
 		Build.Root("AchievementsManager", typeof(AchievementsManager)).GetComponent<AchievementsManager>().visualPrefab = Prefabs.achievement;
 		Build.Root("Config", typeof(Config));
 		Build.Activate();
@@ -522,7 +554,6 @@ static class Scenes
 		// Music long enough to be heard as playing, effects a second.
 		audio.GetComponent<Sounds>().sounds = Data.clips.Select(n => AudioClip.Create(n, 44100 * (n.StartsWith("Background") ? 120 : 1), 1, 44100, false, false)).ToArray();
 		Build.Add(audio, typeof(MusicPlayer));
-		Build.Root("LocalizationManager", typeof(LocalizationManager)).GetComponent<LocalizationManager>().fonts = Data.fonts.Select(n => new Font(n)).ToArray();
 		Build.Root("PortailScreen", typeof(PortailScreen));
 		Build.Root("tk2dUIManager", typeof(tk2dUIManager));
 		GameObject sub = Build.Root("SubScreens");
@@ -539,7 +570,9 @@ static class Scenes
 		cam.transform.position = new Vector3(0, 0, -10);
 		Build.Obj(cam, "Anchor (LowerLeft)", typeof(tk2dCameraAnchor)).GetComponent<tk2dCameraAnchor>().AnchorPoint = tk2dCameraAnchor.Anchor.LowerLeft;
 		Build.Obj(cam, "Anchor (UpperRight)", typeof(tk2dCameraAnchor)).GetComponent<tk2dCameraAnchor>().AnchorPoint = tk2dCameraAnchor.Anchor.UpperRight;
-		Build.Root("AdsManager", typeof(AdsManager)).GetComponent<AdsManager>().chartboostPrefab = Prefabs.chartboost;
+		AdsManager ads = Build.Root("AdsManager", typeof(AdsManager)).GetComponent<AdsManager>();
+		ads.chartboostPrefab = Prefabs.chartboost;
+		ads.chartboostInPlayEnemy = Prefabs.adsEnemy;
 		Build.Root("TapjoyManager", typeof(TapjoyManager));
 	}
 

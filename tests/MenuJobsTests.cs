@@ -152,7 +152,7 @@ public class MenuJobsTests
 		Play.Do("click " + lockStar, "click " + Barrier + "BuyBarrierButton");
 		Assert.Equal("Not enough crystals", Text(Message + "Head"));
 		Assert.Equal(20, Ref.storage.levelComplete);
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
 		Ref.storage.coin = 5;
 		Play.Do("click " + lockStar, "click " + Barrier + "BuyBarrierButton", "wait 2");
 		Assert.Equal(0, Ref.storage.coin);
@@ -171,9 +171,11 @@ public class MenuJobsTests
 		Play.Do("click " + Location + "BuyLocationButton");
 		Assert.Equal("Not enough crystals", Text(Message + "Head"));
 		Assert.False(Ref.iap.IsItemBuyLocation(3));
-		Play.Do("click " + Message + "Buttons/CancelButton", "wait 1");
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
+		// The message closes alone; the buy dialog beneath it stays open.
+		Assert.False(Shown(Message));
 		Ref.storage.coin = 50;
-		Play.Do("click " + Strip + "LocationPlace(Clone)#3", "click " + Location + "BuyLocationButton", "wait 3");
+		Play.Do("click " + Location + "BuyLocationButton", "wait 3");
 		Assert.True(Ref.iap.IsItemBuyLocation(3));
 		Assert.Equal(0, Ref.storage.coin);
 		Assert.Contains("scene Main", Play.Screen());
@@ -191,7 +193,7 @@ public class MenuJobsTests
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)/crystal0Button");
 		Assert.Equal("Purchase failed: Purchase of crystal0 was not paid", Text(Message + "Head"));
 		Assert.Equal(0, Ref.storage.coin);
-		Play.Do("click " + Message + "Buttons/CancelButton");
+		Play.Do("click " + Message + "Buttons/CloseButton");
 		Ref.storage.coin = 25;
 		Play.Do("click " + Items + "ItemShop(Clone)/multilineButton");
 		Assert.Equal("05", Text(Shop + "Head/TotalCrystalCounter/Text"));
@@ -214,7 +216,7 @@ public class MenuJobsTests
 		Play.Do(code.Select(id => "click " + Promo + id + "Button").ToArray());
 		Assert.Equal("Code accepted: +20 crystals", Text(Message + "Head"));
 		Assert.Equal("20", Text(Shop + "Head/TotalCrystalCounter/Text"));
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopPromo(Clone)/PROMOCODEButton");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopPromo(Clone)/PROMOCODEButton");
 		Play.Do(code.Select(id => "click " + Promo + id + "Button").ToArray());
 		Assert.Equal("AC↑→ABC→", Text(Promo + "Container/Enter").TrimEnd('_'));
 		Assert.Equal(20, Ref.storage.coin);
@@ -253,16 +255,21 @@ public class MenuJobsTests
 		Play.NoErrors();
 	}
 
+	/// <summary>
+	/// Sign-in answers on a later frame; the total score is reported once while it is unchanged.
+	/// </summary>
 	[Fact]
-	public void A19_LeaderboardSignInFailsAndNothingOpens()
+	public void A19_LeaderboardSignsInReportsTheScoreOnceAndOpens()
 	{
-		ToLocations();
-		string before = Play.Screen();
-		List<string> logs = Logs("click " + Menu + "DownRightContainer/State0/LeaderboardButton", "wait 1");
-		Assert.DoesNotContain(logs, l => l.Contains("ShowLeaderboardUI"));
-		Assert.DoesNotContain("(open)", Play.Screen());
-		Play.Do("click " + Strip + "LocationPlace(Clone)", "wait 2");
-		Assert.True(Shown(Strip + "LevelPlace(Clone)"));
+		Play.Boot();
+		Ref.storage.SetLevelScore(1, 300);
+		Ref.storage.SetLevelScore(2, 150);
+		ToLocations(true);
+		string button = "click " + Menu + "DownRightContainer/State0/LeaderboardButton";
+		List<string> logs = Logs(button, "wait 1", button, "wait 1");
+		Assert.True(Ref.social.isAuthenticate);
+		Assert.Single(logs, l => l == "Social.ReportScore(450, " + Labels.LEADERBOARD_DEFAULT + ")");
+		Assert.Equal(2, logs.Count(l => l == "Social.ShowLeaderboardUI()"));
 		Play.NoErrors();
 	}
 
@@ -270,7 +277,7 @@ public class MenuJobsTests
 	/// All 900 stars held from earlier play: the menu completes the achievement and shows its notice.
 	/// </summary>
 	[Fact]
-	public void A20_CompletedAchievementShowsNoticeAndButtonOpensNothing()
+	public void A20_CompletedAchievementShowsNoticeAndButtonReportsIt()
 	{
 		Play.Boot();
 		for (int level = 1; level <= Labels.levelMax; level++)
@@ -282,8 +289,9 @@ public class MenuJobsTests
 		Play.Do("wait 12");
 		Assert.DoesNotContain(": Collect all stars", Play.Screen());
 		List<string> logs = Logs("click " + Menu + "DownRightContainer/State0/AchievementButton", "wait 1");
-		Assert.DoesNotContain(logs, l => l.Contains("ShowAchievementsUI"));
-		Assert.DoesNotContain("(open)", Play.Screen());
+		string id = Labels.achievements.First(p => p.type == AchievementsManager.AchievementType.ALL_STAR_COLLECT).id;
+		Assert.Contains("Social.ReportProgress(" + id + ", 1)", logs);
+		Assert.Contains("Social.ShowAchievementsUI()", logs);
 		Play.NoErrors();
 	}
 
@@ -323,6 +331,8 @@ public class MenuJobsTests
 		Assert.True(Shown(plane + "Star0") && Shown(plane + "Star1") && !Shown(plane + "Star2"));
 		Assert.Equal("3", Text(Strip + "LevelPlace(Clone)#3/LevelPlane(Clone)/Container/Text"));
 		Assert.True(Shown(Strip + "LevelPlaceLock(Clone)"));
+		// The last locked plane holds the in-play ad (A21).
+		Assert.Equal("Blank ad", Text(Strip + "LevelPlaceLock(Clone)/Container/Lock/AdInPlay/Text"));
 		Play.NoErrors();
 	}
 
@@ -367,25 +377,25 @@ public class MenuJobsTests
 
 	/// <summary>
 	/// Without crystals or a paid store answer nothing is bought: an item short of crystals, an
-	/// unpaid endless-crystals pack, the video (no ad) and the offer wall (unavailable).
+	/// unpaid endless-crystals pack and the offer wall (unavailable); the watched video pays.
 	/// </summary>
 	[Fact]
-	public void Shop_NothingIsGainedWithoutCrystalsOrStore()
+	public void Shop_NothingIsGainedWithoutCrystalsOrStoreButTheVideoPays()
 	{
 		ToLocations();
 		Ref.storage.coin = 5;
 		Play.Do("click " + Menu + "DownLeftContainer/CrystalButton", "wait 1", "click " + Items + "ItemShop(Clone)/multilineButton");
 		Assert.Equal("Not enough crystals", Text(Message + "Head"));
 		Assert.False(Ref.iap.isMultiline);
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopCrystal(Clone)#4/crystal3Button");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#4/crystal3Button");
 		Assert.Equal("Purchase failed: Purchase of crystal3 was not paid", Text(Message + "Head"));
 		Assert.False(Ref.iap.isInfinityCrystals);
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
 		Assert.Equal("Offers are not available", Text(Message + "Head"));
-		Play.Do("click " + Message + "Buttons/CancelButton", "click " + Items + "ItemShopCrystal(Clone)#5/crystal4Button", "wait 3");
-		Assert.Equal("No video available", Text(Message + "Head"));
-		Assert.Equal(5, Ref.storage.coin);
-		Assert.Equal("05", Text(Shop + "Head/TotalCrystalCounter/Text"));
+		Play.Do("click " + Message + "Buttons/CloseButton", "click " + Items + "ItemShopCrystal(Clone)#5/crystal4Button", "wait 3");
+		Assert.False(Shown(Message));
+		Assert.Equal(8, Ref.storage.coin);
+		Assert.Equal("08", Text(Shop + "Head/TotalCrystalCounter/Text"));
 		Play.NoErrors();
 	}
 
@@ -410,6 +420,9 @@ public class MenuJobsTests
 		Assert.Equal(30, Ref.storage.coin);
 		Play.Do("click " + Shop + "BackShopButton", "wait 1");
 		Assert.Equal("∞", Text(Counters + "TotalCrystalCounter/Text"));
+		Play.Do("click " + Strip + "LocationPlace(Clone)", "wait 3");
+		Assert.True(Shown(Strip + "LevelPlaceLock(Clone)/Container/Lock/WithoutAd"));
+		Assert.False(Shown(Strip + "LevelPlaceLock(Clone)/Container/Lock/AdInPlay"));
 		Play.NoErrors();
 	}
 

@@ -66,6 +66,7 @@ namespace UnityEngine
             quit = false; ExceptionCount = 0; Errors = new List<string>();
             deviceOrientation = DeviceOrientation.LandscapeLeft; Screen.orientation = ScreenOrientation.LandscapeLeft; guiClick = null;
             Physics._contacts.Clear();
+            Social._Reset();
             _prefsFile = prefsFile;
             PlayerPrefs._values = null;
         }
@@ -119,6 +120,7 @@ namespace UnityEngine
                 _mouseUp = !mouseButton && _mouseHeld;
                 _mouseHeld = mouseButton;
                 _mousePosition = mousePosition;
+                Social._Frame();
 
                 foreach (MonoBehaviour b in Behaviours())
                     if (b._live && !b._started) { b._started = true; Call(b, "Start"); }
