@@ -60,6 +60,8 @@ public class GridLevel : MonoBehaviour
                 _grid[x, y] = new GridPixel { pos = new IntVector2(x, y), isExists = true };
             }
         }
+        // The map's Random is taken once (on the blue line each access reseeds it), and only for a
+        // level that gets patches.
         if (LevelManager.staticCurrentLevel >= Mathf.Min(Labels.levelStartShowStrongPixel, Mathf.Min(levelStartShowArmorPixel, levelStartShowBuildPixel)))
         {
             System.Random rand = Labels.randomMap;

@@ -43,6 +43,7 @@ public static class Host
 		_ResetStatic(typeof(LocalizationManager), "_isLoaded", false);
 		_ResetStatic(typeof(Labels), "_randomMap", null);
 		_ResetStatic(typeof(Labels), "_randomStar", null);
+		foreach (string ad in new[] { "_isInterstitial", "_isRewardedVideo", "_isInPlay" }) _ResetStatic(typeof(ChartboostSDK.Chartboost), ad, false);
 		// Taps are given to the UI inside a frame, as the engine would.
 		GameObject input = new GameObject("HostInput");
 		input.AddComponent<HostInput>();
@@ -135,10 +136,15 @@ public static class Host
 		if (phase == TouchPhase.Ended) position = last;
 		_fingers.Remove(finger);
 		Touch touch = new Touch { fingerId = finger, phase = phase, position = position, deltaPosition = phase == TouchPhase.Moved ? position - last : Vector2.zero };
-		Engine.touches = _fingers.Select(f => new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value }).Append(touch).ToArray();
+		Engine.touches = _Resting().Append(touch).ToArray();
 		if (phase != TouchPhase.Ended) _fingers[finger] = position;
 		Engine.Frame();
-		Engine.touches = _fingers.Select(f => new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value }).ToArray();
+		Engine.touches = _Resting().ToArray();
+	}
+
+	static IEnumerable<Touch> _Resting()
+	{
+		return _fingers.Select(f => new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value });
 	}
 
 	/// <summary>

@@ -232,18 +232,20 @@ public class LevelJobsTests
     [Fact]
     public void A7_TwoFingersDrawTwoLinesOnlyWithMultiline()
     {
-        Play.Boot();
-        Ref.iap.BuyItem(ShopManager.ITEM_MULTILINE);
-        Play.Boot(restart: true);
         foreach (bool isMultiline in new[] { true, false })
         {
+            Play.Boot();
+            if (isMultiline)
+            {
+                Ref.iap.BuyItem(ShopManager.ITEM_MULTILINE);
+                Play.Boot(restart: true);
+            }
             Open(1);
             Play.Do("wait 3", "down 2 300 0", "down 2 500 1");
             string screen = Play.Screen();
             Assert.Contains("line 0 from", screen);
             Assert.Equal(isMultiline, screen.Contains("line 1 from"));
             Play.Do("up 1", "up 0");
-            Play.Boot();
         }
     }
 

@@ -39,7 +39,7 @@ namespace UnityEngine
         // The way the device is held; Screen.orientation follows only when the game sets it.
         public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
         // GUI buttons drawn in the last frame's OnGUI, and the text of one to tap in the next.
-        public static List<string> guiButtons = new List<string>();
+        public static readonly List<string> guiButtons = new List<string>();
         public static string guiClick;
 
         static readonly HashSet<KeyCode> _keysPending = new HashSet<KeyCode>();
@@ -132,7 +132,7 @@ namespace UnityEngine
                 foreach (MonoBehaviour b in Behaviours()) if (b._live && b._started) Call(b, "Update");
                 RunInvokes();
                 foreach (MonoBehaviour b in Behaviours()) if (b._live && b._started) Call(b, "LateUpdate");
-                guiButtons = new List<string>();
+                guiButtons.Clear();
                 foreach (MonoBehaviour b in Behaviours()) if (b._live && b._started) Call(b, "OnGUI");
                 guiClick = null;
                 ProcessDestroy();
