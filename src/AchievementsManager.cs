@@ -96,6 +96,7 @@ public class AchievementsManager : MonoBehaviourExtension
             case AchievementType.COMPLETE_ALL_LEVEL: return tmp / Labels.levelMax;
             case AchievementType.CUT_ALL_PIXELS: return tmp > 0 ? 1 : 0;
             case AchievementType.FIND_SECRET: return tmp > 0 ? 1 : 0;
+            case AchievementType.BUY_ITEM: return tmp > 0 ? 1 : 0;
             case AchievementType.LEVEL_NOT_USE_BONUS: return tmp / 30.0;
             case AchievementType.LEVEL_WIN_WITHOUT_FAIL: return tmp / 20.0;  
             case AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS: return tmp / 10.0;  

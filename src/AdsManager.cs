@@ -284,14 +284,11 @@ public class AdsManager : MonoBehaviour {
 		}
 	}
 
-	/// <summary>
-	/// REWARDED_VIDEO_DISMISS is sent before the null check on Ref.mess.
-	/// </summary>
 	private void didDismissRewardedVideo(ChartboostSDK.CBLocation location) {
 		DebugLog("didDismissRewardedVideo: " + location);
 		AppManager.SetLockGui(false);
-		Ref.mess.Send(GameEvent.REWARDED_VIDEO_DISMISS);
 		if(Ref.mess != null) {
+			Ref.mess.Send(GameEvent.REWARDED_VIDEO_DISMISS);
 			Ref.mess.Send(GameEvent.SET_STATE_ADS_VIEW);
 		}
 	}

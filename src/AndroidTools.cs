@@ -62,9 +62,11 @@ public class AndroidTools
         {
             // Reads int fields named "x" and "y" off the returned Java object; a null return would
             // throw here.
-            AndroidJavaObject screenSize = tools.CallStatic<AndroidJavaObject>("getScreenSize");
-            size.x = screenSize.Get<int>("x");
-            size.y = screenSize.Get<int>("y");
+            using (AndroidJavaObject screenSize = tools.CallStatic<AndroidJavaObject>("getScreenSize"))
+            {
+                size.x = screenSize.Get<int>("x");
+                size.y = screenSize.Get<int>("y");
+            }
         }
 
         return size;

@@ -43,9 +43,9 @@ public class AudioSystem : MonoBehaviour
 
     public Track Play(AudioClip clip, Transform target, AudioOption option)
     {
-        // With IGNORE_NULL the track is only created, not registered or played, so a null clip is
-        // tolerated and nothing sounds.
-        if (option.Is(AudioOption.IGNORE_NULL))
+        // With IGNORE_NULL a null clip gives a track that is only created, not registered or
+        // played, so nothing sounds; a valid clip plays as usual.
+        if (option.Is(AudioOption.IGNORE_NULL) && clip == null)
             return _NewTrack(null, option, target, null);
         if (clip == null)
             throw new ArgumentException("The clip is null");
@@ -214,7 +214,7 @@ public class AudioSystem : MonoBehaviour
     /// </summary>
     protected AudioGroupDetail _GetGlobal(AudioOption auidoOption)
     {
-        return auidoOption == AudioOption.GLOBAL ? 
+        return _GetGroupsOnly(auidoOption) == AudioOption.GLOBAL ?
             _GetGroupDetail(AudioOption.GLOBAL) : _GetGroupDetail(_GetGroupsOnly(auidoOption)) * _GetGroupDetail(AudioOption.GLOBAL);
     }
 

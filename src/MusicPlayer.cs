@@ -25,11 +25,12 @@ public class MusicPlayer : MonoBehaviour
     public void PlayMenu ()
     {
         // Cancels a fade from Stop so its completion callback cannot stop the music just
-        // requested.
+        // requested, and restores the group volume that the fade lowered.
         if (_musicTweener != null)
         {
             _musicTweener.Kill();
         }
+        _groupMusic.volume = volume;
 
         // Only switches tracks when the mode changes; calling PlayMenu while menu music plays
         // leaves it running.
@@ -48,6 +49,7 @@ public class MusicPlayer : MonoBehaviour
         {
             _musicTweener.Kill();
         }
+        _groupMusic.volume = volume;
 
         if (_track != null && !_isGame)
         {

@@ -180,11 +180,11 @@ public class SocialManager : MonoBehaviour
             var progress = Ref.achi.StateCompleteAchievement(achievement);
             var progressOld = _Report_GetAchievement(achievement);
 
-            // Sends only on an increase; e.g. saved 0.3 and current 0.5 reports 0.2, while a
-            // completed achievement reports 1.
+            // Sends only on an increase, and always the whole progress; e.g. saved 0.3 and current
+            // 0.5 reports 0.5, while a completed achievement reports 1.
             if (progress > 0 && progress > progressOld)
             {
-                var progressReport = progress - progressOld;
+                var progressReport = progress;
 
                 if (progressReport < 0)
                 {
@@ -195,11 +195,11 @@ public class SocialManager : MonoBehaviour
                 if (Ref.achi.IsCompleteAchievement(achievement))
                 {
                     // Если завершили, отпровляем 100%
-                    Social.ReportProgress(Labels.achievements.First (p => p.type == achievement).id, 1, _Callback_ReportAchievement);
+                    Social.ReportProgress(Labels.achievements.First (p => p.type == achievement).id, 1, success => _Callback_ReportAchievement(achievement, success));
                 }
                 else
                 {
-                    Social.ReportProgress(Labels.achievements.First(p => p.type == achievement).id, progressReport, _Callback_ReportAchievement);
+                    Social.ReportProgress(Labels.achievements.First(p => p.type == achievement).id, progressReport, success => _Callback_ReportAchievement(achievement, success));
                 }
             }
         }
@@ -213,17 +213,13 @@ public class SocialManager : MonoBehaviour
         }
     }
 
-    private void _Callback_ReportAchievement(bool success)
+    private void _Callback_ReportAchievement(AchievementsManager.AchievementType achievement, bool success)
     {
         if (success)
         {
-            // Any one successful report saves the current state for every achievement, including
-            // ones whose own report failed.
-            foreach (var it in _enumAchievements)
-            {
-                // Сохраняем значения наигранного прогресса
-                _Report_SetAchievement(it, Ref.achi.StateCompleteAchievement(it));
-            }
+            // Only the achievement whose own report succeeded is saved, so a failed one is resent.
+            // Сохраняем значения наигранного прогресса
+            _Report_SetAchievement(achievement, Ref.achi.StateCompleteAchievement(achievement));
         }
     }
 

@@ -356,6 +356,8 @@ public class LevelJobs2Tests
         Assert.Equal("none", Music());
         Play.Do("click GameScreen/PauseState/PlayButton", "wait 1");
         Assert.Equal("Background1", Music());
+        // The pause faded the music group out; playing again brings it back to full volume.
+        Assert.Equal(1f, Ref.audioManager[AudioOption.MUSIC].volume);
         Play.Do("click GameScreen/AllState/UpLeftContainer/LeftContainer/SoundCheck", "wait 1");
         Assert.Equal("none", Music());
         Play.NoErrors();

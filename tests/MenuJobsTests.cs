@@ -292,6 +292,17 @@ public class MenuJobsTests
 		string id = Labels.achievements.First(p => p.type == AchievementsManager.AchievementType.ALL_STAR_COLLECT).id;
 		Assert.Contains("Social.ReportProgress(" + id + ", 1)", logs);
 		Assert.Contains("Social.ShowAchievementsUI()", logs);
+
+		// A partial achievement rising from 3 to 5 of 10 reports its whole progress, not the rise.
+		string reload = Labels.achievements.First(p => p.type == AchievementsManager.AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS).id;
+		Ref.achi.SetAchievement(AchievementsManager.AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS, 3);
+		Play.Do("click " + Menu + "DownRightContainer/State0/AchievementButton", "wait 1");
+		Ref.achi.SetAchievement(AchievementsManager.AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS, 5);
+		Assert.Contains("Social.ReportProgress(" + reload + ", 0.5)", Logs("click " + Menu + "DownRightContainer/State0/AchievementButton", "wait 1"));
+
+		// One item bought completes the buy-item achievement and shows its notice.
+		Ref.achi.IncrementAchievement(AchievementsManager.AchievementType.BUY_ITEM);
+		Assert.Contains(": Buy an item", Play.Screen());
 		Play.NoErrors();
 	}
 

@@ -155,6 +155,15 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void IgnoreNull_TakesANullClipSilently_AndStillPlaysAValidOne()
+	{
+		Play.Boot();
+		Assert.False(Ref.audioManager.Play((AudioClip)null, AudioOption.SFX | AudioOption.IGNORE_NULL).isPlay);
+		Assert.True(Ref.audioManager.Play(Ref.sound.Get("BreakLine"), AudioOption.SFX | AudioOption.IGNORE_NULL).isPlay);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void SoundToggle_StopsWhatPlays_IsSaved_AndResumesOnce()
 	{
 		Play.Boot();
