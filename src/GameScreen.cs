@@ -249,10 +249,12 @@ public class GameScreen : UIScreen
 						   .AutoKill(true)
 						   .UpdateType(UpdateType.TimeScaleIndependentUpdate));
 
+				// Once faded out, the particle stops moving and goes back to the pool.
 				HOTween.To(ps, Random.value + 1, new TweenParms()
 						   .Prop("color", ps.color.ZeroA())
 						   .AutoKill(true)
-						   .UpdateType(UpdateType.TimeScaleIndependentUpdate));
+						   .UpdateType(UpdateType.TimeScaleIndependentUpdate)
+						   .OnComplete(() => { HOTween.Kill(ps.transform); Ref.pool.Despawn(ps.transform); }));
 			}
 		}
 		// This always runs, even for an unknown id, so the line sprites are destroyed and the

@@ -539,25 +539,6 @@ public class LevelManager : MonoBehaviourExtension
                 _WinnerAddBonus();
                 Reference.Get<GameScreen>().PreWinScreen();
                 Reference.Get<LevelObjects>().AnimateFadeOut();
-                int countWinStar = 0;
-                for (int i = 0; i < STAR_MAX; i++)
-                {
-                    if (!Ref.storage.GetStar(currentLevel, i) && Ref.level.GetStar(i))
-                    {
-                        countWinStar++;
-                    }
-                }
-                // The same "new stars" count is taken here so the achievements are only
-                // incremented on a run that will also advance progress, and never on levels below
-                // 5.
-                if (currentLevel >= Ref.storage.levelComplete && Labels.IsLevelOpen(Ref.storage.levelComplete + 1, countWinStar) && currentLevel >= 5)
-                {
-                    if (!isUseStartBonus)
-                    {
-                        Ref.achi.IncrementAchievement(AchievementsManager.AchievementType.LEVEL_NOT_USE_BONUS, 1);
-                    }
-                    Ref.achi.IncrementAchievement(AchievementsManager.AchievementType.LEVEL_WIN_WITHOUT_FAIL, 1);
-                }
                 Ref.music.Stop();
             }
 
@@ -580,9 +561,18 @@ public class LevelManager : MonoBehaviourExtension
                 }
 
                 // Progress only advances when replaying the furthest level, and only when the
-                // stars earned this run are enough to open the next level.
+                // stars earned this run, the score star included, are enough to open the next
+                // level. The streak achievements count only such a run, and never on levels below 5.
                 if (currentLevel >= Ref.storage.levelComplete && Labels.IsLevelOpen(Ref.storage.levelComplete + 1, countWin))
                 {
+                    if (currentLevel >= 5)
+                    {
+                        if (!isUseStartBonus)
+                        {
+                            Ref.achi.IncrementAchievement(AchievementsManager.AchievementType.LEVEL_NOT_USE_BONUS, 1);
+                        }
+                        Ref.achi.IncrementAchievement(AchievementsManager.AchievementType.LEVEL_WIN_WITHOUT_FAIL, 1);
+                    }
                     Ref.storage.levelComplete++;
                 }
                 else if (Labels.IsEndBarrier(currentLevel))

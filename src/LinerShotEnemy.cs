@@ -41,7 +41,7 @@ public class LinerShotEnemy : Enemy
     if (!_isHide)
     {
       _isHide = true;
-      HOTween.To(_sprite, 0.5f, new TweenParms().Prop("color", _sprite.color.SetA(0.5f)).Ease(EaseType.Linear).OnComplete(_Destroy));
+      HOTween.To(_sprite, 0.5f, new TweenParms().Prop("color", _sprite.color.SetA(0)).Ease(EaseType.Linear).OnComplete(_Destroy));
     }
   }
 

@@ -27,10 +27,10 @@ public class OctoEnemy : Enemy
     _bone[2] = transform.FindChild("Body/Bone/Bone/Bone");
     _sprites =  GetComponentsInChildren<tk2dSprite>();
     _colliders = GetComponentsInChildren<BoxCollider>();
-    // Only sprites named "Sprite" change depth; _deepSprites holds the base order of every sprite,
-    // indexed to match _sprites.
+    // Only sprites named "Sprite" change depth; _deepSprites holds their base order, indexed to
+    // match _spritesDeep.
     _spritesDeep = _sprites.Where(x => x.gameObject.name == "Sprite").ToArray();
-    _deepSprites = _sprites.Select(x =>
+    _deepSprites = _spritesDeep.Select(x =>
     {
       return x.SortingOrder;
     }).ToArray();
@@ -151,8 +151,6 @@ public class OctoEnemy : Enemy
     HOTween.To(transform, 0.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localScale", Vector3.one * 0.75f));
     for (int i = 0; i < _spritesDeep.Length; i++ )
     {
-      // Indexes _deepSprites with the filtered index, so it matches only when the named sprites
-      // come first in _sprites.
       _spritesDeep[i].SortingOrder = _deepSprites[i] - 40;
     }
   }

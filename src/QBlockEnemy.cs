@@ -73,11 +73,11 @@ public class QBlockEnemy : Enemy {
     void _CloseOrOpen() {
         if (_isOpen) {
             Close();
-            Invoke("_CloseOrOpen", _GetCloseTime());
+            Invoke("_CloseOrOpen", _GetOpenTime());
         }
         else {
             Open();
-            Invoke("_CloseOrOpen", _GetOpenTime());
+            Invoke("_CloseOrOpen", _GetCloseTime());
         }
     }
     float _GetCloseTime() {
@@ -235,7 +235,7 @@ public class QBlockEnemy : Enemy {
             float t1 = time + Random.value;
             // Each piece flies out to four times its offset while it fades, with a random duration
             // of 1 to 2 seconds so the pieces scatter.
-            HOTween.To(block.transform, t1, new TweenParms().Prop("localPosition", block.transform.localPosition * 4).Prop("localRotation", Quaternion.Euler(new Vector3(0, 0, 80*Random.value-0.5f)), true).Ease(EaseType.EaseOutSine).AutoKill(true));
+            HOTween.To(block.transform, t1, new TweenParms().Prop("localPosition", block.transform.localPosition * 4).Prop("localRotation", Quaternion.Euler(new Vector3(0, 0, 80*(Random.value-0.5f))), true).Ease(EaseType.EaseOutSine).AutoKill(true));
             HOTween.To(block, t1, new TweenParms().Prop("color", Color.white.SetA(0)).Ease(EaseType.EaseInCirc).AutoKill(true));
         }
     }

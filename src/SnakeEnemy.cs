@@ -138,7 +138,7 @@ public class SnakeEnemy : Enemy
                     _distance = 0;
                     // New segments start at positionId 0, the oldest kept position, and the loop
                     // below pulls them forward along the path.
-                    _elements.Add(new Element(0, _Spawn(_pivotSpawn)));
+                    _elements.Add(new Element(0, _Spawn(_pivotSpawn, _elements.Count)));
                 }
             }
 
@@ -166,8 +166,9 @@ public class SnakeEnemy : Enemy
             }
 
             // Once the last segment is more than 30 entries into the list, older entries are
-            // dropped so the list cannot grow without bound.
-            if (_elements.Count > 0 && _elements[_elements.Count - 1].positionId > 30)
+            // dropped so the list cannot grow without bound; a full snake that is only a head keeps
+            // just its current pose.
+            if (_elements.Count > 0 && (_elements[_elements.Count - 1].positionId > 30 || _elements.Count == 1 && _IsSnakeFull()))
                 _ClampPositionArray();
 
             // Moray: every 0.5 s the cell under its last segment is hardened, unless something is
@@ -285,11 +286,11 @@ public class SnakeEnemy : Enemy
         }
     }
 
-    private Transform _Spawn(Vector3 position)
+    private Transform _Spawn(Vector3 position, int index)
     {
-        // Segments alternate between two prefabs, and the one that completes lenStart uses the end
-        // prefab.
-        GameObject prefab = _elements.Count % 2 == 0 ? trace0 : trace1;
+        // Segments alternate between two prefabs by their index, and a new one that completes
+        // lenStart uses the end prefab.
+        GameObject prefab = index % 2 == 0 ? trace0 : trace1;
         if (_elements.Count == lenStart - 1)
             prefab = traceEnd;
 
@@ -379,7 +380,7 @@ public class SnakeEnemy : Enemy
                                 if (_elements.Count > 1)
                                 {
                                     Element e = _elements[_elements.Count - 1];
-                                    _elements[_elements.Count - 1] = new Element(e.positionId, _Spawn(e.transform.position));
+                                    _elements[_elements.Count - 1] = new Element(e.positionId, _Spawn(e.transform.position, _elements.Count - 1));
                                     Destroy(e.gameObject);
                                 }
 

@@ -21,8 +21,7 @@ public class SnapEnemy : MonoBehaviourExtension
         // The nearest single enemy that is not itself a star.
         Enemy tar = Enemy.enemyInsts.Where(x => x.isEnemySingly && x.GetComponent<Star>() == null).OrderBy(x=>(x.transform.position-transform.position).sqrMagnitude).FirstOrDefault();
 
-        if (tar != null)
-            target = tar.gameObject;
+        target = tar != null ? tar.gameObject : null;
 
         return target != null;
     }

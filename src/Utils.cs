@@ -37,7 +37,7 @@ public class Utils : Ref
 			// the first index steps texture y and the second steps texture x.
 			if (def.uvs[0].x > def.uvs[1].x - 0.01f && def.uvs[0].x < def.uvs[1].x + 0.01f)
 			{
-				r = new Color[size.y / pixelSize, size.x / pixelSize + 1];
+				r = new Color[size.y / pixelSize, size.x / pixelSize];
 				for (int yy = 0; yy < r.GetLength(1); yy++)
 				{
 					for (int xx = 0; xx < r.GetLength(0); xx++)

@@ -134,6 +134,19 @@ public class GridTests
     }
 
     [Fact]
+    public void MovingStar_IsCollectedWhenNoActiveUnitIsLeftToFollow()
+    {
+        StartLevel(3, typeof(SimpleEnemy));
+        SnapEnemy star = (SnapEnemy)Object.FindObjectOfType(typeof(SnapEnemy));
+        Assert.NotNull(star);
+        foreach (Enemy e in Enemy.enemyInsts.ToList()) e.gameObject.SetActive(false);
+        Play.Do("wait 0.5");
+        Assert.True(star == null);
+        Assert.True(Ref.level.GetStar((int)Star.StarType.MOVE));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void Cut_DiagonalLineSplitsSideConnectedZones()
     {
         StartLevel(3, typeof(SimpleEnemy));
