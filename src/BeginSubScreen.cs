@@ -588,6 +588,11 @@ public class BeginSubScreen : UISubScreen {
 				for(int i = 0; i < _visualBonus.Count; i++) {
 					_visualBonus[i].HideDescription();
 				}
+				for(int i = 0; i < _numbers.Length; i++) {
+					foreach(tk2dSprite digit in _numbers[i].transform.parent.GetComponentsInChildren<tk2dSprite>()) {
+						HOTween.To(digit, 0.5f, new TweenParms().UpdateType(UpdateType.TimeScaleIndependentUpdate).Prop("color", digit.color.SetA(1)).AutoKill(true));
+					}
+				}
 
 				if(!Reference.Get<PortailScreen>().isLandscapeView) {
 					Transform playButton = transform.FindChild("DownPoint/SelectBonus/PlayButton");

@@ -150,6 +150,7 @@ public class FailSubScreen : UISubScreen
 		else
 		{
 			button3.gameObject.SetActive(false);
+			_isButton3 = false;
 		}
 
 		Vector3 movePosition = Vector3.zero;

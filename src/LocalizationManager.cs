@@ -9,10 +9,10 @@ public class LocalizationManager : MonoBehaviour
 {
     public Font [] fonts;
 
-    private Font _selectFonts;
-    private bool _isJapan;
-    private bool _isChinese;
-    private bool _isKorean;
+    private static Font _selectFonts;
+    private static bool _isJapan;
+    private static bool _isChinese;
+    private static bool _isKorean;
 
     public Font selectFonts
     {
@@ -46,8 +46,8 @@ public class LocalizationManager : MonoBehaviour
 
     private void Awake ()
     {
-        // Static flag, so a second instance in a later scene skips loading and keeps its own flags
-        // and font unset.
+        // Static flag, font and language flags, so a second instance in a later scene skips loading
+        // and reports what the first one picked.
         if (!_isLoaded)
         {
             _isLoaded = true;

@@ -665,6 +665,8 @@ public class MenuScreen : UIScreen
                         TextMesh component2 = transform5.FindChild("CrystalCounter/Text").GetComponent<TextMesh>();
                         component2.text = Labels.ITEM_COST_UNLOCK_BARRIER.ToString();
                         this._SetLevelPortail();
+                        // A pooled plane may already hold the handler, so it is taken off first.
+                        transform3.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem -= new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
                         transform3.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem += new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
                     }
                     else

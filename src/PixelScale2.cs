@@ -41,8 +41,8 @@ public class PixelScale2 : MonoBehaviour
         _center = Quaternion.Euler(new Vector3(0, 0, 0));
         _end = Quaternion.Euler(new Vector3(0, 0, -_range));
 
-        // Starts at a random angle on one side. Each completion jumps to the next key rotation and
-        // tweens onward, cycling start→center→end.
+        // Starts at a random angle on one side and tweens on from there. Each completion jumps to
+        // the next key rotation and tweens onward, cycling start→center→end.
         if (Random.value > 0.5f)
         {
             _transform.localRotation = Quaternion.Euler(new Vector3(0, 0, Random.Range(0, _range)));
@@ -60,7 +60,8 @@ public class PixelScale2 : MonoBehaviour
 
     void _CompleteAnim0(TweenEvent data)
     {
-        _transform.localRotation = _center;
+        if (data != null)
+            _transform.localRotation = _center;
         HOTween.To(
             _transform,
             _speed,
@@ -73,7 +74,8 @@ public class PixelScale2 : MonoBehaviour
 
     void _CompleteAnim1(TweenEvent data)
     {
-        _transform.localRotation = _start;
+        if (data != null)
+            _transform.localRotation = _start;
         HOTween.To(
             _transform,
             _speed,

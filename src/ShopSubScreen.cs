@@ -374,7 +374,11 @@ public class ShopSubScreen : UISubScreen
 				break;
 			case "crystal5":
 				Ref.mess.Listen(GameEvent.TAPJOY_FAIL, _TAPJOY_FAIL);
-				Ref.tapjoy.ShowOffers();
+				if (Ref.tapjoy != null) {
+					Ref.tapjoy.ShowOffers();
+				} else {
+					_TAPJOY_FAIL(null);
+				}
 				break;
 			}
 		}

@@ -129,7 +129,8 @@ public class TutorialManager : MonoBehaviourExtension
 			HOTween.From(_finger.FindChild("Sprite"), 1f, new TweenParms().AutoKill().OnComplete(_StartTouch).Ease(EaseType.Linear).Prop("localPosition", new Vector3(0, 100, 0), true));
 			
 			var tap = _finger.FindChild("Tap");
-			if (tap.gameObject.activeSelf)
+			// Type 3 activates the label below, so it fades in too.
+			if (tap.gameObject.activeSelf || _tutorialType == 3)
 			{
 				var shadow = tap.GetComponent<tk2dTextMesh>();
 				shadow.color = Color.black.SetA(0);

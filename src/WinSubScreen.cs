@@ -324,7 +324,7 @@ public class WinSubScreen : UISubScreen {
 	
 	/// <summary>
 	/// Spawns three grey pixels that drift up or down by 100 to 700 units and fade to clear over
-	/// 1.1 to 2.2 seconds.
+	/// 1.1 to 2.2 seconds, then are destroyed.
 	/// </summary>
 	private void _Emit(Vector3 position, Transform parent) {
 		Color colorBegin = Color.gray;
@@ -354,7 +354,8 @@ public class WinSubScreen : UISubScreen {
 			s.scale = Vector3.one * 2;
 
 			HOTween.To(s, time, new TweenParms().Prop("color", colorFinal)
-				.UpdateType(UpdateType.TimeScaleIndependentUpdate).Ease(EaseType.EaseOutSine));
+				.UpdateType(UpdateType.TimeScaleIndependentUpdate).Ease(EaseType.EaseOutSine)
+				.OnComplete(() => Destroy(target)));
 		}
 	}
 	
@@ -394,6 +395,8 @@ public class WinSubScreen : UISubScreen {
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 				.Ease(EaseType.EaseInOutSine));
 		} else {
+			// No points fly, so the score pixel is not needed.
+			Destroy(t.gameObject);
 			// The delta text slides in from the screen's right edge, turned into world space with
 			// z cleared.
 			Vector3 pos = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height)).ZeroZ();

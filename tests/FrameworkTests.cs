@@ -196,5 +196,9 @@ public class FrameworkTests
 		Assert.Equal("noSuchKey", Localization.Get("noSuchKey"));
 		Assert.Equal("Purchase failed: x", Localization.Get("buyCrystalFail", "x"));
 		Assert.Equal("Purchase failed: {0}", Localization.Get("buyCrystalFail"));
+		// A manager in a later scene finds the texts loaded and reports the font picked at boot.
+		Font font = Reference.Get<LocalizationManager>().selectFonts;
+		Assert.NotNull(font);
+		Assert.Same(font, new GameObject("LocalizationManager").AddComponent<LocalizationManager>().selectFonts);
 	}
 }

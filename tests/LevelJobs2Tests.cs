@@ -176,8 +176,11 @@ public class LevelJobs2Tests
         Level(5);
         Play.Do("click " + Begin + "PlayButton", "wait 1");
         int blocks = Enemy.enemyInsts.Count(e => e is QBlockEnemy);
-        // The player waits until the block has shut (its centre gone), then taps it.
+        // The player waits until the block has shut (its centre gone); it stays shut for seconds,
+        // then the player taps it.
         for (int i = 0; i < 100 && QBlockSize() > 0; i++) Play.Do("wait 0.1");
+        Play.Do("wait 3");
+        Assert.Equal(0f, QBlockSize());
         Play.Do("click Level/MainSurface/Enemy/QBlockRandom(Clone)", "wait 3");
         Assert.Equal(Labels.QBLOCK_CRYSTALS, Ref.storage.coin);
         Assert.Equal(blocks - 1, Enemy.enemyInsts.Count(e => e is QBlockEnemy));
@@ -220,6 +223,8 @@ public class LevelJobs2Tests
         Play.Do("wait 16");
         string screen = Play.Screen();
         Assert.Contains("sub-screen GameScreen/WinSubScreen (open)", screen);
+        // Every score pixel that flew to the counter is gone.
+        Assert.Null(Engine.Find("PixelScore(Clone)"));
         int score = Ref.storage.GetLevelScore(1);
         Assert.True(score > 0);
         Assert.Contains(Win + "AlignContainer2/ScoreCounter/Text: " + score.ToString("0000"), screen);

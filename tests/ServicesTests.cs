@@ -73,6 +73,11 @@ public class ServicesTests
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
 		Assert.Equal("Offers are not available", Text(Play.Screen(), Message + "Head"));
 		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
+		// Without the offer-wall service the tap says the same.
+		Object.Destroy(Ref.tapjoy.gameObject);
+		Play.Do("wait 0.1", "click " + Items + "ItemShopCrystal(Clone)#6/crystal5Button");
+		Assert.Equal("Offers are not available", Text(Play.Screen(), Message + "Head"));
+		Play.Do("click " + Message + "Buttons/CloseButton", "wait 1");
 
 		Billing.Store.MarkPaid("crystal3");
 		Play.Do("click " + Items + "ItemShopCrystal(Clone)#4/crystal3Button");
