@@ -278,8 +278,8 @@ public class FailSubScreen : UISubScreen
 			p1.transform.parent = parent;
 			p1.transform.localPosition = p + new Vector3(0, UnityEngine.Random.Range(-40, 40), 0);
 			
-			// Each particle lives between 1.1 and 2.2 seconds and flies either up or down by 100
-			// to 700.
+			// Each particle lives between 1.1 and 2.2 seconds, flies either up or down by 100 to
+			// 700, and is destroyed once faded out.
 			float delaytime = (UnityEngine.Random.value + 1) * 1.1f;
 			float dir = UnityEngine.Random.value > 0.5f ? 1 : -1;
 			
@@ -294,7 +294,8 @@ public class FailSubScreen : UISubScreen
 			
 			HOTween.To(s, delaytime, new TweenParms().Prop("color", cl)
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate)
-				.Ease(EaseType.EaseOutSine));
+				.Ease(EaseType.EaseOutSine)
+				.OnComplete(() => Destroy(p1)));
 		}
 	}
 
