@@ -184,13 +184,6 @@ public class SocialManager : MonoBehaviour
             // 0.5 reports 0.5, while a completed achievement reports 1.
             if (progress > 0 && progress > progressOld)
             {
-                var progressReport = progress;
-
-                if (progressReport < 0)
-                {
-                    progressReport = 0;
-                }
-
                 // Отправляем прогресс выполнения ачивки
                 if (Ref.achi.IsCompleteAchievement(achievement))
                 {
@@ -199,7 +192,7 @@ public class SocialManager : MonoBehaviour
                 }
                 else
                 {
-                    Social.ReportProgress(Labels.achievements.First(p => p.type == achievement).id, progressReport, success => _Callback_ReportAchievement(achievement, success));
+                    Social.ReportProgress(Labels.achievements.First(p => p.type == achievement).id, progress, success => _Callback_ReportAchievement(achievement, success));
                 }
             }
         }
