@@ -81,7 +81,7 @@ public class LevelJobsTests
     // ---- Jobs ----
 
     [Fact]
-    public void A3_StartLevel_FromMenu_LoadsMainWithBeginScreenThenPlays()
+    public void StartLevel_FromMenu_LoadsMainWithBeginScreenThenPlays()
     {
         Play.Boot();
         string screen = Open(1);
@@ -101,7 +101,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A6_BeginScreen_SelectBonusAndPlay_StartsWithIt()
+    public void BeginScreen_SelectBonusAndPlay_StartsWithIt()
     {
         Reached(3);
         string screen = Open(3);
@@ -121,7 +121,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A6_BeginScreen_BackKey_StartsWithoutBonuses()
+    public void BeginScreen_BackKey_StartsWithoutBonuses()
     {
         Reached(3);
         Open(3);
@@ -134,7 +134,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A6_BeginScreen_ThreeOwnedLines_PickerChoosesTheLine()
+    public void BeginScreen_ThreeOwnedLines_PickerChoosesTheLine()
     {
         Reached(3);
         // 30 crystals for money, then two colour lines for 10 crystals each: with grey, three lines.
@@ -155,7 +155,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A7_CutLine_RemovesPixels_UpdatesProgressAndScore()
+    public void CutLine_RemovesPixels_UpdatesProgressAndScore()
     {
         Playing();
         string before = Play.Screen();
@@ -173,7 +173,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A8_UnitBreaksLine_WithoutLives_FailScreenShows()
+    public void UnitBreaksLine_WithoutLives_FailScreenShows()
     {
         Playing();
         HoldLineUntilBroken();
@@ -187,7 +187,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A12_PauseResume_BackPausesThenGoesToMenu()
+    public void PauseResume_BackPausesThenGoesToMenu()
     {
         Playing();
         Play.Do(PAUSE, "wait 0.5");
@@ -216,7 +216,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A12_AppPause_OpensThePauseStateAndSavesTheStartBonusTimers()
+    public void AppPause_OpensThePauseStateAndSavesTheStartBonusTimers()
     {
         Reached(3);
         Open(3);
@@ -230,7 +230,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A7_TwoFingersDrawTwoLinesOnlyWithMultiline()
+    public void TwoFingersDrawTwoLinesOnlyWithMultiline()
     {
         foreach (bool isMultiline in new[] { true, false })
         {
@@ -250,7 +250,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A12_DebugFpsButtonReloadsTheLevel()
+    public void DebugFpsButtonReloadsTheLevel()
     {
         Playing();
         Play.Do("down 0 480", "move 240 720", "up", "wait 3");
@@ -262,7 +262,7 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void A13_Tutorial_Level1_FingerDragsUntilTheFirstCut()
+    public void Tutorial_Level1_FingerDragsUntilTheFirstCut()
     {
         Playing();
         bool isShown = false;

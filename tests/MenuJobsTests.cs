@@ -73,7 +73,7 @@ public class MenuJobsTests
 	// ---- jobs ----
 
 	[Fact]
-	public void A1_BootShowsTitleCountersThenLocations()
+	public void BootShowsTitleCountersThenLocations()
 	{
 		Play.Boot();
 		string screen = Play.Screen();
@@ -91,7 +91,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A2_LocationShowsItsLevelsAndBackReturns()
+	public void LocationShowsItsLevelsAndBackReturns()
 	{
 		ToLocations();
 		Play.Do("click " + Strip + "LocationPlace(Clone)", "wait 2");
@@ -106,7 +106,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A2_SwipingTheStripBringsLevelOneIntoViewAndItStarts()
+	public void SwipingTheStripBringsLevelOneIntoViewAndItStarts()
 	{
 		Play.Boot();
 		Ref.storage.levelComplete = 20;
@@ -121,7 +121,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A3_TurningTheDeviceShowsTheRotateOverlayAndRelaysTheMenu()
+	public void TurningTheDeviceShowsTheRotateOverlayAndRelaysTheMenu()
 	{
 		ToLocations();
 		Play.Do("turn portrait");
@@ -139,7 +139,7 @@ public class MenuJobsTests
 	/// Level 20 was won without the stars for level 21; the barrier opens for 5 crystals only.
 	/// </summary>
 	[Fact]
-	public void A4_StarBarrierUnlocksForCrystals()
+	public void StarBarrierUnlocksForCrystals()
 	{
 		Play.Boot();
 		Ref.storage.levelComplete = 20;
@@ -163,7 +163,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A5_LocationIsBoughtForCrystalsAndItsFirstLevelLoads()
+	public void LocationIsBoughtForCrystalsAndItsFirstLevelLoads()
 	{
 		ToLocations();
 		Play.Do("click " + Strip + "LocationPlace(Clone)#3");
@@ -184,7 +184,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A14_ShopPackFailsUnpaidItemIsBoughtForCrystalsBackCloses()
+	public void ShopPackFailsUnpaidItemIsBoughtForCrystalsBackCloses()
 	{
 		ToLocations();
 		Play.Do("click " + Menu + "DownLeftContainer/CrystalButton", "wait 1");
@@ -208,7 +208,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A15_PromoCodeGivesTwentyCrystalsOnce()
+	public void PromoCodeGivesTwentyCrystalsOnce()
 	{
 		ToLocations();
 		Play.Do("click " + Menu + "DownLeftContainer/CrystalButton", "wait 1", "click " + Items + "ItemShopPromo(Clone)/PROMOCODEButton");
@@ -227,7 +227,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A16_SoundOffIsKeptAcrossRestart()
+	public void SoundOffIsKeptAcrossRestart()
 	{
 		Play.Boot();
 		Play.Do("click " + Sound);
@@ -245,7 +245,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A18_ShareSendsTextWithTotalScore()
+	public void ShareSendsTextWithTotalScore()
 	{
 		Play.Boot();
 		Ref.storage.SetLevelScore(1, 300);
@@ -259,7 +259,7 @@ public class MenuJobsTests
 	/// Sign-in answers on a later frame; the total score is reported once while it is unchanged.
 	/// </summary>
 	[Fact]
-	public void A19_LeaderboardSignsInReportsTheScoreOnceAndOpens()
+	public void LeaderboardSignsInReportsTheScoreOnceAndOpens()
 	{
 		Play.Boot();
 		Ref.storage.SetLevelScore(1, 300);
@@ -277,7 +277,7 @@ public class MenuJobsTests
 	/// All 900 stars held from earlier play: the menu completes the achievement and shows its notice.
 	/// </summary>
 	[Fact]
-	public void A20_CompletedAchievementShowsNoticeAndButtonReportsIt()
+	public void CompletedAchievementShowsNoticeAndButtonReportsIt()
 	{
 		Play.Boot();
 		for (int level = 1; level <= Labels.levelMax; level++)
@@ -307,7 +307,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void A22_TextsComeFromTheLocalizationFile()
+	public void TextsComeFromTheLocalizationFile()
 	{
 		ToLocations();
 		Dictionary<string, string> texts = Resources.Load<TextAsset>("Localization").text.Split('\n')
@@ -324,7 +324,7 @@ public class MenuJobsTests
 	/// Progress from earlier play (levels, stars, best scores, crystals) shows after a restart.
 	/// </summary>
 	[Fact]
-	public void A23_SavedProgressShowsAfterRestart()
+	public void SavedProgressShowsAfterRestart()
 	{
 		Play.Boot();
 		Ref.storage.levelComplete = 3;
@@ -342,13 +342,13 @@ public class MenuJobsTests
 		Assert.True(Shown(plane + "Star0") && Shown(plane + "Star1") && !Shown(plane + "Star2"));
 		Assert.Equal("3", Text(Strip + "LevelPlace(Clone)#3/LevelPlane(Clone)/Container/Text"));
 		Assert.True(Shown(Strip + "LevelPlaceLock(Clone)"));
-		// The last locked plane holds the in-play ad (A21).
+		// The last locked plane holds the in-play ad.
 		Assert.Equal("Blank ad", Text(Strip + "LevelPlaceLock(Clone)/Container/Lock/AdInPlay/Text"));
 		Play.NoErrors();
 	}
 
 	[Fact]
-	public void A24_BackOnLocationsAsksToQuit()
+	public void BackOnLocationsAsksToQuit()
 	{
 		ToLocations();
 		Play.Do("back");

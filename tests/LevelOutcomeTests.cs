@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class LevelJobs2Tests
+public class LevelOutcomeTests
 {
     const string Levels = "MenuScreen/AllState/CenterPoint/LevelContainer/ScrollContainer/";
     const string Begin = "GameScreen/BeginSubScreen/DownPoint/SelectBonus/";
@@ -168,7 +168,7 @@ public class LevelJobs2Tests
         return Engine.Find(path) != null;
     }
 
-    // ---- A9 bonuses, question blocks, crystals ----
+    // ---- bonuses, question blocks, crystals ----
 
     [Fact]
     public void TappingAClosedQuestionBlockGivesCrystalsOncePerLevel()
@@ -213,7 +213,7 @@ public class LevelJobs2Tests
         Play.NoErrors();
     }
 
-    // ---- A10 win, stars, progress ----
+    // ---- win, stars, progress ----
 
     [Fact]
     public void CuttingNinetyPercentWinsAndSavesStarsAndScore()
@@ -256,7 +256,7 @@ public class LevelJobs2Tests
         Play.NoErrors();
     }
 
-    // ---- A11 fail and revive ----
+    // ---- fail and revive ----
 
     [Theory]
     [InlineData("RestartLevel2", "Main")]
@@ -305,7 +305,7 @@ public class LevelJobs2Tests
         Play.NoErrors();
     }
 
-    // ---- A21 ads ----
+    // ---- ads ----
 
     /// <summary>
     /// The fullscreen ad is shown as the 4th counted start loads; every level holds the ad creature.
@@ -348,7 +348,7 @@ public class LevelJobs2Tests
         Assert.DoesNotContain("LevelAds(Clone)", Play.Screen());
     }
 
-    // ---- A17 music ----
+    // ---- music ----
 
     [Fact]
     public void MusicPlaysInMenuAndLevelUntilSoundIsOff()
@@ -368,7 +368,7 @@ public class LevelJobs2Tests
         Play.NoErrors();
     }
 
-    // ---- A4 / A5 from the level ----
+    // ---- barrier and location from the level ----
 
     [Fact]
     public void FailScreenLockBuysTheBarrierWithCrystals()
