@@ -46,14 +46,14 @@ public class FlowerEnemy : Enemy
   {
     base.OnStart();
     this.transform.parent = null;
-    float num = 64f;
+    float stripWidth = 64f;
     this._view = Ref.levelCamera.view;
     this._rects = new Rect[]
     {
-      new Rect(this._view.x, this._view.y, num, this._view.height),
-      new Rect(this._view.x, this._view.y, this._view.width, num),
-      new Rect(this._view.x + this._view.width - num, this._view.y, num, this._view.height),
-      new Rect(this._view.x, this._view.y + this._view.height - num, this._view.width, num)
+      new Rect(this._view.x, this._view.y, stripWidth, this._view.height),
+      new Rect(this._view.x, this._view.y, this._view.width, stripWidth),
+      new Rect(this._view.x + this._view.width - stripWidth, this._view.y, stripWidth, this._view.height),
+      new Rect(this._view.x, this._view.y + this._view.height - stripWidth, this._view.width, stripWidth)
     };
     this.transform.localScale = Vector3.one * 0.5f;
     this._SendBack();
@@ -111,26 +111,26 @@ public class FlowerEnemy : Enemy
   private void _StartAnimateFly()
   {
     this._isTurbo = false;
-    float num = 25f + 25f * UnityEngine.Random.value;
+    float angle = 25f + 25f * UnityEngine.Random.value;
     for (int i = 0; i < this._bones.Length; i++)
     {
       HOTween.Kill(this._bones[i]);
-      HOTween.To(this._bones[i], 1f + UnityEngine.Random.value * 1.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Loops(-1, LoopType.YoyoInverse).Prop("localRotation", this._startRotates[i] + new Vector3(0f, 0f, num), false).AutoKill(true));
+      HOTween.To(this._bones[i], 1f + UnityEngine.Random.value * 1.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Loops(-1, LoopType.YoyoInverse).Prop("localRotation", this._startRotates[i] + new Vector3(0f, 0f, angle), false).AutoKill(true));
     }
   }
 
   private void _EndAnimateTurbo()
   {
     this._isTurbo = false;
-    float num = 1.5f;
+    float time = 1.5f;
     for (int i = 0; i < this._bones.Length; i++)
     {
       HOTween.Kill(this._bones[i]);
-      HOTween.To(this._bones[i], num, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localRotation", this._startRotates[i], false).AutoKill(true));
+      HOTween.To(this._bones[i], time, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localRotation", this._startRotates[i], false).AutoKill(true));
     }
     // The extra 0.01 s lets the 1.5 s return-to-rest tweens finish before the fly loops restart
     // from the start rotations.
-    this.Invoke(new System.Action(this._StartAnimateFly), num + 0.01f);
+    this.Invoke(new System.Action(this._StartAnimateFly), time + 0.01f);
   }
 
   private void _StartAnimateTurbo()
