@@ -58,16 +58,16 @@ public class EyeEnemy : Enemy
 
   private void _StartAttack()
   {
-    float num = 0.6f;
+    float time = 0.6f;
     this._eye.gameObject.SetActive(true);
     this._eyeSprite.color = Color.white.SetA(0f);
-    HOTween.To(this._eyeSprite, num, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("color", Color.white, false).AutoKill(true));
-    HOTween.To(this._appleSprite, num, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("scale", Vector3.one * 2f, false).AutoKill(true));
+    HOTween.To(this._eyeSprite, time, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("color", Color.white, false).AutoKill(true));
+    HOTween.To(this._appleSprite, time, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("scale", Vector3.one * 2f, false).AutoKill(true));
     // Slowing speed alone would not change the rigidbody, so each tween update re-applies the
     // current speed to the velocity through _SnapRP.
-    HOTween.To(this, num, new TweenParms().Ease(EaseType.EaseOutQuint).Prop("speed", 0.1f, false).OnUpdate(new TweenDelegate.TweenCallback(this._SnapRP)).AutoKill(true));
+    HOTween.To(this, time, new TweenParms().Ease(EaseType.EaseOutQuint).Prop("speed", 0.1f, false).OnUpdate(new TweenDelegate.TweenCallback(this._SnapRP)).AutoKill(true));
     this._tweenTail.Pause();
-    this.Invoke(new Action(this._Attack), num);
+    this.Invoke(new Action(this._Attack), time);
   }
 
   private void _Attack()
@@ -84,8 +84,8 @@ public class EyeEnemy : Enemy
     // Y scale is distance divided by 8, so a distance of 4000 gives a scale of 500, stretching the
     // beam sprite along its length.
     tr.localScale = new Vector3(1f, distance / 8f, 1f);
-    tk2dSpriteAnimator component = tr.GetComponent<tk2dSpriteAnimator>();
-    component.PlayFromFrame(0);
+    tk2dSpriteAnimator animator = tr.GetComponent<tk2dSpriteAnimator>();
+    animator.PlayFromFrame(0);
   }
 
   private void _EndAttack()
