@@ -50,12 +50,12 @@ public class PackmanEnemy : Enemy
     {
         if (prefab != null)
         {
-            Transform obj = Ref.pool.Spawn(prefab.transform);
-            obj.parent = enemyContainer;
-            obj.position = transform.position;
+            Transform projectile = Ref.pool.Spawn(prefab.transform);
+            projectile.parent = enemyContainer;
+            projectile.position = transform.position;
             // The projectile is sent the opposite of this sprite's facing, so with isRotateSide it
             // fires backwards relative to the Z rotation.
-            obj.gameObject.SendMessage("SetSide", ClassExtension.AngleTo2(transform.eulerAngles.z + 180));
+            projectile.gameObject.SendMessage("SetSide", ClassExtension.AngleTo2(transform.eulerAngles.z + 180));
 
             // Re-armed only while prefab is set; clearing prefab ends the attack loop for good.
             Invoke(_AttackInterval, attackInterval + Random.value);
@@ -101,13 +101,13 @@ public class PackmanEnemy : Enemy
             // Looks only at the next direction in the DIRECTION order; for example, _direction 3
             // wraps to 0.
             int dir = (_direction + 1) % DIRECTION.Length;
-            GameObject obj = _IsRayCast(transform.position, DIRECTION[dir], 1000);
+            GameObject target = _IsRayCast(transform.position, DIRECTION[dir], 1000);
 
-            if (obj != null)
+            if (target != null)
             {
                 // Turns only if the grid path to the hit object is open; otherwise it keeps the
                 // current velocity and _direction.
-                if (_IsRayFree(new IntVector2(DIRECTION[dir]), Ref.gridLevel.GetLocalByGlobal(obj.transform.position)))
+                if (_IsRayFree(new IntVector2(DIRECTION[dir]), Ref.gridLevel.GetLocalByGlobal(target.transform.position)))
                 {
                     rigidbody.velocity = DIRECTION[dir] * speed;
                     if (isRotateSide)
@@ -153,14 +153,14 @@ public class PackmanEnemy : Enemy
     {
         if (isCollectPoint)
         {
-            SimpleEnemy obj = other.gameObject.GetComponent<SimpleEnemy>();
-            if (obj != null)
+            SimpleEnemy simpleEnemy = other.gameObject.GetComponent<SimpleEnemy>();
+            if (simpleEnemy != null)
             {
                 // Only overlaps with centres closer than 21 units destroy the SimpleEnemy, not
                 // every trigger contact.
-                if ((obj.transform.position - transform.position).magnitude < 21)
+                if ((simpleEnemy.transform.position - transform.position).magnitude < 21)
                 {
-                    Destroy(obj.gameObject);
+                    Destroy(simpleEnemy.gameObject);
                 }
             }
         }
