@@ -34,10 +34,10 @@ public class PlatformaEnemy : Enemy
     {
         if (prefab != null)
         {
-            Transform obj = Ref.pool.Spawn(prefab.transform);
-            obj.parent = enemyContainer;
-            obj.position = transform.position;
-            obj.gameObject.SendMessage("SetSide", ClassExtension.AngleTo2(transform.eulerAngles.z + 180));
+            Transform projectile = Ref.pool.Spawn(prefab.transform);
+            projectile.parent = enemyContainer;
+            projectile.position = transform.position;
+            projectile.gameObject.SendMessage("SetSide", ClassExtension.AngleTo2(transform.eulerAngles.z + 180));
 
             // The jitter is only up to 0.2 s, much tighter than PackmanEnemy's full second.
             Invoke(_AttackInterval, attackInterval + Random.value * 0.2f);
