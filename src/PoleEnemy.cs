@@ -60,13 +60,13 @@ public class PoleEnemy : Enemy
 
     void _Attack_Event()
     {
-        var obj = Instantiate(attackPrefab) as GameObject;
-        Transform tr = obj.transform;
+        var pole = Instantiate(attackPrefab) as GameObject;
+        Transform tr = pole.transform;
         tr.parent = enemyContainer;
         tr.position = transform.position;
-        obj.SendMessage("SetTarget", gameObject);
+        pole.SendMessage("SetTarget", gameObject);
 
-        _pole.Add(new PoleDetail(obj.transform));
+        _pole.Add(new PoleDetail(pole.transform));
 
         // When the count reaches poleMax, the launch follows after attackInterval, otherwise the
         // next pole follows in attackSubInterval.
