@@ -101,7 +101,7 @@ public class PackmanEnemy : Enemy
             // Looks only at the next direction in the DIRECTION order; for example, _direction 3
             // wraps to 0.
             int dir = (_direction + 1) % DIRECTION.Length;
-            GameObject target = _IsRayCast(transform.position, DIRECTION[dir], 1000);
+            GameObject target = _RayCast(transform.position, DIRECTION[dir], 1000);
 
             if (target != null)
             {
@@ -166,7 +166,7 @@ public class PackmanEnemy : Enemy
         }
     }
 
-    GameObject _IsRayCast(Vector2 start, Vector2 direction, float distane)
+    GameObject _RayCast(Vector2 start, Vector2 direction, float distane)
     {
         RaycastHit hit;
         if (Physics.Raycast(start, direction, out hit, distane, 1 << LayerMask.NameToLayer("TriggerOnly")))

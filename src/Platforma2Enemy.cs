@@ -94,7 +94,7 @@ public class Platforma2Enemy : Enemy
         r.velocity = new Vector3(r.velocity.x, -r.velocity.y, 0);
     }
 
-    GameObject _IsRayCast(Vector2 start, Vector2 direction, float distane)
+    GameObject _RayCast(Vector2 start, Vector2 direction, float distane)
     {
         RaycastHit hit;
         if (Physics.Raycast(start, direction, out hit, distane, 1 << LayerMask.NameToLayer("TriggerOnly")))

@@ -76,7 +76,7 @@ public class PlatformaEnemy : Enemy
         return DIRECTION[Random.Range(0, DIRECTION.Length)] * speed;
     }
 
-    GameObject _IsRayCast(Vector2 start, Vector2 direction, float distane)
+    GameObject _RayCast(Vector2 start, Vector2 direction, float distane)
     {
         RaycastHit hit;
         if (Physics.Raycast(start, direction, out hit, distane, 1 << LayerMask.NameToLayer("TriggerOnly")))
