@@ -48,7 +48,7 @@ public class PerimeterEnemy : Enemy
         rigidbody.velocity = SQUARE[Random.Range(0, SQUARE.Length)] * speed;
     }
 
-    protected override void OnPixel(GridLevel.GridPixel isPixel)
+    protected override void OnPixel(GridLevel.GridPixel pixel)
     {
     }
 }
