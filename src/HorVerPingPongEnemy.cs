@@ -7,7 +7,7 @@ using UnityEngine;
 public class HorVerPingPongEnemy : Enemy {
 
 	public void SetSide(Vector2 side) {		
-		rigidbody.velocity = side.normalized * (float)speed;
+		rigidbody.velocity = side.normalized * speed;
 	}
 
 	protected override void OnAwake() {
