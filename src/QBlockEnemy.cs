@@ -187,11 +187,11 @@ public class QBlockEnemy : Enemy {
         // Random.Range with ints excludes its upper bound, so any index up to units.Length - 1 can
         // be picked. An empty array makes the indexing throw.
         GameObject prefabUnit = units[Random.Range(0, units.Length)];
-        var p = (Instantiate(prefabUnit) as GameObject).transform;
+        var unit = (Instantiate(prefabUnit) as GameObject).transform;
 
-        p.parent = enemyHolder;
-        p.position = transform.position;
-        p.localRotation = Quaternion.identity;
+        unit.parent = enemyHolder;
+        unit.position = transform.position;
+        unit.localRotation = Quaternion.identity;
     }
 
     void _Bonus_Crystal() {
@@ -209,12 +209,12 @@ public class QBlockEnemy : Enemy {
 
     void _Bonus_Destroy() {
         var list = new System.Collections.Generic.List<IntVector2>();
-        IntVector2 v = Ref.gridLevel.GetLocalByGlobal(transform.position);
+        IntVector2 cell = Ref.gridLevel.GetLocalByGlobal(transform.position);
         // Clears a 4x4 block of cells, offsets -2 to 1 on each axis, so the area sits one cell
         // off-centre toward negative coordinates.
         for (int x = -2; x < 2; x++) {
             for (int y = -2; y < 2; y++) {
-                list.Add(new IntVector2(v.x + x, v.y + y));
+                list.Add(new IntVector2(cell.x + x, cell.y + y));
             }
         }
         Ref.level.RemovePixelAndScore(list);
@@ -369,12 +369,12 @@ public class QBlockEnemy : Enemy {
     Vector2 _SnapPoint(Vector2 pos) {
         // Offsetting by half a pixel lines the result up with cell centres. In landscape the cell
         // is shifted one row down.
-        Vector2 gridPos = new Vector2(GridLevel.PIXEL_SIZE, GridLevel.PIXEL_SIZE) / 2;
+        Vector2 halfPixel = new Vector2(GridLevel.PIXEL_SIZE, GridLevel.PIXEL_SIZE) / 2;
 
         if (Reference.Get<PortailScreen>().isLandscape)
-            return Ref.gridLevel.GetGlobalByLocal(Ref.gridLevel.GetLocalByGlobal(pos - gridPos) + new IntVector2(0, -1)) + gridPos;
+            return Ref.gridLevel.GetGlobalByLocal(Ref.gridLevel.GetLocalByGlobal(pos - halfPixel) + new IntVector2(0, -1)) + halfPixel;
         else
-            return Ref.gridLevel.GetGlobalByLocal(Ref.gridLevel.GetLocalByGlobal(pos - gridPos)) + gridPos;
+            return Ref.gridLevel.GetGlobalByLocal(Ref.gridLevel.GetLocalByGlobal(pos - halfPixel)) + halfPixel;
     }
 
     protected override void OnPixel(GridLevel.GridPixel pixel) {
