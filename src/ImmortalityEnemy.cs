@@ -143,16 +143,16 @@ public class ImmortalityEnemy : Enemy {
 		}
 
 		for (int i = 0; i < _enemesDie.Count; i++) {
-			var d = _enemesDie[i];
-			var tr = d.enemy.transform;
+			var detail = _enemesDie[i];
+			var tr = detail.enemy.transform;
 			// At 400 units per second and 60 frames per second, a rescued enemy moves about 6.7
 			// units each frame toward this enemy.
-			d.lastPosition = d.lastPosition + ((transform.position - tr.position)
+			detail.lastPosition = detail.lastPosition + ((transform.position - tr.position)
 				.normalized * (SPEED_MAGNITE * Time.deltaTime));
-			tr.position = d.lastPosition;
+			tr.position = detail.lastPosition;
 			var hitPixel = Ref.gridLevel.GetPixelByGlobal(tr.position);
 			if (hitPixel.isExists && !hitPixel.isArmor) {
-				d.enemy.isTryDie = false;
+				detail.enemy.isTryDie = false;
 				// The index is stepped back after removal so the next entry is not skipped.
 				_enemesDie.RemoveAt(i--);
 			}
