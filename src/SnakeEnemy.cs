@@ -379,9 +379,9 @@ public class SnakeEnemy : Enemy
 
                                 if (_elements.Count > 1)
                                 {
-                                    Element e = _elements[_elements.Count - 1];
-                                    _elements[_elements.Count - 1] = new Element(e.positionId, _Spawn(e.transform.position, _elements.Count - 1));
-                                    Destroy(e.gameObject);
+                                    Element tail = _elements[_elements.Count - 1];
+                                    _elements[_elements.Count - 1] = new Element(tail.positionId, _Spawn(tail.transform.position, _elements.Count - 1));
+                                    Destroy(tail.gameObject);
                                 }
 
                                 // Later segments spawn at the head's current position, and the
