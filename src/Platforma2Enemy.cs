@@ -88,10 +88,10 @@ public class Platforma2Enemy : Enemy
 
     void OnCollisionEnter(Collision collision)
     {
-        var r = collision.rigidbody;
+        var other = collision.rigidbody;
         // Reflects the other body vertically. This assumes it has a rigidbody, and Z velocity is
         // dropped.
-        r.velocity = new Vector3(r.velocity.x, -r.velocity.y, 0);
+        other.velocity = new Vector3(other.velocity.x, -other.velocity.y, 0);
     }
 
     GameObject _RayCast(Vector2 start, Vector2 direction, float distane)
