@@ -7,7 +7,7 @@ public class FlowerEnemy : Enemy
 {
   private tk2dSprite[] _sprites;
 
-  private int[] _deepSprites;
+  private int[] _baseOrders;
 
   private Transform[] _bones;
 
@@ -39,7 +39,7 @@ public class FlowerEnemy : Enemy
     this._sprites = this.transform.GetComponentsInChildren<tk2dSprite>();
     // The original sorting orders are saved so _SendFront can restore them after _SendBack lowers
     // them.
-    this._deepSprites = Enumerable.Select<tk2dSprite, int>(this._sprites, x => x.SortingOrder).ToArray<int>();
+    this._baseOrders = Enumerable.Select<tk2dSprite, int>(this._sprites, x => x.SortingOrder).ToArray<int>();
   }
 
   protected override void OnStart()
@@ -152,7 +152,7 @@ public class FlowerEnemy : Enemy
     // collider, so it cannot be hit.
     this._tweenScale = HOTween.To(this.transform, 0.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localScale", Vector3.one * 0.5f, false).AutoKill(true));
     for (int i = 0; i < this._sprites.Length; i++)
-      this._sprites[i].SortingOrder = this._deepSprites[i] - 40;
+      this._sprites[i].SortingOrder = this._baseOrders[i] - 40;
 
     this.collider.enabled = false;
   }
@@ -161,7 +161,7 @@ public class FlowerEnemy : Enemy
   {
     HOTween.To(this.transform, 0.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localScale", Vector3.one, false).AutoKill(true));
     for (int i = 0; i < this._sprites.Length; i++)
-      this._sprites[i].SortingOrder = this._deepSprites[i];
+      this._sprites[i].SortingOrder = this._baseOrders[i];
 
     this.collider.enabled = true;
   }

@@ -13,7 +13,7 @@ public class OctoEnemy : Enemy
   tk2dSprite[] _sprites;
   tk2dSprite[] _spritesDeep;
   BoxCollider[] _colliders;
-  int[] _deepSprites;
+  int[] _baseOrders;
 
   private float _time = 5;
 
@@ -27,10 +27,10 @@ public class OctoEnemy : Enemy
     _bone[2] = transform.FindChild("Body/Bone/Bone/Bone");
     _sprites =  GetComponentsInChildren<tk2dSprite>();
     _colliders = GetComponentsInChildren<BoxCollider>();
-    // Only sprites named "Sprite" change depth; _deepSprites holds their base order, indexed to
+    // Only sprites named "Sprite" change depth; _baseOrders holds their base order, indexed to
     // match _spritesDeep.
     _spritesDeep = _sprites.Where(x => x.gameObject.name == "Sprite").ToArray();
-    _deepSprites = _spritesDeep.Select(x =>
+    _baseOrders = _spritesDeep.Select(x =>
     {
       return x.SortingOrder;
     }).ToArray();
@@ -151,7 +151,7 @@ public class OctoEnemy : Enemy
     HOTween.To(transform, 0.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localScale", Vector3.one * 0.75f));
     for (int i = 0; i < _spritesDeep.Length; i++ )
     {
-      _spritesDeep[i].SortingOrder = _deepSprites[i] - 40;
+      _spritesDeep[i].SortingOrder = _baseOrders[i] - 40;
     }
   }
 
@@ -164,7 +164,7 @@ public class OctoEnemy : Enemy
     HOTween.To(transform, 0.5f, new TweenParms().Ease(EaseType.EaseInOutSine).Prop("localScale", Vector3.one));
     for (int i = 0; i < _spritesDeep.Length; i++ )
     {
-      _spritesDeep[i].SortingOrder = _deepSprites[i];
+      _spritesDeep[i].SortingOrder = _baseOrders[i];
     }
   }
 
