@@ -131,9 +131,9 @@ public class AudioSystem : MonoBehaviour
 
     public bool IsPlay(Track track)
     {
-        Track trackTmp = _GetExistsTrack(track);
+        Track existingTrack = _GetExistsTrack(track);
 
-        return trackTmp != null ? trackTmp.isPlay : false;
+        return existingTrack != null ? existingTrack.isPlay : false;
     }
 
 
@@ -172,11 +172,11 @@ public class AudioSystem : MonoBehaviour
 
     public AudioGroupDetail GetGlobal(AudioOption auidoOption)
     {
-        AudioOption tmp = _GetGroupsOnly(auidoOption);
-        if (tmp.IsSingle() == false)
+        AudioOption groups = _GetGroupsOnly(auidoOption);
+        if (groups.IsSingle() == false)
             throw new ArgumentException("AudioOption must be only one group sound: " + auidoOption);
 
-        return _GetGlobal(tmp);
+        return _GetGlobal(groups);
     }
 
 
@@ -249,11 +249,11 @@ public class AudioSystem : MonoBehaviour
                 // With the limit full, a PRIORITY track stops the first playing LIMIT track that
                 // is not itself PRIORITY; if none exists it is refused.
                 if (track.option.Is(AudioOption.PRIORITY)) { 
-                    Track[] temp = _GetExistsPlayTracks(AudioOption.LIMIT, AudioOption.PRIORITY);
-                    if (temp.Length > 0) {
+                    Track[] playingLimitTracks = _GetExistsPlayTracks(AudioOption.LIMIT, AudioOption.PRIORITY);
+                    if (playingLimitTracks.Length > 0) {
                         // Track.Stop removes the old track from the limit list before the new one
                         // is added, keeping the count at limitMax.
-                        temp[0].Stop();
+                        playingLimitTracks[0].Stop();
                         _limitTracks.Add(track);
                     }
                     else
@@ -300,9 +300,9 @@ public class AudioSystem : MonoBehaviour
 
     protected Track _AddOrGetList(Track track) 
     {
-        Track trackTmp = _GetExistsTrack(track);
-        if (trackTmp != null)
-            return trackTmp;
+        Track existingTrack = _GetExistsTrack(track);
+        if (existingTrack != null)
+            return existingTrack;
 
         _tracks.Add(track);
 
@@ -452,11 +452,11 @@ public class AudioSystem : MonoBehaviour
         if (customSoundObject == null)
             return  new GameObject("SoundObject") { transform = { parent = _transformContainer } }.AddComponent<AudioSource>();
             
-        GameObject obj = Instantiate(customSoundObject) as GameObject;
-        obj.transform.parent = _transformContainer;
-        obj.SendMessage("OnSpawn", SendMessageOptions.DontRequireReceiver);
+        GameObject soundObject = Instantiate(customSoundObject) as GameObject;
+        soundObject.transform.parent = _transformContainer;
+        soundObject.SendMessage("OnSpawn", SendMessageOptions.DontRequireReceiver);
 
-        return obj.GetComponent<AudioSource>();
+        return soundObject.GetComponent<AudioSource>();
     }
 
 
@@ -466,9 +466,9 @@ public class AudioSystem : MonoBehaviour
     /// </summary>
     private AudioGroupDetail _GetGroupDetail(AudioOption audioOption)
     {
-        AudioGroupDetail tmp = _groupDetail.SingleOrDefault(x => x.option == audioOption);
-        if (tmp != null) 
-            return tmp;
+        AudioGroupDetail existingDetail = _groupDetail.SingleOrDefault(x => x.option == audioOption);
+        if (existingDetail != null) 
+            return existingDetail;
 
         AudioGroupDetail settingAudioGroup = new AudioGroupDetail(this, audioOption, 1f, true);
         _groupDetail.Add(settingAudioGroup);
