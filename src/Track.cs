@@ -69,7 +69,7 @@ public class Track
         get { return _option; }
         // Bit 15 is always cleared from the stored option, and the remaining group bits must name
         // exactly one group.
-        set { _option = value & ~(AudioOption)(1<<15);
+        set { _option = value & ~AudioOption.GLOBAL;
             if (_GetGroupsOnly(_option).IsSingle() == false)
                 throw new ArgumentException("Track must be only one group sound: " + _option);
 
