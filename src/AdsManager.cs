@@ -44,8 +44,8 @@ public class AdsManager : MonoBehaviour {
 	/// The Chartboost prefab is parented to this object so it lives and dies with the manager.
 	/// </summary>
 	void Start() {
-		GameObject obj = Instantiate(chartboostPrefab) as GameObject;
-		obj.transform.parent = transform;
+		GameObject chartboost = Instantiate(chartboostPrefab) as GameObject;
+		chartboost.transform.parent = transform;
 		
 		
 		Dictionary<string, string> ids = new Dictionary<string, string>(){
@@ -70,8 +70,8 @@ public class AdsManager : MonoBehaviour {
 			var inPlay = ChartboostSDK.Chartboost.getInPlay(ChartboostSDK.CBLocation.Default);
 			
 			if(inPlay != null) {
-				GameObject obj = Instantiate(chartboostInPlayEnemy, Vector3.zero, Quaternion.identity) as GameObject;
-				obj.GetComponent<LevelAdsController>().ApplyInPlay(inPlay);
+				GameObject inPlayEnemy = Instantiate(chartboostInPlayEnemy, Vector3.zero, Quaternion.identity) as GameObject;
+				inPlayEnemy.GetComponent<LevelAdsController>().ApplyInPlay(inPlay);
 			}
 		}
 	}
