@@ -165,11 +165,11 @@ public class MusicPlayer : MonoBehaviour
         // yields only one clip. Caps at 100.
         for (int i = 0; i < 100; i++)
         {
-            AudioClip c = sounds.Get(name + i);
+            AudioClip clip = sounds.Get(name + i);
 
-            if (c != null)
+            if (clip != null)
             {
-                list.Add(c);
+                list.Add(clip);
             }
             else
             {
