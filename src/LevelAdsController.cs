@@ -129,14 +129,14 @@ public class LevelAdsController : MonoBehaviour
         {
             // Picks the heading quarter, shifted by 45 degrees so quarters are centred on the
             // axes; for example 100 degrees gives floor(55/90)=0.
-            float _angle = Mathf.Floor(_NormAngle(_rigidbody.rotation.eulerAngles.z - 45) / 90);
-            if (_angle != _quarterBanner)
+            float _quarter = Mathf.Floor(_NormAngle(_rigidbody.rotation.eulerAngles.z - 45) / 90);
+            if (_quarter != _quarterBanner)
             {
-                _quarterBanner = _angle;
+                _quarterBanner = _quarter;
                 HOTween.Kill(_trBanner);
                 // The banner turns only when the quarter changes, so it flips once per quadrant
                 // instead of spinning with the body.
-                HOTween.To(_trBanner, 1, new TweenParms().Prop("localRotation", Quaternion.Euler(new Vector3(0, 0, -_angle * 90 - 90))).Ease(EaseType.EaseInOutSine).AutoKill(true));
+                HOTween.To(_trBanner, 1, new TweenParms().Prop("localRotation", Quaternion.Euler(new Vector3(0, 0, -_quarter * 90 - 90))).Ease(EaseType.EaseInOutSine).AutoKill(true));
                 _icon.scale = _icon_scale;
                 HOTween.To(_icon, 0.5f, new TweenParms().Prop("scale", _icon_scale * 0.9f).Ease(EaseType.EaseInOutSine).Loops(2, LoopType.Yoyo).AutoKill(true));
             }
@@ -154,9 +154,9 @@ public class LevelAdsController : MonoBehaviour
             // The force is along the line from the focus to the last plate, and plates nearer the
             // tail get a bigger multiplier; the focus sweeps left and right, so the tail swings.
             Rigidbody2D _rigit = _tails[_tails.Count - 1];
-            Vector2 _pos = (_rigit.position - _focus.position.To2()).normalized * 5000 * Time.deltaTime * _tails.Count;
-            float _size = _tails.Count - _nDelay + 1;
-            _tails[_nDelay].AddForce(_pos * _size);
+            Vector2 _force = (_rigit.position - _focus.position.To2()).normalized * 5000 * Time.deltaTime * _tails.Count;
+            float _multiplier = _tails.Count - _nDelay + 1;
+            _tails[_nDelay].AddForce(_force * _multiplier);
         }
 
         // Turn rate is capped at 15 degrees per second, so the body arcs toward the target and
