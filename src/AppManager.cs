@@ -25,7 +25,7 @@ public class AppManager : MonoBehaviourExtension {
     /// OnCompleteShowLevelScreen starts it.
     /// </summary>
     void OnAwake() {
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Reference.Clear();
         Ref.level.Pause();
     }
