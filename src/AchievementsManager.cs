@@ -86,20 +86,20 @@ public class AchievementsManager : MonoBehaviourExtension
 
     public double StateCompleteAchievement(AchievementType type)
     {
-        double tmp = GetAchievement(type); 
+        double state = GetAchievement(type); 
 
         switch (type)
         {
             // Progress is a fraction of a target count: 15 of 30 no-bonus levels gives 0.5; flag
             // types are complete at any positive value.
-            case AchievementType.ALL_STAR_COLLECT: return tmp / Labels.starPerGame;
-            case AchievementType.COMPLETE_ALL_LEVEL: return tmp / Labels.levelMax;
-            case AchievementType.CUT_ALL_PIXELS: return tmp > 0 ? 1 : 0;
-            case AchievementType.FIND_SECRET: return tmp > 0 ? 1 : 0;
-            case AchievementType.BUY_ITEM: return tmp > 0 ? 1 : 0;
-            case AchievementType.LEVEL_NOT_USE_BONUS: return tmp / 30.0;
-            case AchievementType.LEVEL_WIN_WITHOUT_FAIL: return tmp / 20.0;  
-            case AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS: return tmp / 10.0;  
+            case AchievementType.ALL_STAR_COLLECT: return state / Labels.starPerGame;
+            case AchievementType.COMPLETE_ALL_LEVEL: return state / Labels.levelMax;
+            case AchievementType.CUT_ALL_PIXELS: return state > 0 ? 1 : 0;
+            case AchievementType.FIND_SECRET: return state > 0 ? 1 : 0;
+            case AchievementType.BUY_ITEM: return state > 0 ? 1 : 0;
+            case AchievementType.LEVEL_NOT_USE_BONUS: return state / 30.0;
+            case AchievementType.LEVEL_WIN_WITHOUT_FAIL: return state / 20.0;  
+            case AchievementType.RELOAD_LEVEL_WITHOUT_CUT_PIXELS: return state / 10.0;  
             default: return 0.0;
         }
     }
@@ -107,13 +107,13 @@ public class AchievementsManager : MonoBehaviourExtension
 
     private void _CompliteThis(AchievementType type)
     {
-        GameObject i = Instantiate(visualPrefab) as GameObject;
-        i.transform.parent = transform;
-        i.transform.localPosition = Vector3.zero;
+        GameObject notice = Instantiate(visualPrefab) as GameObject;
+        notice.transform.parent = transform;
+        notice.transform.localPosition = Vector3.zero;
 
         if (_visualAchievements.Count > 0) {
-            TextMesh[] texts = i.GetComponentsInChildren<TextMesh>();
-            tk2dSprite[] sprites = i.GetComponentsInChildren<tk2dSprite>();
+            TextMesh[] texts = notice.GetComponentsInChildren<TextMesh>();
+            tk2dSprite[] sprites = notice.GetComponentsInChildren<tk2dSprite>();
 
             // Each further visible notice draws 10 sorting steps higher so newer notices cover
             // older ones.
@@ -123,7 +123,7 @@ public class AchievementsManager : MonoBehaviourExtension
                 j.renderer.sortingOrder += _visualAchievements.Count * 10;
         }
 
-        Transform container = i.transform.FindChild("Container");
+        Transform container = notice.transform.FindChild("Container");
         container.localPosition = new Vector3(0, -SIZE_Y);
 
         // Example: with two notices already shown, the new one rises to 2 times 226 = 452.
@@ -141,8 +141,8 @@ public class AchievementsManager : MonoBehaviourExtension
 
         // The notice is listed after the hide is scheduled; the hide only acts if it is still
         // listed.
-        Invoke(_StartHide, i, TIME_SHOW_ACHIEVEMENT, false);
-        _visualAchievements.Add(i);
+        Invoke(_StartHide, notice, TIME_SHOW_ACHIEVEMENT, false);
+        _visualAchievements.Add(notice);
     }
 
 
