@@ -39,8 +39,8 @@ public class AchievementsManager : MonoBehaviourExtension
     public void DebugResetAll()
     {
         Array types = Enum.GetValues(typeof(AchievementType));
-        foreach (object i in types)
-            Ref.storage.SetCryptoInt(_GetAdress((AchievementType)((int)i)), 0);
+        foreach (object value in types)
+            Ref.storage.SetCryptoInt(_GetAdress((AchievementType)((int)value)), 0);
     }
 
 
