@@ -40,7 +40,7 @@ public class AchievementsManager : MonoBehaviourExtension
     {
         Array types = Enum.GetValues(typeof(AchievementType));
         foreach (object value in types)
-            Ref.storage.SetCryptoInt(_GetAdress((AchievementType)((int)value)), 0);
+            Ref.storage.SetCryptoInt(_GetAdress((AchievementType)value), 0);
     }
 
 
