@@ -54,8 +54,8 @@ public class ChartboostBanner : MonoBehaviour {
 				GridLevel.GridPixel pixel = Ref.gridLevel.GetPixelByGlobal(item.Touch.position);
 				
 				if(!pixel.isExists) {
-					var mList = Ref.gridLevel.GetNear(pixel.pos);
-					var count = mList.Sum(p => Ref.gridLevel.GetPixel(p).isExists?1:0);
+					var neighbours = Ref.gridLevel.GetNear(pixel.pos);
+					var count = neighbours.Sum(p => Ref.gridLevel.GetPixel(p).isExists?1:0);
 					if(count < 2) {
 						if(_inPlay != null) {
 							if(Ref.sound != null) {
