@@ -103,11 +103,11 @@ public class LevelAdsController : MonoBehaviour
             _point1.localPosition = _point1.localPosition.SetY(-_sprite.dimensions.y - 16);
             _form.localPosition += new Vector3(0, _point1.localPosition.y, 0);
 
-            HingeJoint2D _joint2 = _t.GetComponent<HingeJoint2D>();
+            HingeJoint2D _joint = _t.GetComponent<HingeJoint2D>();
             // The anchor and start offset are twice Point1's offset below the plate, so a plate of
             // height 40 sits 112 below its parent.
-            _joint2.anchor = new Vector3(0, _point1.localPosition.y * 2, 0);
-            _joint2.connectedBody = _rigit;
+            _joint.anchor = new Vector3(0, _point1.localPosition.y * 2, 0);
+            _joint.connectedBody = _rigit;
             _t.rigidbody2D.position = _rigit.position + new Vector2(0, _point1.localPosition.y * 2);
             _t.rigidbody2D.rotation = 180;
             _rigit = _t.rigidbody2D;
