@@ -16,19 +16,19 @@ public class GameCursor : MonoBehaviour
     this.transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition).SetZ(0f);
     if (Input.GetMouseButtonDown(0))
     {
-      tk2dSpriteAnimator component = this.GetComponentInChildren<tk2dSpriteAnimator>();
-      component.SetFrame(1);
+      tk2dSpriteAnimator animator = this.GetComponentInChildren<tk2dSpriteAnimator>();
+      animator.SetFrame(1);
       // While the button is held, frame 1 is shown 5 units lower than the released pose at (-9,
       // 60), which gives a pressed look.
-      component.transform.localPosition = new Vector3(-9f, 55f);
+      animator.transform.localPosition = new Vector3(-9f, 55f);
     }
     else
     {
       if (!Input.GetMouseButtonUp(0))
         return;
-      tk2dSpriteAnimator component2 = this.GetComponentInChildren<tk2dSpriteAnimator>();
-      component2.SetFrame(0);
-      component2.transform.localPosition = new Vector3(-9f, 60f);
+      tk2dSpriteAnimator animator = this.GetComponentInChildren<tk2dSpriteAnimator>();
+      animator.SetFrame(0);
+      animator.transform.localPosition = new Vector3(-9f, 60f);
     }
   }
 }
