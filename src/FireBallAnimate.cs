@@ -21,10 +21,10 @@ public class FireBallAnimate : MonoBehaviour
       this._transform[i].localPosition = new Vector3(0f, -32f, 0f);
       // Each flame rises from -32 to 32 and restarts; a 0.33 s stagger per index spreads the
       // flames over the 1 s cycle.
-      HOTween.To(this._transform[i], time, new TweenParms().Prop("localPosition", new Vector3(0f, 32f, 0f), false).Loops(-2, LoopType.Restart).Ease(EaseType.EaseInOutSine).Delay(0.33f * (float)i).AutoKill(true));
+      HOTween.To(this._transform[i], time, new TweenParms().Prop("localPosition", new Vector3(0f, 32f, 0f), false).Loops(-2, LoopType.Restart).Ease(EaseType.EaseInOutSine).Delay(0.33f * i).AutoKill(true));
       this._sprite[i].color = Color.white.SetA(0f);
       // Fading in over half the cycle and yoyoing means each flame fades in and out once per rise.
-      HOTween.To(this._sprite[i], time / 2f, new TweenParms().Prop("color", Color.white, false).Loops(-2, LoopType.Yoyo).Ease(EaseType.EaseInOutSine).Delay(0.33f * (float)i).AutoKill(true));
+      HOTween.To(this._sprite[i], time / 2f, new TweenParms().Prop("color", Color.white, false).Loops(-2, LoopType.Yoyo).Ease(EaseType.EaseInOutSine).Delay(0.33f * i).AutoKill(true));
     }
   }
 }
