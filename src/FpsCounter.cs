@@ -3,7 +3,7 @@ using System;
 
 public class FpsCounter : MonoBehaviour
 {
-	int _tempTime = 0;
+	int _lastTickCount = 0;
 	float _deltaTime = 0;
 	double _accum = 0;
 	uint _frames = 0;
@@ -18,20 +18,20 @@ public class FpsCounter : MonoBehaviour
 
 		_frames = 0;
 		_accum = 0.0f;
-		_tempTime = Environment.TickCount;
+		_lastTickCount = Environment.TickCount;
 	}
 	
 	protected void Update () 
 	{
 		try
 		{
-			_deltaTime = ((float)(Environment.TickCount - _tempTime)) / 1000.0f;    
+			_deltaTime = ((float)(Environment.TickCount - _lastTickCount)) / 1000.0f;    
 			_timeleft -= _deltaTime;
 			// Clamping to 1 ms keeps two updates in the same tick from dividing by zero, capping
 			// one sample at 1000.
 			_accum += 1 / Mathf.Clamp (_deltaTime, 0.001f, float.PositiveInfinity);
 			_frames++;  
-			_tempTime = Environment.TickCount;
+			_lastTickCount = Environment.TickCount;
 			if( _timeleft <= 0.0f ) 
 			{
 				// This is a mean of per-frame rates over about 0.3 s: ten 20 ms frames give 500 /
