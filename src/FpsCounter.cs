@@ -25,7 +25,7 @@ public class FpsCounter : MonoBehaviour
 	{
 		try
 		{
-			_deltaTime = ((float)(Environment.TickCount - _lastTickCount)) / 1000.0f;    
+			_deltaTime = (Environment.TickCount - _lastTickCount) / 1000.0f;    
 			_timeleft -= _deltaTime;
 			// Clamping to 1 ms keeps two updates in the same tick from dividing by zero, capping
 			// one sample at 1000.
