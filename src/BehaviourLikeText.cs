@@ -8,13 +8,13 @@ public class BehaviourLikeText : MonoBehaviour
 	private TextMesh _text;
 	private tk2dSprite _sprite;
 	private LevelManager _level;
-	private GameObject _gameObject;
+	private GameObject _spriteObject;
 	
 	private void Awake()
 	{
 		_text = transform.parent.GetComponent<TextMesh>();
 		_sprite = transform.GetChild(0).GetComponent<tk2dSprite>();
-		_gameObject = _sprite.gameObject;
+		_spriteObject = _sprite.gameObject;
 		_level = Ref.level;
 		// Runs once here so the badge state is right before the first frame.
 		Update();
@@ -28,11 +28,11 @@ public class BehaviourLikeText : MonoBehaviour
 		{
 			_sprite.color = _text.color;
 			
-			if (!_gameObject.activeSelf)
-				_gameObject.SetActive(true);
+			if (!_spriteObject.activeSelf)
+				_spriteObject.SetActive(true);
 		}
-		else if (_gameObject.activeSelf)
-			_gameObject.SetActive(false);
+		else if (_spriteObject.activeSelf)
+			_spriteObject.SetActive(false);
 		
 		// Không cho hiển thị luôn
 		_sprite.enabled = false;
