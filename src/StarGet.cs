@@ -96,19 +96,19 @@ public class StarGet : MonoBehaviourExtension
                 transform.GetChild(i).gameObject.SetActive(false);
             }
 
-            GameObject th0 = null;
+            GameObject typeChild = null;
             switch (value)
             {
                 case Star.StarType.MOVE:
-                    th0 = transform.FindChild("Move").gameObject;
+                    typeChild = transform.FindChild("Move").gameObject;
                     break;
                 case Star.StarType.STAND:
-                    th0 = transform.FindChild("Stand").gameObject;
+                    typeChild = transform.FindChild("Stand").gameObject;
                     break;
             }
 
-            th0.SetActive(true);
-            _sprite = th0.GetComponent<tk2dBaseSprite>();
+            typeChild.SetActive(true);
+            _sprite = typeChild.GetComponent<tk2dBaseSprite>();
         }
     }
 
