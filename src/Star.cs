@@ -63,15 +63,15 @@ public class Star : MonoBehaviourExtension
             case StarType.STAND:
                 // Standing stars are packed into a star block when one exists; otherwise, half the
                 // time, into a random block.
-                Enemy[] th0 = Enemy.enemyInsts.Where(p => p is QBlockEnemy && (p as QBlockEnemy).type == QBlockEnemy.Type.STAR).ToArray();
-                if (ClassExtension.NextFloat(Labels.randomUnit) > 0.5f || th0.Length > 0)
+                Enemy[] blocks = Enemy.enemyInsts.Where(p => p is QBlockEnemy && (p as QBlockEnemy).type == QBlockEnemy.Type.STAR).ToArray();
+                if (ClassExtension.NextFloat(Labels.randomUnit) > 0.5f || blocks.Length > 0)
                 {
-                    if (th0.Length == 0)
-                        th0 =
+                    if (blocks.Length == 0)
+                        blocks =
                             Enemy.enemyInsts.Where(p => p is QBlockEnemy && (p as QBlockEnemy).type == QBlockEnemy.Type.RANDOM).ToArray();
 
-                    if (th0.Length > 0)
-                        (th0[Random.Range(0, th0.Length)] as QBlockEnemy).PackStarToInside(this);
+                    if (blocks.Length > 0)
+                        (blocks[Random.Range(0, blocks.Length)] as QBlockEnemy).PackStarToInside(this);
                 }
                 break;
         }
