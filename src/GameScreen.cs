@@ -176,7 +176,7 @@ public class GameScreen : UIScreen
 		           .Prop("color", lSprite.color.ZeroA())
 		           .UpdateType(UpdateType.TimeScaleIndependentUpdate)
 		           .AutoKill(true)
-		           .OnComplete(x => Destroy(((object[])x.parms)[0] as GameObject), lSprite.gameObject));
+		           .OnComplete(x => Destroy(x.parms[0] as GameObject), lSprite.gameObject));
 	}
 #endregion
 
@@ -595,14 +595,14 @@ public class GameScreen : UIScreen
 	{		
 		// Same hundredths rule as the display: a bonus below 100 adds nothing. _SetScore skips the
 		// score setter, so no new bonus starts.
-		int lscoreBonus = ((int)((object [])tween.parms)[0]) / 100;
+		int lscoreBonus = ((int)tween.parms[0]) / 100;
 		
 		if(lscoreBonus >= 1)
 		{
 			_SetScore(score + lscoreBonus);
 		}
 		
-		Ref.pool.Despawn((((object[])tween.parms)[1] as Component).transform);
+		Ref.pool.Despawn((tween.parms[1] as Component).transform);
 		_scoreBonusToAdd--;
 	}
 
