@@ -229,8 +229,8 @@ public class FailSubScreen : UISubScreen
 
 		// The tween parameters are, in order, the transform and a direction of -1, 0 or 1, as
 		// passed in _ShowI.
-		Transform target = (tweener.parms as object[])[0] as Transform;
-		float directionFactor = (float)(tweener.parms as object[])[1];
+		Transform target = tweener.parms[0] as Transform;
+		float directionFactor = (float)tweener.parms[1];
 
 		Vector3 centerPosition = _screen.FindChild("CenterPoint").localPosition;
 		if(_isButton3)
@@ -252,7 +252,7 @@ public class FailSubScreen : UISubScreen
 	
 	private void _Step1_Complete(TweenEvent tweener)
 	{
-		Transform target = (tweener.parms as object[])[0] as Transform;
+		Transform target = tweener.parms[0] as Transform;
 		
 		// Each button bobs with a random period between 1 and 2 seconds, so the buttons drift out
 		// of step.
@@ -744,7 +744,7 @@ public class FailSubScreen : UISubScreen
 	{
 		_counterBackground--;
 		
-		Ref.pool.Despawn((e.parms as object[])[0] as Transform);
+		Ref.pool.Despawn(e.parms[0] as Transform);
 		
 		// Uses <= rather than == so the end call still runs if the counter has already gone past
 		// zero.
