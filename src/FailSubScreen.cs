@@ -556,7 +556,7 @@ public class FailSubScreen : UISubScreen
 					Transform lane1 = index3.FindChild("Down");
 					Transform lane2 = index3.FindChild("Up");
 					
-					Vector3 rightPosition = _screen.FindChild("LeftPoint").localPosition;
+					Vector3 leftPosition = _screen.FindChild("LeftPoint").localPosition;
 					Vector3 centerPosition = _screen.FindChild("CenterPoint").localPosition;
 					
 					Transform servant = index3.FindChild("Packman");
@@ -600,9 +600,8 @@ public class FailSubScreen : UISubScreen
 							}
 						}
 						
-						// Blocks are removed once they are 24 units past the LeftPoint x, even
-						// though the variable is named rightPosition.
-						if(t.localPosition.x < rightPosition.x - 24)
+						// Blocks are removed once they are 24 units past the LeftPoint x.
+						if(t.localPosition.x < leftPosition.x - 24)
 						{
 							GameObject.Destroy(t.gameObject);
 						}
