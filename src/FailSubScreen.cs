@@ -109,11 +109,11 @@ public class FailSubScreen : UISubScreen
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 				.OnComplete(_Step0_Complete, button3.transform, 1f)
 				.Ease(EaseType.EaseInCubic));
-			int count = Ref.level.currentLevel+1;
+			int nextLevel = Ref.level.currentLevel+1;
 			// The next level sits behind a star barrier that is not yet met. Only the lock variant
 			// is kept, and it shows stars earned against stars needed plus the unlock price.
 			if(Labels.IsEndBarrier(Ref.level.currentLevel) && !Labels.IsEndLocation(Ref.level.currentLevel) && 
-				Ref.storage.GetTotalStarOneToLevel(count) < Labels.GetBarrierNeedStar(count))
+				Ref.storage.GetTotalStarOneToLevel(nextLevel) < Labels.GetBarrierNeedStar(nextLevel))
 			{
 				button3.FindChild("Unlock2Button").gameObject.SetActive(false);
 				button3.FindChild("BuyMore2Button").gameObject.SetActive(false);
@@ -121,7 +121,7 @@ public class FailSubScreen : UISubScreen
 				Transform scoreCounter = button3.FindChild("Lock2Button/ScoreCounter");
 				
 				scoreCounter.FindChild("Text").GetComponent<TextMesh>().text =
-					Ref.storage.GetTotalStarOneToLevel(count) + "/" + Labels.GetBarrierNeedStar(count);
+					Ref.storage.GetTotalStarOneToLevel(nextLevel) + "/" + Labels.GetBarrierNeedStar(nextLevel);
 				
 				// Shifts the counter left by half its width so it sits centered.
 				scoreCounter.localPosition = scoreCounter.localPosition.SetX(-Utils.GetSpriteBound(scoreCounter).size.x / 2);
@@ -133,7 +133,7 @@ public class FailSubScreen : UISubScreen
 				_background.scale = _background.scale.SetY(28);
 				_background.transform.localPosition += new Vector3(0, -90, 0);
 			}
-			else if(Labels.IsLevelBuy(count))
+			else if(Labels.IsLevelBuy(nextLevel))
 			{
 				button3.FindChild("Lock2Button").gameObject.SetActive(false);
 				button3.FindChild("BuyMore2Button").gameObject.SetActive(false);
