@@ -822,13 +822,13 @@ public class FailSubScreen : UISubScreen
 				
 				for(int i = 0; i < 3; i++)
 				{
-					Transform tempBlock = (Instantiate(prefabBlock) as GameObject).transform;
-					tempBlock.parent = index3;
-					tempBlock.gameObject.name = "Block";
+					Transform extraBlock = (Instantiate(prefabBlock) as GameObject).transform;
+					extraBlock.parent = index3;
+					extraBlock.gameObject.name = "Block";
 					
 					// Three blocks go 96 units behind the life, at 0, 1/3 and 2/3 of the lane
 					// band, each raised by 28.
-					tempBlock.localPosition = new Vector3(rightPosition.x + 24 + 48 + 48, 
+					extraBlock.localPosition = new Vector3(rightPosition.x + 24 + 48 + 48, 
 						Mathf.Lerp(down, up, (float)i / 3) + 28, 0);
 				}
 			}
