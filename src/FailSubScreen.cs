@@ -667,7 +667,7 @@ public class FailSubScreen : UISubScreen
 		Vector3 center = _screen.FindChild("CenterPoint").position;
 		
 		// Travel distance large enough to carry everything past the longer side of the view.
-		float speedFrom = Mathf.Max(Ref.levelCamera.view.width, Ref.levelCamera.view.height) + 500; 
+		float flyDistance = Mathf.Max(Ref.levelCamera.view.width, Ref.levelCamera.view.height) + 500; 
 		
 		//fade play screen
 		Transform addScreen = _screen.FindChild("Animate3");
@@ -685,9 +685,9 @@ public class FailSubScreen : UISubScreen
 		foreach(Transform t in childs)
 		{
 			// Each element flies outward along its direction from the screen center to a distance
-			// of speedFrom. An element sitting exactly at the center normalizes to zero and goes
+			// of flyDistance. An element sitting exactly at the center normalizes to zero and goes
 			// to the origin instead.
-			Vector3 target = (t.position - center).normalized * speedFrom;
+			Vector3 target = (t.position - center).normalized * flyDistance;
 			
 			// Kills the idle yoyo loops and the entry tweens on this transform first, so they
 			// cannot fight the fly-out tween.
@@ -703,7 +703,7 @@ public class FailSubScreen : UISubScreen
 		Rect view = Ref.levelCamera.view;
 		float step = 128;
 
-		Vector3 targetPixel = new Vector3(0, -speedFrom - step, 0);
+		Vector3 targetPixel = new Vector3(0, -flyDistance - step, 0);
 		// Covers the camera view with a grid of 128-unit cells. For example, a 1024 x 768 view
 		// gives 8 columns and 6 rows, so 48 pixels are spawned.
 		for(int k = 0; k < (view.width / step); k++)
@@ -725,7 +725,7 @@ public class FailSubScreen : UISubScreen
 					.AutoKill(true)
 					.UpdateType(UpdateType.TimeScaleIndependentUpdate));
 				
-				// The move is relative, so every pixel drops by speedFrom + 128. Each row waits
+				// The move is relative, so every pixel drops by flyDistance + 128. Each row waits
 				// 0.1 s longer than the row below it, which makes the cover fall away in bands.
 				HOTween.To(go.transform, UnityEngine.Random.value + 1, new TweenParms().Prop("position", targetPixel, true)
 					.Delay(0.5f + (float)i / 10)
