@@ -274,28 +274,28 @@ public class FailSubScreen : UISubScreen
 		
 		for(int i = 0; i < count; i++)
 		{
-			GameObject p1 = Instantiate(pixel) as GameObject;
-			p1.transform.parent = parent;
-			p1.transform.localPosition = p + new Vector3(0, UnityEngine.Random.Range(-40, 40), 0);
+			GameObject particle = Instantiate(pixel) as GameObject;
+			particle.transform.parent = parent;
+			particle.transform.localPosition = p + new Vector3(0, UnityEngine.Random.Range(-40, 40), 0);
 			
 			// Each particle lives between 1.1 and 2.2 seconds, flies either up or down by 100 to
 			// 700, and is destroyed once faded out.
 			float delaytime = (UnityEngine.Random.value + 1) * 1.1f;
 			float dir = UnityEngine.Random.value > 0.5f ? 1 : -1;
 			
-			HOTween.To(p1.transform, delaytime, new TweenParms().Prop("localPosition", 
-					p1.transform.localPosition + new Vector3(UnityEngine.Random.Range(-50f, 50f), UnityEngine.Random.Range(100f, 700f) * dir, 0))
+			HOTween.To(particle.transform, delaytime, new TweenParms().Prop("localPosition", 
+					particle.transform.localPosition + new Vector3(UnityEngine.Random.Range(-50f, 50f), UnityEngine.Random.Range(100f, 700f) * dir, 0))
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 				.Ease(EaseType.EaseOutSine));
 			
-			tk2dBaseSprite s = p1.GetComponent<tk2dBaseSprite>();
+			tk2dBaseSprite s = particle.GetComponent<tk2dBaseSprite>();
 			s.color = color;
 			s.scale = Vector3.one * 2;
 			
 			HOTween.To(s, delaytime, new TweenParms().Prop("color", cl)
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 				.Ease(EaseType.EaseOutSine)
-				.OnComplete(() => Destroy(p1)));
+				.OnComplete(() => Destroy(particle)));
 		}
 	}
 
