@@ -11,7 +11,7 @@ public class WinSubScreen : UISubScreen {
 	/// Stars already saved for the current level before this win, in slots 0 to 2; slot 2 is the
 	/// score star and is set true once the counted score reaches the level's target.
 	/// </summary>
-	private bool[] _stars = new bool[3];
+	private bool[] _stars = new bool[LevelManager.STAR_MAX];
 	
 	public GameObject pixelScore;
 	public GameObject pixel;
@@ -73,7 +73,7 @@ public class WinSubScreen : UISubScreen {
 		
 		_container.gameObject.SetActive(true);
 		
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < LevelManager.STAR_MAX; i++) {
 			_stars[i] = Ref.storage.GetStar(Ref.level.currentLevel, i);
 		}
 		
@@ -123,7 +123,7 @@ public class WinSubScreen : UISubScreen {
 			
 			// StarCount for barrier
 			int newCountStars = 0;
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < LevelManager.STAR_MAX; i++) {
 				if (!_stars[i] && Ref.level.GetStar(i)) {
 					newCountStars += 1;
 				}
