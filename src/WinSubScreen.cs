@@ -89,19 +89,19 @@ public class WinSubScreen : UISubScreen {
 		
 		float posX = 80;
 		
-		Transform tr = _container.FindChild("NextButton");
-		Transform tr2 = _container.FindChild("BackMenu1Button");
-		Transform tr3 = _container.FindChild("RestartLevel1Button");
+		Transform trNextButton = _container.FindChild("NextButton");
+		Transform trBackMenuButton = _container.FindChild("BackMenu1Button");
+		Transform trRestartButton = _container.FindChild("RestartLevel1Button");
 		
-		Transform tr4 = _container.FindChild("AlignContainer");
-		Transform tr5 = _container.FindChild("AlignContainer2");
-		Transform tr6 = _container.FindChild("AlignContainer3");
+		Transform trAlignContainer = _container.FindChild("AlignContainer");
+		Transform trAlignContainer2 = _container.FindChild("AlignContainer2");
+		Transform trAlignContainer3 = _container.FindChild("AlignContainer3");
 		
 
-		_trLocalScoreCounter = tr5.FindChild("ScoreCounter");
+		_trLocalScoreCounter = trAlignContainer2.FindChild("ScoreCounter");
 		_localScoreText = _trLocalScoreCounter.FindChild("Text").GetComponent<TextMesh>();
 		
-		_trTotalScoreCounter = tr4.FindChild("TotalScoreCounter");
+		_trTotalScoreCounter = trAlignContainer.FindChild("TotalScoreCounter");
 		_totalScoreText = _trTotalScoreCounter.FindChild("Text").GetComponent<TextMesh>();
 
 		
@@ -114,10 +114,10 @@ public class WinSubScreen : UISubScreen {
 		if (AppManager.isCanLoadNextGame()) {
 			// Starts the button off to the lower right: pointDown + (320, -320), then it slides to
 			// 160 right of centre and 350 below it.
-			tr.transform.localPosition = pointDown + new Vector3(posX, -posX, 0) * 4f;
-			HOTween.To(tr.transform, time, new TweenParms()
+			trNextButton.transform.localPosition = pointDown + new Vector3(posX, -posX, 0) * 4f;
+			HOTween.To(trNextButton.transform, time, new TweenParms()
 				.Prop("localPosition", pointCenter + new Vector3(posX * 2, 0, 0) + new Vector3(0, -350, 0))
-				.OnComplete(_Step0_Complete, new object[] { tr.transform, 1f })
+				.OnComplete(_Step0_Complete, new object[] { trNextButton.transform, 1f })
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 				.Ease(EaseType.EaseInCubic));
 			
@@ -137,11 +137,11 @@ public class WinSubScreen : UISubScreen {
 				Ref.storage.GetTotalStarOneToLevel(needLevel) + newCountStars < Labels.GetBarrierNeedStar(needLevel) &&
 				Ref.storage.costUnlockLevelCompleteBarrier < Ref.level.currentLevel){
 				
-				tr.FindChild("Unlock1Button").gameObject.SetActive(false);
-				tr.FindChild("BuyMore1Button").gameObject.SetActive(false);
+				trNextButton.FindChild("Unlock1Button").gameObject.SetActive(false);
+				trNextButton.FindChild("BuyMore1Button").gameObject.SetActive(false);
 				
 				// ScoreCounter
-				Transform trScoreCounter = tr.FindChild("Lock1Button/ScoreCounter");
+				Transform trScoreCounter = trNextButton.FindChild("Lock1Button/ScoreCounter");
 				trScoreCounter.FindChild("Text").GetComponent<TextMesh>().text = 
 					Ref.storage.GetTotalStarOneToLevel(needLevel) + newCountStars + "/" + Labels.GetBarrierNeedStar(needLevel);
 				// Moves the counter left by half its sprite width so the "have/need" text stays
@@ -162,16 +162,16 @@ public class WinSubScreen : UISubScreen {
 				_background.transform.localPosition += new Vector3(0, -90, 0);
 			}
 			else if (Labels.IsLevelBuy(needLevel)) {
-				tr.FindChild("Lock1Button").gameObject.SetActive(false);
-				tr.FindChild("BuyMore1Button").gameObject.SetActive(false);
+				trNextButton.FindChild("Lock1Button").gameObject.SetActive(false);
+				trNextButton.FindChild("BuyMore1Button").gameObject.SetActive(false);
 			}
 			else {
-				tr.FindChild("Unlock1Button").gameObject.SetActive(false);
-				tr.FindChild("Lock1Button").gameObject.SetActive(false);
+				trNextButton.FindChild("Unlock1Button").gameObject.SetActive(false);
+				trNextButton.FindChild("Lock1Button").gameObject.SetActive(false);
 			}
 			_isButton3 = true;
 		} else {
-			tr.gameObject.SetActive(false);
+			trNextButton.gameObject.SetActive(false);
 		}
 		
 		
@@ -182,41 +182,41 @@ public class WinSubScreen : UISubScreen {
 		if (!AppManager.isCanLoadNextGame()) {
 			offset = new Vector3(posX, 0, 0);
 		}
-		tr2.transform.localPosition = pointDown + new Vector3(-posX, -posX, 0) * 4f + offset;
-		HOTween.To(tr2.transform, time, new TweenParms()
+		trBackMenuButton.transform.localPosition = pointDown + new Vector3(-posX, -posX, 0) * 4f + offset;
+		HOTween.To(trBackMenuButton.transform, time, new TweenParms()
 			.Prop("localPosition", pointCenter - new Vector3(posX * 2, 0, 0) + new Vector3(0, -350, 0) + offset)
-			.OnComplete(_Step0_Complete, new object[] { tr2.transform, -1f })
+			.OnComplete(_Step0_Complete, new object[] { trBackMenuButton.transform, -1f })
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseInCubic));
 		
 		// ------------ REPLAY --------------
-		tr3.transform.localPosition = pointDown + new Vector3(0, -posX, 0) * 4f + offset;
-		HOTween.To(tr3.transform, time, new TweenParms()
+		trRestartButton.transform.localPosition = pointDown + new Vector3(0, -posX, 0) * 4f + offset;
+		HOTween.To(trRestartButton.transform, time, new TweenParms()
 			.Prop("localPosition", pointCenter + new Vector3(0, 0, 0) + new Vector3(0, -350, 0) + offset)
-			.OnComplete(_Step0_Complete, new object[] { tr3.transform, 0f })
+			.OnComplete(_Step0_Complete, new object[] { trRestartButton.transform, 0f })
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseInCubic));
 			
 		// ------------------- AlignContainer ---------------
-		tr4.transform.localPosition = pointUp;
-		HOTween.To(tr4.transform, time/2, new TweenParms()
+		trAlignContainer.transform.localPosition = pointUp;
+		HOTween.To(trAlignContainer.transform, time/2, new TweenParms()
 			.Prop("localPosition", pointCenter + new Vector3(0, 0, 0) + new Vector3(0, -50, 0))
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseOutBack));
 		
 		// ------------ AlignContainer2 -------------
-		tr5.transform.localPosition = pointUp;
-		HOTween.To(tr5.transform, time * 0.7f, new TweenParms()
+		trAlignContainer2.transform.localPosition = pointUp;
+		HOTween.To(trAlignContainer2.transform, time * 0.7f, new TweenParms()
 			.Prop("localPosition", pointCenter + new Vector3(0, 0, 0) + new Vector3(0, 70, 0))
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseOutBack));
 		
 		// ------ AlignContainer3 --------------
-		tr6.localPosition = pointCenter + new Vector3(0, 110, 0);
+		trAlignContainer3.localPosition = pointCenter + new Vector3(0, 110, 0);
 		// Earned stars that were saved before appear at once; stars new in this run are revealed
 		// by the loop below.
-		tr6.FindChild("StarStand/Sprite").gameObject.SetActive(_stars[0]);
-		tr6.FindChild("StarMove/Sprite").gameObject.SetActive(_stars[1]);
+		trAlignContainer3.FindChild("StarStand/Sprite").gameObject.SetActive(_stars[0]);
+		trAlignContainer3.FindChild("StarMove/Sprite").gameObject.SetActive(_stars[1]);
 		if (_stars[2]) {
 			// A score star already saved shows a full progress bar, and localLevelScore then skips
 			// the bar and the star animation.
@@ -229,10 +229,10 @@ public class WinSubScreen : UISubScreen {
 			if (!_stars[i] && Ref.level.GetStar(i)) {
 				Transform item = null;
 				if (i == 0) {
-					item = tr6.FindChild("StarStand/Sprite");
+					item = trAlignContainer3.FindChild("StarStand/Sprite");
 				}
 				if (i == 1) {
-					item = tr6.FindChild("StarMove/Sprite");
+					item = trAlignContainer3.FindChild("StarMove/Sprite");
 				}
 				// A new star shrinks from 10x scale and fades in, delayed by time + i so the
 				// second lands one second after the first.
@@ -248,17 +248,17 @@ public class WinSubScreen : UISubScreen {
 			}
 		}
 		
-		HOTween.From(tr6.FindChild("StarStand"), time * 1f, new TweenParms()
+		HOTween.From(trAlignContainer3.FindChild("StarStand"), time * 1f, new TweenParms()
 			.Prop("position", _container.FindChild("UpPoint").position)
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseOutBack));
 		
-		HOTween.From(tr6.FindChild("StarMove"), time * 1f, new TweenParms()
+		HOTween.From(trAlignContainer3.FindChild("StarMove"), time * 1f, new TweenParms()
 			.Prop("position", _container.FindChild("UpPoint").position)
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseOutBack));
 		
-		HOTween.From(tr6.FindChild("StarScore"), time * 0.5f, new TweenParms()
+		HOTween.From(trAlignContainer3.FindChild("StarScore"), time * 0.5f, new TweenParms()
 			.Prop("position", _container.FindChild("UpPoint").position)
 			.UpdateType(UpdateType.TimeScaleIndependentUpdate)
 			.Ease(EaseType.EaseOutBack));
