@@ -343,10 +343,10 @@ public class WinSubScreen : UISubScreen {
 			
 			float time = (Random.value + 1) * 1.1f;
 			
-			float yAngle = Random.value > 0.5f ? 1 : -1;
+			float yDirection = Random.value > 0.5f ? 1 : -1;
 			
 			HOTween.To(target.transform, time, new TweenParms().Prop("localPosition", 
-				target.transform.localPosition + new Vector3(Random.Range(-50f, 50f), Random.Range(100f, 700f) * yAngle, 0))
+				target.transform.localPosition + new Vector3(Random.Range(-50f, 50f), Random.Range(100f, 700f) * yDirection, 0))
 				.UpdateType(UpdateType.TimeScaleIndependentUpdate).Ease(EaseType.EaseOutSine));
 			
 			tk2dBaseSprite s = target.GetComponent<tk2dBaseSprite>();
