@@ -96,13 +96,13 @@ public class ShopSubScreen : UISubScreen
 	public void		AddItemPromo(bool isDouble)
 	{
 		Rect			view = Ref.levelCamera.view;
-		bool			flag = _items.Count % 2 == 0;
+		bool			isLeftColumn = _items.Count % 2 == 0;
 		Transform		item = (Instantiate(itemShopPromo) as GameObject).transform;
 		item.parent = _scrollableArea.contentContainer.transform;
 		if (isDouble) {
 			// In two columns, even counts go to the left edge and odd counts to x = 5; the row is
 			// count / 2 using integer division, so items 2 and 3 share the second row.
-			item.localPosition = new Vector3(flag ? -view.width / 2 + HORIZONT_BORDER : 5, -(_items.Count / 2 + 1) * ELEMENT_HEIGHT - 5);
+			item.localPosition = new Vector3(isLeftColumn ? -view.width / 2 + HORIZONT_BORDER : 5, -(_items.Count / 2 + 1) * ELEMENT_HEIGHT - 5);
 		} else {
 			item.localPosition = new Vector3(-view.width / 2 + HORIZONT_BORDER, -(_items.Count + 1) * ELEMENT_HEIGHT - 5);
 		}
@@ -153,14 +153,14 @@ public class ShopSubScreen : UISubScreen
 	public void		AddItem(Labels.ShopItemDetail item, bool isDouble, bool isCrystal = false)
 	{
 		Rect			view = Ref.levelCamera.view;
-		bool			flag = _items.Count % 2 == 0;
+		bool			isLeftColumn = _items.Count % 2 == 0;
 		// Crystal packs are always drawn as purchasable, even if the store reports them bought, so
 		// they stay buyable again.
 		bool			isIAP = Ref.iap.IsBuyItem(item.id) && !isCrystal;
 		Transform		element = (Instantiate(isCrystal ? itemShopCrystal : itemShop) as GameObject).transform;
 		element.parent = _scrollableArea.contentContainer.transform;
 		if (isDouble) {
-			element.localPosition = new Vector3(flag ? -view.width / 2 + HORIZONT_BORDER : 5, -(_items.Count / 2 + 1) * ELEMENT_HEIGHT - 5);
+			element.localPosition = new Vector3(isLeftColumn ? -view.width / 2 + HORIZONT_BORDER : 5, -(_items.Count / 2 + 1) * ELEMENT_HEIGHT - 5);
 		} else {
 			element.localPosition = new Vector3(-view.width / 2 + HORIZONT_BORDER, -(_items.Count + 1) * ELEMENT_HEIGHT - 5);
 		}
