@@ -318,8 +318,8 @@ public class ShopSubScreen : UISubScreen
 
 	private void	_DestroyI(TweenEvent e)
 	{
-		GameObject	gameObject = ((object[])e.parms)[0] as GameObject;
-		GameObject.Destroy(gameObject);
+		GameObject	screenObject = ((object[])e.parms)[0] as GameObject;
+		GameObject.Destroy(screenObject);
 	}
 
 	protected override void	_OnButtonClick(string id)
