@@ -318,7 +318,7 @@ public class ShopSubScreen : UISubScreen
 
 	private void	_DestroyI(TweenEvent e)
 	{
-		GameObject	screenObject = ((object[])e.parms)[0] as GameObject;
+		GameObject	screenObject = e.parms[0] as GameObject;
 		GameObject.Destroy(screenObject);
 	}
 
