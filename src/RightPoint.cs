@@ -16,13 +16,13 @@ public class RightPoint : MonoBehaviourExtension {
     /// to 0.
     /// </summary>
     void OnScreenResize(MessageEvent e) {
-        Vector3 a = Camera.main.ScreenToWorldPoint(new Vector2(0, 0));
-        Vector3 b = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
+        Vector3 min = Camera.main.ScreenToWorldPoint(new Vector2(0, 0));
+        Vector3 max = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
         // Half of the view's width and height in world units. The x part moves the point from the
         // centre to the edge.
-        Vector3 c = (a - b).Abs() / 2;
-        transform.position = (a + b) / 2;
-        transform.position += new Vector3(c.x, 0, 0);
+        Vector3 halfSize = (min - max).Abs() / 2;
+        transform.position = (min + max) / 2;
+        transform.position += new Vector3(halfSize.x, 0, 0);
         transform.localPosition = transform.localPosition.ZeroZ();
     }
 
