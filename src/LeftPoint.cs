@@ -18,9 +18,9 @@ public class LeftPoint : MonoBehaviourExtension {
 		// screen edge.
 		Vector3 min = Camera.main.ScreenToWorldPoint(new Vector2(0,0));
 		Vector3 max = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));			
-		Vector3 appSize = (min - max).Abs() / 2;
+		Vector3 halfSize = (min - max).Abs() / 2;
 		transform.position = (min + max) / 2;
-		transform.position += new Vector3(-appSize.x, 0,0);
+		transform.position += new Vector3(-halfSize.x, 0,0);
 		// Local Z is zeroed so the anchor stays in the parent's plane.
 		transform.localPosition = transform.localPosition.ZeroZ();
 	}
