@@ -43,15 +43,15 @@ public class UISubScreen : MonoBehaviourExtension {
 			_screenForm = _screen.FindChild("Form");
 			_screenBackground = _screen.FindChild("Background");
 
-			Transform H = _screenForm.FindChild("Head");
-			_screenHead = H.GetComponent<TextMesh>();
+			Transform head = _screenForm.FindChild("Head");
+			_screenHead = head.GetComponent<TextMesh>();
 
 			// Runs before layout so subclasses can fill the title and buttons whose sizes the
 			// positions below depend on.
 			_InitScreen();
 
 			Vector3 headSize = _screenHead.Size();
-			float yPosition = H.localPosition.y - headSize.y;
+			float yPosition = head.localPosition.y - headSize.y;
 
 			Transform totalCrystaCounter = _screenForm.FindChild("TotalCrystalCounter");
 			if (totalCrystaCounter != null){
@@ -61,11 +61,11 @@ public class UISubScreen : MonoBehaviourExtension {
 				}
 
 				OnChangeCrystal(null);
-				Bounds size = totalCrystaCounter.GetSpriteBound();
-				totalCrystaCounter.localPosition = new Vector3(-size.size.x/2f, H.localPosition.y - headSize.y - 55);
+				Bounds counterBounds = totalCrystaCounter.GetSpriteBound();
+				totalCrystaCounter.localPosition = new Vector3(-counterBounds.size.x/2f, head.localPosition.y - headSize.y - 55);
 													// The buttons start below the coin counter instead
 													// of directly under the title.
-													yPosition = totalCrystaCounter.localPosition.y - size.size.y + 65f;
+													yPosition = totalCrystaCounter.localPosition.y - counterBounds.size.y + 65f;
 			}
 
 			Transform buttons = _screenForm.FindChild("Buttons");
