@@ -90,14 +90,14 @@ public class UILevelPlane : UnityEngine.MonoBehaviour {
 		tr.GetComponent<tk2dUIItem>().OnClickUIItem += _MenuScreenLevel_OnClick;
 		
 		// TEXT
-		int l = Labels.GetLevelInLocation(level);
+		int levelInLocation = Labels.GetLevelInLocation(level);
 		Transform tText = tr.FindChild("Text");
 		if (tText != null) {
 			TextMesh tLevelText = tText.GetComponent<TextMesh>(); 
-			tLevelText.text = l.ToString();
+			tLevelText.text = levelInLocation.ToString();
 			tLevelText.color = Color.black;
 			// One-digit numbers get a larger scale than longer ones.
-			tLevelText.transform.localScale = (l >= 0 && l <= 9 ? 2.3f : 1.7f) * Vector3.one;
+			tLevelText.transform.localScale = (levelInLocation >= 0 && levelInLocation <= 9 ? 2.3f : 1.7f) * Vector3.one;
 		}
 		
 		// SCORE
@@ -114,7 +114,7 @@ public class UILevelPlane : UnityEngine.MonoBehaviour {
 		}
 		
 		// FRONT
-		tr.FindChild("Frontground").GetComponent<tk2dBaseSprite>().color = Ref.menu.GetSpectorColor(l);
+		tr.FindChild("Frontground").GetComponent<tk2dBaseSprite>().color = Ref.menu.GetSpectorColor(levelInLocation);
 				
 		// STAR
 		tk2dBaseSprite[] stars = new tk2dBaseSprite[3];
