@@ -117,7 +117,7 @@ public class UILevelPlane : UnityEngine.MonoBehaviour {
 		tr.FindChild("Frontground").GetComponent<tk2dBaseSprite>().color = Ref.menu.GetSpectorColor(levelInLocation);
 				
 		// STAR
-		tk2dBaseSprite[] stars = new tk2dBaseSprite[3];
+		tk2dBaseSprite[] stars = new tk2dBaseSprite[LevelManager.STAR_MAX];
 		for (int i = 0; i < stars.Length; i++) {
 			Transform tStar = tr.FindChild("Star" + i);
 			if (tStar != null) {
@@ -153,7 +153,7 @@ public class UILevelPlane : UnityEngine.MonoBehaviour {
 			int k = 0;
 			for (int i = 0; i < stars.Length; i++) {
 				if (stars[i].gameObject.activeSelf) {
-					for (int j = k; j < 3; j++) {
+					for (int j = k; j < LevelManager.STAR_MAX; j++) {
 						if (Ref.storage.GetStar(level, j)) {
 							stars[i].color = STAR_COLORS[j];
 							k = j + 1;
