@@ -42,8 +42,7 @@ public class TutorialManager : MonoBehaviourExtension
 	/// </summary>
 	private void OnStart()
 	{
-		var trCamera = Ref.levelCamera;
-		var camview = trCamera.view;
+		var camview = Ref.levelCamera.view;
 		// Keeps the drag ends 64 units inside the view's edges.
 		var space = 64f;
 		var level = Labels.GetLevelDetail(Ref.level.currentLevel);
