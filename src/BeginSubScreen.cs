@@ -49,21 +49,21 @@ public class BeginSubScreen : UISubScreen {
 		// Formatted with two digits, so the loops below touch Number0 and Number1 and fill both
 		// entries of _numbers; a level number of 100 or more would give three characters and
 		// overrun the two-entry array.
-		string end = Labels.GetLevelInLocation(Ref.level.currentLevel).ToString("00");
+		string digits = Labels.GetLevelInLocation(Ref.level.currentLevel).ToString("00");
 		Color color = Ref.level.levelColor;
 
 		_background = transform.FindChild("Background").GetComponent<tk2dBaseSprite>();
 
-		for(int i = 0; i < end.Length; i++) {
+		for(int i = 0; i < digits.Length; i++) {
 			transform.FindChild("Number" + i + "/Front").GetComponent<tk2dBaseSprite>().color = color;
 		}
 
-		for(int i = 0; i < end.Length; i++) {
+		for(int i = 0; i < digits.Length; i++) {
 			_numbers[i] = transform.FindChild("Number" + i + "/Text").GetComponent<TextMesh>();
 		}
 
-		for(int i = 0; i < end.Length; i++) {
-			_numbers[i].text = end[i].ToString();
+		for(int i = 0; i < digits.Length; i++) {
+			_numbers[i].text = digits[i].ToString();
 		}
 
 		this.Get<tk2dSprite>("CenterPoint/LoadingIco/LoadingFront").color = color;
@@ -172,12 +172,12 @@ public class BeginSubScreen : UISubScreen {
 	void _Step0_Complete(TweenEvent tweener) {
 		float timeShow1 = 1.6f;
 		int index = (int)tweener.parms[0];
-		Transform prev = _numbers[index].transform.parent;
-		HOTween.To(prev, timeShow1, new TweenParms().Prop("localPosition", prev.localPosition - new Vector3(0, index == 0 ? -_size : _size)).UpdateType(UpdateType.TimeScaleIndependentUpdate).OnComplete(_Step1_Complete, index).Ease(EaseType.EaseOutCubic));
-		HOTween.To(prev, timeShow1, new TweenParms().Prop("localScale", Vector3.one * 0.8f).UpdateType(UpdateType.TimeScaleIndependentUpdate).Ease(EaseType.EaseOutCubic));
+		Transform tile = _numbers[index].transform.parent;
+		HOTween.To(tile, timeShow1, new TweenParms().Prop("localPosition", tile.localPosition - new Vector3(0, index == 0 ? -_size : _size)).UpdateType(UpdateType.TimeScaleIndependentUpdate).OnComplete(_Step1_Complete, index).Ease(EaseType.EaseOutCubic));
+		HOTween.To(tile, timeShow1, new TweenParms().Prop("localScale", Vector3.one * 0.8f).UpdateType(UpdateType.TimeScaleIndependentUpdate).Ease(EaseType.EaseOutCubic));
 
 		if(index == 0) {
-			_Emit(prev.position);
+			_Emit(tile.position);
 		}
 
 		Ref.sound.PlaySfx("LevelPlaneBoom", 0.5f);
@@ -242,7 +242,7 @@ public class BeginSubScreen : UISubScreen {
 		// Three or more bought lines show a picker; with two, the non-grey one is chosen
 		// automatically; with one, it is the only choice; with none, selectLine is left as is.
 		if(colorLines.Length >= 3) {
-			var colorLines_ = Ref.iap.GetColorLineIds();
+			var colorLineIds = Ref.iap.GetColorLineIds();
 
 			Transform root = transform.FindChild("RightPoint/SelectLine");
 			root.gameObject.SetActive(true);
@@ -253,7 +253,7 @@ public class BeginSubScreen : UISubScreen {
 
 			// Throws if Ref.level.selectLine has no id entry or no child with that name, so the
 			// current selection must always be one of the picker children.
-			var selectedType = colorLines_.First(p => p.Item2 == Ref.level.selectLine);
+			var selectedType = colorLineIds.First(p => p.Item2 == Ref.level.selectLine);
 			var selectedLine = selectLines.First(p => p.gameObject.name == selectedType.Item1);
 
 			int index = 0;
@@ -365,14 +365,14 @@ public class BeginSubScreen : UISubScreen {
 				reloadButton.localPosition = new Vector3(-Ref.levelCamera.view.width / 2 + 80, 80);
 				HOTween.From(reloadButton, 0.5f, new TweenParms().UpdateType(UpdateType.TimeScaleIndependentUpdate).Prop("localPosition", reloadButton.localPosition.SetX(reloadButton.localPosition.x - 300)).Ease(EaseType.EaseOutSine).Delay(0.2f).AutoKill(true));
 			} else {
-				Rect v = Ref.levelCamera.view;
-				Vector3 center = new Vector3(v.x + v.width / 2, v.y + v.height / 2);
+				Rect view = Ref.levelCamera.view;
+				Vector3 center = new Vector3(view.x + view.width / 2, view.y + view.height / 2);
 				// первое появление
 				playButton.position = center + new Vector3(-115, -250);
 				playButton.GetComponent<tk2dSprite>().scale = new UnityEngine.Vector3(3.2f, 3.2f, 1);
 				// Portrait Play button flies in from far lower-left, then _AnimPlayButton_State0
 				// moves it another 45 left.
-				HOTween.From(playButton, 1, new TweenParms().UpdateType(UpdateType.TimeScaleIndependentUpdate).Prop("position", playButton.position + new Vector3(-v.width / 2, -1000)).Ease(EaseType.EaseInSine).OnComplete(_AnimPlayButton_State0, playButton).Delay(0.2f).AutoKill(true));
+				HOTween.From(playButton, 1, new TweenParms().UpdateType(UpdateType.TimeScaleIndependentUpdate).Prop("position", playButton.position + new Vector3(-view.width / 2, -1000)).Ease(EaseType.EaseInSine).OnComplete(_AnimPlayButton_State0, playButton).Delay(0.2f).AutoKill(true));
 
 				if(!_IsAllOpenBonus()) {
 					// первое появление
@@ -413,8 +413,8 @@ public class BeginSubScreen : UISubScreen {
 	}
 
 	void _AnimPlayButton_State0(TweenEvent par) {
-		Rect vv = Ref.levelCamera.view;
-		Vector3 center = new Vector3(vv.x + vv.width / 2, vv.y + vv.height / 2);
+		Rect view = Ref.levelCamera.view;
+		Vector3 center = new Vector3(view.x + view.width / 2, view.y + view.height / 2);
 
 		Transform playButton = (par.parms[0] as Transform);
 		HOTween.To(playButton, 1, new TweenParms().UpdateType(UpdateType.TimeScaleIndependentUpdate).Prop("position", center + new Vector3(-160, -250)).Ease(EaseType.EaseOutCubic).AutoKill(true));
@@ -617,9 +617,9 @@ public class BeginSubScreen : UISubScreen {
 	}
 
 	public void OnSelectBonusButtonDown(tk2dUIItem button) {
-		string nextName = button.transform.parent.gameObject.name;
+		string slotName = button.transform.parent.gameObject.name;
 		// Slot object names end in "_Bonus"; removing the last six characters gives the id.
-		string id = nextName.Remove(nextName.Length - 6);
+		string id = slotName.Remove(slotName.Length - 6);
 		BonusVisual visualBonus = _visualBonus.First(p => p.id == id);
 
 		if(visualBonus.timeToRecharge <= 1) {
@@ -629,8 +629,8 @@ public class BeginSubScreen : UISubScreen {
 	}
 
 	public void OnSelectBonusButtoUp(tk2dUIItem button) {
-		string nextName = button.transform.parent.gameObject.name;
-		string id = nextName.Remove(nextName.Length - 6);
+		string slotName = button.transform.parent.gameObject.name;
+		string id = slotName.Remove(slotName.Length - 6);
 		BonusVisual visualBonus = _visualBonus.First(p => p.id == id);
 		if(visualBonus.timeToRecharge <= 1) {
 			GameObject backgroundDown = button.transform.parent.FindChild("BackgroundDown").gameObject;
@@ -639,8 +639,8 @@ public class BeginSubScreen : UISubScreen {
 	}
 
 	public void OnSelectBonusButtonClick(tk2dUIItem button) {
-		string nextName = button.transform.parent.gameObject.name;
-		string id = nextName.Remove(nextName.Length - 6);
+		string slotName = button.transform.parent.gameObject.name;
+		string id = slotName.Remove(slotName.Length - 6);
 		Transform tr = button.transform.parent;
 		BonusVisual visualBonus = _visualBonus.First(p => p.id == id);
 		// Only ready bonuses toggle; the slot rises 100 when selected and returns to BONUS_BORDER
