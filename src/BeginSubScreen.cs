@@ -26,7 +26,7 @@ public class BeginSubScreen : UISubScreen {
 	bool _isPlayPressed;
 	bool _isOpenBonus;
 	bool _isSingleMessageHide;
-	bool _isSingleMessageHide2;
+	bool _isSingleStartHide;
 	/// <summary>
 	/// Counts digit tiles that finished their settle step while bonuses are open; _Update waits for
 	/// 2 plus a Play press before moving both out.
@@ -213,8 +213,8 @@ public class BeginSubScreen : UISubScreen {
 		// Bonus hiding, colour-line hiding and the start-hide event must happen once even though
 		// _MoveOut runs per tile; _TryHideBonus applies bonuses, so a second run would apply them
 		// twice.
-		if(!_isSingleMessageHide2) {
-			_isSingleMessageHide2 = true;
+		if(!_isSingleStartHide) {
+			_isSingleStartHide = true;
 			_TryHideBonus();
 			_TryHideColorLines();
 			Ref.mess.Send(GameEvent.BEGIN_SCREEN_START_HIDE);
