@@ -226,7 +226,7 @@ public class MenuScreen : UIScreen
             this.Invoke(delegate
             {
                 this._TouchScreen(true);
-            }, 6f);
+            }, TIME_HEAD_SHOW);
         }
         else
         {
@@ -238,7 +238,7 @@ public class MenuScreen : UIScreen
             Ref.mess.Send(GameEvent.START_MENU);
         });
         // Starts the ad polling loop 2 seconds after the menu opens.
-        this.Invoke(new Action(this._AdsUpdate), 2f);
+        this.Invoke(new Action(this._AdsUpdate), TIME_REQUEST_ADS);
     }
 
     private void OnBuyLocation(MessageEvent e)
@@ -293,7 +293,7 @@ public class MenuScreen : UIScreen
                 // replaced by 1 so that every tile keeps a distinct spectrum offset and a nonzero
                 // fade speed in _SetBackgroundColor, where the absolute offset scales the lerp
                 // step.
-                int num = UnityEngine.Random.Range(-6, 6);
+                int num = UnityEngine.Random.Range(-RANGE_COLOR_BACKGROUND, RANGE_COLOR_BACKGROUND);
                 this._backgrounds[k, l] = new Tuple<tk2dBaseSprite, int>(component, (num != 0) ? num : 1);
                 int value = (!AppManager.isFirstStart && !this._isOpenLocation) ? LevelManager.staticCurrentLevel : (this._menu.GetSpectorColorMax() - LevelManager.staticCurrentLocation * 4);
                 component.color = this._menu.GetSpectorColor(value + this._backgrounds[k, l].Item2).SetA(0.3f);
@@ -508,16 +508,16 @@ public class MenuScreen : UIScreen
         {
             Transform transform2 = Ref.pool.Spawn(this.locationPlace.transform);
             transform2.parent = transform;
-            transform2.localPosition = new Vector3(((float)num) * 600f, 0f, 0f);
+            transform2.localPosition = new Vector3(((float)num) * LOCATION_PLACE_SPACE, 0f, 0f);
             transform2.localRotation = Quaternion.identity;
             UILocationPlane component = transform2.GetComponent<UILocationPlane>();
             component.nLocation = i;
             component.click += new System.Action<int>(this._MenuScreenLocation_OnClick);
             this._locationPlaces.Add(transform2);
-            HOTween.From(transform2, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(((float)(location - 1)) * 600f, -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
+            HOTween.From(transform2, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(((float)(location - 1)) * LOCATION_PLACE_SPACE, -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
             num++;
         }
-        this._scrollableArea.ContentLength = (float)(num - 1) * 600f;
+        this._scrollableArea.ContentLength = (float)(num - 1) * LOCATION_PLACE_SPACE;
         this._SetRoundLocation(this._GetLocation());
         this._OnLevelScroll(null);
     }
@@ -620,7 +620,7 @@ public class MenuScreen : UIScreen
                 GameObject prefab = (!flag3) ? this.levelPlaceLock : this.levelPlace;
                 Transform transform3 = Ref.pool.Spawn(prefab.transform);
                 transform3.parent = transform;
-                transform3.localPosition = new Vector3(((float)(i - 1)) * 320f, 0f, 0f);
+                transform3.localPosition = new Vector3(((float)(i - 1)) * LEVEL_PLACE_SPACE, 0f, 0f);
                 transform3.localRotation = Quaternion.identity;
                 this._levelPlaces.Add(transform3);
                 transform3.localScale = Vector3.one;
@@ -682,7 +682,7 @@ public class MenuScreen : UIScreen
                 HOTween.From(transform3, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(transform3.localPosition.x + UnityEngine.Random.Range(-320f, 320f), -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
             }
         }
-        this._scrollableArea.ContentLength = (float)(num2 - 1) * 320f;
+        this._scrollableArea.ContentLength = (float)(num2 - 1) * LEVEL_PLACE_SPACE;
         if (flag)
         {
             // When a location was picked, focus lands on the last plane, or on the one before it
@@ -739,12 +739,12 @@ public class MenuScreen : UIScreen
             if (this._isOpenLocation)
             {
                 int num2 = Mathf.RoundToInt(this._GetRoundLocation());
-                num = ((float)(num2 - 1)) * 600f / this._scrollableArea.ContentLength;
+                num = ((float)(num2 - 1)) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
             }
             else
             {
                 int num3 = Mathf.RoundToInt(this._GetRoundLevel());
-                num = ((float)(num3 - 1)) * 320f / this._scrollableArea.ContentLength;
+                num = ((float)(num3 - 1)) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
             }
             if (Mathf.Abs(this._scrollableArea.Value - num) > 0.001f && !HOTween.IsTweening(this._scrollableArea))
             {
@@ -759,7 +759,7 @@ public class MenuScreen : UIScreen
         }
         // Holding the sound button for more than 1 second shows the credits message once per
         // press.
-        if (this._isSoundPressed && Time.timeSinceLevelLoad - this._soundDownTime > 1f)
+        if (this._isSoundPressed && Time.timeSinceLevelLoad - this._soundDownTime > TIME_SOUND_PRESSED_CREDITS)
         {
             Reference.Get<MessageSubScreen>().Show("soundsContributed", null);
             this._isSoundPressed = false;
@@ -786,7 +786,7 @@ public class MenuScreen : UIScreen
         // being queued.
         if (!this._isShowAds && !this.IsInvoke(new System.Action(this._AdsUpdate)))
         {
-            this.Invoke(new System.Action(this._AdsUpdate), 2f);
+            this.Invoke(new System.Action(this._AdsUpdate), TIME_REQUEST_ADS);
         }
     }
 
@@ -916,27 +916,27 @@ public class MenuScreen : UIScreen
     {
         // Converts a 1-based location to the scroll area's normalized Value. With 5 locations,
         // ContentLength is 2400, so location 3 gives 1200 / 2400 = 0.5.
-        this._scrollableArea.Value = (float)(location - 1) * 600f / this._scrollableArea.ContentLength;
+        this._scrollableArea.Value = (float)(location - 1) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
     }
 
     private void _SetRoundLevel(int level)
     {
         // Same mapping for level planes spaced 320 apart. With 8 planes, ContentLength is 2240, so
         // level 4 gives 960 / 2240 ≈ 0.43.
-        this._scrollableArea.Value = (float)(level - 1) * 320f / this._scrollableArea.ContentLength;
+        this._scrollableArea.Value = (float)(level - 1) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
     }
 
     private float _GetRoundLevel()
     {
         // Inverse of _SetRoundLevel: the fractional 1-based level under the centre, clamped to
         // 0..levelComplete+1 so overscroll cannot index past the last plane shown.
-        return Mathf.Clamp(this._scrollableArea.Value * this._scrollableArea.ContentLength / 320f + 1f, 0f, (float)(Ref.storage.levelComplete + 1));
+        return Mathf.Clamp(this._scrollableArea.Value * this._scrollableArea.ContentLength / LEVEL_PLACE_SPACE + 1f, 0f, (float)(Ref.storage.levelComplete + 1));
     }
 
     private float _GetRoundLocation()
     {
         // Inverse of _SetRoundLocation, clamped to 0..locationMax+1.
-        return Mathf.Clamp(this._scrollableArea.Value * this._scrollableArea.ContentLength / 600f + 1f, 0f, (float)(Labels.locationMax + 1));
+        return Mathf.Clamp(this._scrollableArea.Value * this._scrollableArea.ContentLength / LOCATION_PLACE_SPACE + 1f, 0f, (float)(Labels.locationMax + 1));
     }
 
     private void _SetBackgroundColor(float level)
