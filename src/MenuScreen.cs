@@ -194,7 +194,7 @@ public class MenuScreen : UIScreen
         this._trTotalScore = this.transform.FindChild("AllState/UpPoint/TotalScoreCounter");
         TextMesh textMesh = this._trTotalScore.FindChild("Text").GetComponent<TextMesh>();
         textMesh.text = Ref.storage.totalScore.ToString("000000");
-        Vector3 a = textMesh.Size();
+        Vector3 scoreSize = textMesh.Size();
         Vector3 vector = textMesh.transform.localPosition;
         vector += new Vector3(141f, 0f, 0f);
         this._trTotalCrystal = this.transform.FindChild("AllState/UpPoint/TotalCrystalCounter");
@@ -203,18 +203,18 @@ public class MenuScreen : UIScreen
         // Centres the score-and-crystal pair. The score is shifted left by half its text width,
         // half the crystal icon width and a 50 gap. The crystal counter then sits 100 past the end
         // of the score text.
-        this._trTotalScore.transform.localPosition = this._trTotalScore.transform.localPosition.SetX(-a.x / 2f - Utils.GetSpriteBound(this._trTotalCrystal).size.x / 2f - 50f);
-        this._trTotalCrystal.localPosition = new Vector3(this._trTotalScore.localPosition.x + a.x + 100f, 200f, 0f);
+        this._trTotalScore.transform.localPosition = this._trTotalScore.transform.localPosition.SetX(-scoreSize.x / 2f - Utils.GetSpriteBound(this._trTotalCrystal).size.x / 2f - 50f);
+        this._trTotalCrystal.localPosition = new Vector3(this._trTotalScore.localPosition.x + scoreSize.x + 100f, 200f, 0f);
         this._CreateBackground();
         HOTween.From(this._trHead, 1f, new TweenParms().Prop("localPosition", new Vector3(0f, Mathf.Max(view.width, view.height) / 2f + 50f, 0f)).Ease(EaseType.EaseOutSine).Delay(0.5f).OnComplete(new TweenDelegate.TweenCallbackWParms(this._AnimCompleteHead), new object[] { this._trHead }));
         this._crystalButton = this.Get<tk2dUIItem>("AllState/DownLeftContainer/CrystalButton");
         this._backLevelButton = this.Get<tk2dUIItem>("AllState/DownLeftContainer/State1/BackButton");
         this._soundCheck = this.Get<tk2dUIToggleButton>("AllState/DownLeftContainer/State0/SoundCheck");
         this._soundCheck.IsOn = Ref.audioManager[AudioOption.GLOBAL].active;
-        Transform transform = this.transform.FindChild("AllState/DownRightContainer/State0");
-        this._shareSocialButton = transform.FindChild("ShareSocialButton").GetComponent<tk2dUIItem>();
-        this._leaderboardButton = transform.FindChild("LeaderboardButton").GetComponent<tk2dUIItem>();
-        this._achievementButton = transform.FindChild("AchievementButton").GetComponent<tk2dUIItem>();
+        Transform downRightButtons = this.transform.FindChild("AllState/DownRightContainer/State0");
+        this._shareSocialButton = downRightButtons.FindChild("ShareSocialButton").GetComponent<tk2dUIItem>();
+        this._leaderboardButton = downRightButtons.FindChild("LeaderboardButton").GetComponent<tk2dUIItem>();
+        this._achievementButton = downRightButtons.FindChild("AchievementButton").GetComponent<tk2dUIItem>();
         this._leaderboardButton.gameObject.SetActive(Labels.IsGooglePlayServices());
         this._achievementButton.gameObject.SetActive(Labels.IsGooglePlayServices());
         // On the very first launch the title holds for 6 seconds before moving to the location
@@ -256,11 +256,11 @@ public class MenuScreen : UIScreen
     {
         CenterPoint centerPoint = this.transform.FindChild("AllState/BackgroundAnim/CenterPoint").GetComponent<CenterPoint>();
         centerPoint.Refresh();
-        Vector3 b = centerPoint.transform.localPosition - this._size;
+        Vector3 flyFrom = centerPoint.transform.localPosition - this._size;
         Rect view = Ref.levelCamera.view;
         // Grid size is the number of tiles that fit the camera view plus 2 in each direction, to
         // cover the edges. A 1080-wide view with 60-unit tiles gives 20 columns.
-        IntVector2 a = new IntVector2(view.width / this._size.x + 2f, view.height / this._size.y + 2f);
+        IntVector2 gridSize = new IntVector2(view.width / this._size.x + 2f, view.height / this._size.y + 2f);
         SpawnPool pool = Ref.pool;
         Transform original = this.pixel.transform;
         // Any previous grid is stopped and returned to the pool before a new one is sized to the
@@ -271,35 +271,35 @@ public class MenuScreen : UIScreen
             {
                 for (int j = 0; j < this._backgrounds.GetLength(1); j++)
                 {
-                    Transform transform = this._backgrounds[i, j].Item1.transform;
-                    HOTween.Kill(transform);
-                    pool.Despawn(transform);
+                    Transform tile = this._backgrounds[i, j].Item1.transform;
+                    HOTween.Kill(tile);
+                    pool.Despawn(tile);
                 }
             }
         }
-        this._backgrounds = new Tuple<tk2dBaseSprite, int>[a.x, a.y];
+        this._backgrounds = new Tuple<tk2dBaseSprite, int>[gridSize.x, gridSize.y];
         for (int k = 0; k < this._backgrounds.GetLength(0); k++)
         {
             for (int l = 0; l < this._backgrounds.GetLength(1); l++)
             {
-                tk2dBaseSprite component = pool.Spawn(original).GetComponent<tk2dBaseSprite>();
-                Transform transform2 = component.transform;
-                transform2.parent = this._backgroundAnim;
+                tk2dBaseSprite sprite = pool.Spawn(original).GetComponent<tk2dBaseSprite>();
+                Transform tile = sprite.transform;
+                tile.parent = this._backgroundAnim;
                 // Tiles start 1.5 cells up and left of the grid origin and get up to one cell of
                 // random jitter, so the cover extends past the view edges.
-                transform2.localPosition = new Vector3((k - 1.5f + UnityEngine.Random.value) * this._size.x, (-l - 1.5f + UnityEngine.Random.value) * this._size.y, 0f);
-                component.scale = Vector3.one * this.scale;
+                tile.localPosition = new Vector3((k - 1.5f + UnityEngine.Random.value) * this._size.x, (-l - 1.5f + UnityEngine.Random.value) * this._size.y, 0f);
+                sprite.scale = Vector3.one * this.scale;
                 // Range on ints excludes the upper bound, so the offset falls in -6..5. Zero is
                 // replaced by 1 so that every tile keeps a distinct spectrum offset and a nonzero
                 // fade speed in _SetBackgroundColor, where the absolute offset scales the lerp
                 // step.
-                int num = UnityEngine.Random.Range(-RANGE_COLOR_BACKGROUND, RANGE_COLOR_BACKGROUND);
-                this._backgrounds[k, l] = new Tuple<tk2dBaseSprite, int>(component, (num != 0) ? num : 1);
-                int value = (!AppManager.isFirstStart && !this._isOpenLocation) ? LevelManager.staticCurrentLevel : (this._menu.GetSpectorColorMax() - LevelManager.staticCurrentLocation * 4);
-                component.color = this._menu.GetSpectorColor(value + this._backgrounds[k, l].Item2).SetA(0.3f);
+                int offset = UnityEngine.Random.Range(-RANGE_COLOR_BACKGROUND, RANGE_COLOR_BACKGROUND);
+                this._backgrounds[k, l] = new Tuple<tk2dBaseSprite, int>(sprite, (offset != 0) ? offset : 1);
+                int spectorIndex = (!AppManager.isFirstStart && !this._isOpenLocation) ? LevelManager.staticCurrentLevel : (this._menu.GetSpectorColorMax() - LevelManager.staticCurrentLocation * 4);
+                sprite.color = this._menu.GetSpectorColor(spectorIndex + this._backgrounds[k, l].Item2).SetA(0.3f);
                 // Each tile flies in from the centre point minus one tile size, then hands over to
                 // the endless bobbing in _AnimCompleteTr.
-                HOTween.From(transform2, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", b).Ease(EaseType.EaseOutBack).Delay(0.1f + UnityEngine.Random.value * 0.3f).OnComplete(new TweenDelegate.TweenCallbackWParms(this._AnimComplete), new object[] { transform2 }));
+                HOTween.From(tile, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", flyFrom).Ease(EaseType.EaseOutBack).Delay(0.1f + UnityEngine.Random.value * 0.3f).OnComplete(new TweenDelegate.TweenCallbackWParms(this._AnimComplete), new object[] { tile }));
             }
         }
     }
@@ -317,9 +317,9 @@ public class MenuScreen : UIScreen
 
     private void _AnimCompleteHead(TweenEvent tween)
     {
-        Transform transform = ((object[])tween.parms)[0] as Transform;
+        Transform head = ((object[])tween.parms)[0] as Transform;
         // The head bobs 20 units, forever, from wherever its entry tween ended.
-        HOTween.To(transform, 2f, new TweenParms().Prop("localPosition", transform.localPosition + new Vector3(0f, 20f, 0f)).Ease(EaseType.EaseInOutSine).OnComplete(new TweenDelegate.TweenCallbackWParms(this._AnimComplete), new object[0]).Loops(-1, LoopType.Yoyo));
+        HOTween.To(head, 2f, new TweenParms().Prop("localPosition", head.localPosition + new Vector3(0f, 20f, 0f)).Ease(EaseType.EaseInOutSine).OnComplete(new TweenDelegate.TweenCallbackWParms(this._AnimComplete), new object[0]).Loops(-1, LoopType.Yoyo));
     }
 
     private void OnBuyBarrier(MessageEvent e)
@@ -388,10 +388,10 @@ public class MenuScreen : UIScreen
             {
                 for (int j = 0; j < this._backgrounds.GetLength(1); j++)
                 {
-                    Transform transform = this._backgrounds[i, j].Item1.transform;
-                    transform.localPosition = new Vector3((i - 1.5f + UnityEngine.Random.value) * this._size.x, (-j - 1.5f + UnityEngine.Random.value) * this._size.y, 0f);
-                    HOTween.Kill(transform);
-                    this._AnimCompleteTr(transform);
+                    Transform tile = this._backgrounds[i, j].Item1.transform;
+                    tile.localPosition = new Vector3((i - 1.5f + UnityEngine.Random.value) * this._size.x, (-j - 1.5f + UnityEngine.Random.value) * this._size.y, 0f);
+                    HOTween.Kill(tile);
+                    this._AnimCompleteTr(tile);
                 }
             }
         }
@@ -401,10 +401,10 @@ public class MenuScreen : UIScreen
             {
                 for (int l = 0; l < this._backgrounds.GetLength(1); l++)
                 {
-                    Transform transform2 = this._backgrounds[k, l].Item1.transform;
-                    transform2.localPosition = new Vector3((l - 1.5f + UnityEngine.Random.value) * this._size.y, (-k - 1.5f + UnityEngine.Random.value) * this._size.x, 0f);
-                    HOTween.Kill(transform2);
-                    this._AnimCompleteTr(transform2);
+                    Transform tile = this._backgrounds[k, l].Item1.transform;
+                    tile.localPosition = new Vector3((l - 1.5f + UnityEngine.Random.value) * this._size.y, (-k - 1.5f + UnityEngine.Random.value) * this._size.x, 0f);
+                    HOTween.Kill(tile);
+                    this._AnimCompleteTr(tile);
                 }
             }
         }
@@ -443,19 +443,19 @@ public class MenuScreen : UIScreen
 
     private void _SetStateButton(bool isShow)
     {
-        float num = 415f;
+        float shift = 415f;
         // Sound goes up when locations show and down when levels show. The back button does the
         // opposite, so only one of them is on screen. The other buttons always go to -300 + 415 =
         // 115.
-        float num2 = -300f + ((!isShow) ? (-num) : num);
-        float num3 = -300f + ((!isShow) ? num : (-num));
-        float num4 = -300f + num;
-        HOTween.To(this._soundCheck.transform, 1f, new TweenParms().Prop("localPosition", this._soundCheck.transform.localPosition.SetY(0f) + new Vector3(0f, num2, 0f)).Ease(EaseType.EaseOutBack).Delay(0.4f));
-        HOTween.To(this._shareSocialButton.transform, 1f, new TweenParms().Prop("localPosition", this._shareSocialButton.transform.localPosition.SetY(0f) + new Vector3(0f, num4, 0f)).Ease(EaseType.EaseOutBack).Delay(0.8f));
-        HOTween.To(this._leaderboardButton.transform, 1f, new TweenParms().Prop("localPosition", this._leaderboardButton.transform.localPosition.SetY(0f) + new Vector3(0f, num4, 0f)).Ease(EaseType.EaseOutBack).Delay(0.7f));
-        HOTween.To(this._achievementButton.transform, 1f, new TweenParms().Prop("localPosition", this._achievementButton.transform.localPosition.SetY(0f) + new Vector3(0f, num4, 0f)).Ease(EaseType.EaseOutBack).Delay(0.6f));
-        HOTween.To(this._crystalButton.transform, 1f, new TweenParms().Prop("localPosition", this._crystalButton.transform.localPosition.SetY(0f) + new Vector3(0f, num4, 0f)).Ease(EaseType.EaseOutBack).Delay(0.6f));
-        HOTween.To(this._backLevelButton.transform, 1f, new TweenParms().Prop("localPosition", this._backLevelButton.transform.localPosition.SetY(0f) + new Vector3(0f, num3, 0f)).Ease(EaseType.EaseOutBack).Delay(0.4f));
+        float soundY = -300f + ((!isShow) ? (-shift) : shift);
+        float backY = -300f + ((!isShow) ? shift : (-shift));
+        float buttonsY = -300f + shift;
+        HOTween.To(this._soundCheck.transform, 1f, new TweenParms().Prop("localPosition", this._soundCheck.transform.localPosition.SetY(0f) + new Vector3(0f, soundY, 0f)).Ease(EaseType.EaseOutBack).Delay(0.4f));
+        HOTween.To(this._shareSocialButton.transform, 1f, new TweenParms().Prop("localPosition", this._shareSocialButton.transform.localPosition.SetY(0f) + new Vector3(0f, buttonsY, 0f)).Ease(EaseType.EaseOutBack).Delay(0.8f));
+        HOTween.To(this._leaderboardButton.transform, 1f, new TweenParms().Prop("localPosition", this._leaderboardButton.transform.localPosition.SetY(0f) + new Vector3(0f, buttonsY, 0f)).Ease(EaseType.EaseOutBack).Delay(0.7f));
+        HOTween.To(this._achievementButton.transform, 1f, new TweenParms().Prop("localPosition", this._achievementButton.transform.localPosition.SetY(0f) + new Vector3(0f, buttonsY, 0f)).Ease(EaseType.EaseOutBack).Delay(0.6f));
+        HOTween.To(this._crystalButton.transform, 1f, new TweenParms().Prop("localPosition", this._crystalButton.transform.localPosition.SetY(0f) + new Vector3(0f, buttonsY, 0f)).Ease(EaseType.EaseOutBack).Delay(0.6f));
+        HOTween.To(this._backLevelButton.transform, 1f, new TweenParms().Prop("localPosition", this._backLevelButton.transform.localPosition.SetY(0f) + new Vector3(0f, backY, 0f)).Ease(EaseType.EaseOutBack).Delay(0.4f));
     }
 
     public void OnCoinButtonClick(tk2dUIItem button)
@@ -472,10 +472,10 @@ public class MenuScreen : UIScreen
         {
             if (this._isTouchScreen)
             {
-                UISubScreen[] source = Reference.Gets<UISubScreen>();
+                UISubScreen[] subScreens = Reference.Gets<UISubScreen>();
                 // Back is ignored while any sub-screen is open. From levels it returns to
                 // locations, and from locations it offers to quit.
-                if (!source.Any((UISubScreen p) => p.isShow))
+                if (!subScreens.Any((UISubScreen p) => p.isShow))
                 {
                     if (!this._isOpenLocation)
                     {
@@ -499,25 +499,25 @@ public class MenuScreen : UIScreen
     {
         this._SetStateButton(true);
         this._isOpenLocation = true;
-        Transform transform = this.Get("AllState/CenterPoint/LevelContainer/ScrollContainer").transform;
+        Transform scrollContainer = this.Get("AllState/CenterPoint/LevelContainer/ScrollContainer").transform;
         Rect view = Ref.levelCamera.view;
         float height = view.height;
-        int num = 0;
+        int count = 0;
         int location = this._GetLocation();
         for (int i = 1; i <= Labels.locationMax; i++)
         {
-            Transform transform2 = Ref.pool.Spawn(this.locationPlace.transform);
-            transform2.parent = transform;
-            transform2.localPosition = new Vector3(((float)num) * LOCATION_PLACE_SPACE, 0f, 0f);
-            transform2.localRotation = Quaternion.identity;
-            UILocationPlane component = transform2.GetComponent<UILocationPlane>();
-            component.nLocation = i;
-            component.click += new System.Action<int>(this._MenuScreenLocation_OnClick);
-            this._locationPlaces.Add(transform2);
-            HOTween.From(transform2, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(((float)(location - 1)) * LOCATION_PLACE_SPACE, -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
-            num++;
+            Transform plane = Ref.pool.Spawn(this.locationPlace.transform);
+            plane.parent = scrollContainer;
+            plane.localPosition = new Vector3(((float)count) * LOCATION_PLACE_SPACE, 0f, 0f);
+            plane.localRotation = Quaternion.identity;
+            UILocationPlane locationPlane = plane.GetComponent<UILocationPlane>();
+            locationPlane.nLocation = i;
+            locationPlane.click += new System.Action<int>(this._MenuScreenLocation_OnClick);
+            this._locationPlaces.Add(plane);
+            HOTween.From(plane, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(((float)(location - 1)) * LOCATION_PLACE_SPACE, -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
+            count++;
         }
-        this._scrollableArea.ContentLength = (float)(num - 1) * LOCATION_PLACE_SPACE;
+        this._scrollableArea.ContentLength = (float)(count - 1) * LOCATION_PLACE_SPACE;
         this._SetRoundLocation(this._GetLocation());
         this._OnLevelScroll(null);
     }
