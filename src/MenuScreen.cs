@@ -540,23 +540,23 @@ public class MenuScreen : UIScreen
             {
                 HOTween.Kill(current);
                 current.parent = parent;
-                tk2dSprite[] componentsInChildren = current.GetComponentsInChildren<tk2dSprite>();
-                TextMesh[] componentsInChildren2 = current.GetComponentsInChildren<TextMesh>();
+                tk2dSprite[] sprites = current.GetComponentsInChildren<tk2dSprite>();
+                TextMesh[] texts = current.GetComponentsInChildren<TextMesh>();
                 HOTween.To(current, 0.4f, new TweenParms().Prop("localScale", Vector3.one * 0.4f).OnComplete(delegate(TweenEvent x)
                 {
                     Ref.pool.Despawn(((object[])x.parms)[0] as Transform);
                 }, new object[] { current }).Ease(EaseType.EaseInSine));
-                tk2dSprite[] array = componentsInChildren;
+                tk2dSprite[] array = sprites;
                 for (int i = 0; i < array.Length; i++)
                 {
-                    tk2dSprite target = array[i];
-                    HOTween.To(target, (UnityEngine.Random.value + 1f) * 0.2f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
+                    tk2dSprite sprite = array[i];
+                    HOTween.To(sprite, (UnityEngine.Random.value + 1f) * 0.2f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
                 }
-                TextMesh[] array2 = componentsInChildren2;
+                TextMesh[] array2 = texts;
                 for (int j = 0; j < array2.Length; j++)
                 {
-                    TextMesh target2 = array2[j];
-                    HOTween.To(target2, (UnityEngine.Random.value + 1f) * 0.2f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
+                    TextMesh text = array2[j];
+                    HOTween.To(text, (UnityEngine.Random.value + 1f) * 0.2f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
                 }
             }
             else
@@ -578,13 +578,13 @@ public class MenuScreen : UIScreen
     {
         // Resets the ad flag so the newly built locked plane can receive an ad.
         this._isShowAds = false;
-        bool flag = false;
+        bool isLocationPicked = false;
         if (location != -1)
         {
             // Picking a location focuses its last level, but never past the last completed level,
             // and never below 1.
             LevelManager.staticCurrentLevel = Mathf.Clamp(location * Labels.levelPerLocation, 1, Ref.storage.levelComplete);
-            flag = true;
+            isLocationPicked = true;
         }
         else
         {
@@ -592,102 +592,102 @@ public class MenuScreen : UIScreen
         }
         this._SetStateButton(false);
         this._isOpenLocation = false;
-        Transform transform = this.Get("AllState/CenterPoint/LevelContainer/ScrollContainer").transform;
+        Transform scrollContainer = this.Get("AllState/CenterPoint/LevelContainer/ScrollContainer").transform;
         int levelComplete = Ref.storage.levelComplete;
         Rect view = Ref.levelCamera.view;
         float height = view.height;
-        int num = (location - 1) * Labels.levelPerLocation;
+        int levelsBefore = (location - 1) * Labels.levelPerLocation;
         // Planes shown in a location are the completed levels plus one locked level, capped at
         // levelPerLocation. With 20 per location, location 2 and levelComplete 27: first = 20,
         // count = min(28 - 20, 20) = 8, so levels 21..28 are shown and 28 is locked.
-        int num2 = Mathf.Min(levelComplete + 1 - num, Labels.levelPerLocation);
-        bool flag2 = false;
+        int count = Mathf.Min(levelComplete + 1 - levelsBefore, Labels.levelPerLocation);
+        bool hasLockedPlane = false;
         // Location 1 also gets the secret-achievement plane, placed one view width left of the
         // first level.
         if (location == 1)
         {
-            Transform transform2 = Ref.pool.Spawn(this.levelSecretAchievement.transform);
-            transform2.parent = transform;
-            transform2.localPosition = new Vector3(-Ref.levelCamera.view.width, 0f, 0f);
-            transform2.localRotation = Quaternion.identity;
-            this._secretPlaneInst = transform2;
+            Transform secretPlane = Ref.pool.Spawn(this.levelSecretAchievement.transform);
+            secretPlane.parent = scrollContainer;
+            secretPlane.localPosition = new Vector3(-Ref.levelCamera.view.width, 0f, 0f);
+            secretPlane.localRotation = Quaternion.identity;
+            this._secretPlaneInst = secretPlane;
         }
-        for (int i = 1; i <= num2; i++)
+        for (int i = 1; i <= count; i++)
         {
-            if (i + num <= Labels.levelMax)
+            if (i + levelsBefore <= Labels.levelMax)
             {
-                bool flag3 = i + num <= levelComplete;
-                GameObject prefab = (!flag3) ? this.levelPlaceLock : this.levelPlace;
-                Transform transform3 = Ref.pool.Spawn(prefab.transform);
-                transform3.parent = transform;
-                transform3.localPosition = new Vector3(((float)(i - 1)) * LEVEL_PLACE_SPACE, 0f, 0f);
-                transform3.localRotation = Quaternion.identity;
-                this._levelPlaces.Add(transform3);
-                transform3.localScale = Vector3.one;
-                if (flag3)
+                bool isCompleted = i + levelsBefore <= levelComplete;
+                GameObject prefab = (!isCompleted) ? this.levelPlaceLock : this.levelPlace;
+                Transform plane = Ref.pool.Spawn(prefab.transform);
+                plane.parent = scrollContainer;
+                plane.localPosition = new Vector3(((float)(i - 1)) * LEVEL_PLACE_SPACE, 0f, 0f);
+                plane.localRotation = Quaternion.identity;
+                this._levelPlaces.Add(plane);
+                plane.localScale = Vector3.one;
+                if (isCompleted)
                 {
-                    UILevelPlane component = transform3.GetComponent<UILevelPlane>();
-                    if (component != null)
+                    UILevelPlane levelPlane = plane.GetComponent<UILevelPlane>();
+                    if (levelPlane != null)
                     {
-                        component.level = i + num;
-                        component.click += new System.Action<int>(this._MenuScreenLevel_OnClick);
+                        levelPlane.level = i + levelsBefore;
+                        levelPlane.click += new System.Action<int>(this._MenuScreenLevel_OnClick);
                     }
                 }
                 else
                 {
-                    tk2dSprite[] array = transform3.GetComponentsInChildren<tk2dSprite>();
-                    TextMesh[] array2 = transform3.GetComponentsInChildren<TextMesh>();
-                    tk2dSprite[] array3 = array;
+                    tk2dSprite[] sprites = plane.GetComponentsInChildren<tk2dSprite>();
+                    TextMesh[] texts = plane.GetComponentsInChildren<TextMesh>();
+                    tk2dSprite[] array3 = sprites;
                     for (int j = 0; j < array3.Length; j++)
                     {
-                        tk2dSprite tk2dSprite = array3[j];
-                        tk2dSprite.color = Color.white;
+                        tk2dSprite sprite = array3[j];
+                        sprite.color = Color.white;
                     }
-                    TextMesh[] array4 = array2;
+                    TextMesh[] array4 = texts;
                     for (int k = 0; k < array4.Length; k++)
                     {
                         TextMesh textMesh = array4[k];
                         textMesh.color = Color.white;
                     }
-                    Transform transform4 = transform3.FindChild("Container");
-                    flag2 = true;
+                    Transform container = plane.FindChild("Container");
+                    hasLockedPlane = true;
                     // A locked plane becomes a star barrier only when the previous in-location
                     // index ends a barrier, the level is not already open, and it is not the level
                     // right after the pending barrier-purchase mark. Otherwise it shows the plain
                     // lock, which can later host the ad.
-                    if (Labels.IsEndBarrier(i - 1) && !Labels.IsLevelOpen(i + num, 0) && i + num != Ref.storage.costUnlockLevelCompleteBarrier + 1)
+                    if (Labels.IsEndBarrier(i - 1) && !Labels.IsLevelOpen(i + levelsBefore, 0) && i + levelsBefore != Ref.storage.costUnlockLevelCompleteBarrier + 1)
                     {
-                        transform4.FindChild("Lock").gameObject.SetActive(false);
-                        transform4.FindChild("LockStar").gameObject.SetActive(true);
-                        Transform transform5 = transform4.FindChild("LockStar/ScoreCounter");
-                        transform5.FindChild("Text").GetComponent<TextMesh>().text = Ref.storage.GetTotalStarOneToLevel(i + num).ToString() + "/" + Labels.GetBarrierNeedStar(i + num);
-                        transform5.localPosition = transform5.localPosition.SetX(-Utils.GetSpriteBound(transform5).size.x / 2f);
-                        TextMesh component2 = transform5.FindChild("CrystalCounter/Text").GetComponent<TextMesh>();
-                        component2.text = Labels.ITEM_COST_UNLOCK_BARRIER.ToString();
+                        container.FindChild("Lock").gameObject.SetActive(false);
+                        container.FindChild("LockStar").gameObject.SetActive(true);
+                        Transform starCounter = container.FindChild("LockStar/ScoreCounter");
+                        starCounter.FindChild("Text").GetComponent<TextMesh>().text = Ref.storage.GetTotalStarOneToLevel(i + levelsBefore).ToString() + "/" + Labels.GetBarrierNeedStar(i + levelsBefore);
+                        starCounter.localPosition = starCounter.localPosition.SetX(-Utils.GetSpriteBound(starCounter).size.x / 2f);
+                        TextMesh costText = starCounter.FindChild("CrystalCounter/Text").GetComponent<TextMesh>();
+                        costText.text = Labels.ITEM_COST_UNLOCK_BARRIER.ToString();
                         this._SetLevelPortail();
                         // A pooled plane may already hold the handler, so it is taken off first.
-                        transform3.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem -= new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
-                        transform3.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem += new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
+                        plane.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem -= new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
+                        plane.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem += new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
                     }
                     else
                     {
-                        transform4.FindChild("Lock").gameObject.SetActive(true);
-                        transform4.FindChild("LockStar").gameObject.SetActive(false);
-                        transform4.FindChild("Lock/WithoutAd/Frontground").GetComponent<tk2dBaseSprite>().color = this._menu.GetSpectorColor(i);
+                        container.FindChild("Lock").gameObject.SetActive(true);
+                        container.FindChild("LockStar").gameObject.SetActive(false);
+                        container.FindChild("Lock/WithoutAd/Frontground").GetComponent<tk2dBaseSprite>().color = this._menu.GetSpectorColor(i);
                         // Remembers the plain-lock plane so _AdsUpdate can swap its artwork for an
                         // in-play ad. It is the last locked plane built.
-                        this._levelLastLock = transform4;
+                        this._levelLastLock = container;
                     }
                 }
-                HOTween.From(transform3, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(transform3.localPosition.x + UnityEngine.Random.Range(-320f, 320f), -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
+                HOTween.From(plane, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(plane.localPosition.x + UnityEngine.Random.Range(-320f, 320f), -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
             }
         }
-        this._scrollableArea.ContentLength = (float)(num2 - 1) * LEVEL_PLACE_SPACE;
-        if (flag)
+        this._scrollableArea.ContentLength = (float)(count - 1) * LEVEL_PLACE_SPACE;
+        if (isLocationPicked)
         {
             // When a location was picked, focus lands on the last plane, or on the one before it
             // if that last plane is locked.
-            int new_level = (!flag2) ? num2 : (num2 - 1);
+            int new_level = (!hasLockedPlane) ? count : (count - 1);
             this._SetRoundLevel(new_level);
         }
         else
@@ -704,13 +704,13 @@ public class MenuScreen : UIScreen
     {
         if (!this._isOpenLocation && this._levelPlaces != null && this._levelPlaces.Count > 0)
         {
-            Transform transform = _levelPlaces.Last<Transform>().FindChild("Container/LockStar");
-            if (transform != null)
+            Transform lockStar = _levelPlaces.Last<Transform>().FindChild("Container/LockStar");
+            if (lockStar != null)
             {
-                Transform transform2 = transform.FindChild("ScoreCounter");
+                Transform scoreCounter = lockStar.FindChild("ScoreCounter");
                 bool isLandscape = Reference.Get<PortailScreen>().isLandscape;
-                transform.FindChild("Background").localScale = ((!isLandscape) ? Vector3.one : (Vector3.one * 0.7f));
-                transform2.localPosition = ((!isLandscape) ? transform2.localPosition.SetY(-310f) : transform2.localPosition.SetY(-230f));
+                lockStar.FindChild("Background").localScale = ((!isLandscape) ? Vector3.one : (Vector3.one * 0.7f));
+                scoreCounter.localPosition = ((!isLandscape) ? scoreCounter.localPosition.SetY(-310f) : scoreCounter.localPosition.SetY(-230f));
             }
         }
     }
@@ -735,20 +735,20 @@ public class MenuScreen : UIScreen
         // nearest whole plane and does not restart a snap tween that is already running.
         if (this._isSnapScrollArea && Mathf.Abs(this._scrollableArea.swipeCurrVelocity) < 0.1f)
         {
-            float num = 0f;
+            float snapValue = 0f;
             if (this._isOpenLocation)
             {
-                int num2 = Mathf.RoundToInt(this._GetRoundLocation());
-                num = ((float)(num2 - 1)) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
+                int location = Mathf.RoundToInt(this._GetRoundLocation());
+                snapValue = ((float)(location - 1)) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
             }
             else
             {
-                int num3 = Mathf.RoundToInt(this._GetRoundLevel());
-                num = ((float)(num3 - 1)) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
+                int level = Mathf.RoundToInt(this._GetRoundLevel());
+                snapValue = ((float)(level - 1)) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
             }
-            if (Mathf.Abs(this._scrollableArea.Value - num) > 0.001f && !HOTween.IsTweening(this._scrollableArea))
+            if (Mathf.Abs(this._scrollableArea.Value - snapValue) > 0.001f && !HOTween.IsTweening(this._scrollableArea))
             {
-                HOTween.To(this._scrollableArea, 0.3f, new TweenParms().Prop("Value", num).AutoKill(true));
+                HOTween.To(this._scrollableArea, 0.3f, new TweenParms().Prop("Value", snapValue).AutoKill(true));
             }
         }
         // Polled each frame because orientation can change without a resize event reaching this
@@ -776,9 +776,9 @@ public class MenuScreen : UIScreen
             if (inPlay != null)
             {
                 this._levelLastLock.FindChild("Lock/WithoutAd").gameObject.SetActive(false);
-                ChartboostBanner component = this._levelLastLock.FindChild("Lock/AdInPlay").GetComponent<ChartboostBanner>();
-                component.gameObject.SetActive(true);
-                component.ApplyInPlay(inPlay);
+                ChartboostBanner banner = this._levelLastLock.FindChild("Lock/AdInPlay").GetComponent<ChartboostBanner>();
+                banner.gameObject.SetActive(true);
+                banner.ApplyInPlay(inPlay);
                 this._isShowAds = true;
             }
         }
@@ -816,29 +816,29 @@ public class MenuScreen : UIScreen
             // planes, they are destroyed rather than returned to the pool.
             current.BroadcastMessage("Stop", SendMessageOptions.DontRequireReceiver);
             current.parent = parent;
-            tk2dSprite[] componentsInChildren = current.GetComponentsInChildren<tk2dSprite>();
-            TextMesh[] componentsInChildren2 = current.GetComponentsInChildren<TextMesh>();
-            SpriteBlinkBlink[] componentsInChildren3 = current.GetComponentsInChildren<SpriteBlinkBlink>();
-            for (int i = 0; i < componentsInChildren3.Length; i++)
+            tk2dSprite[] sprites = current.GetComponentsInChildren<tk2dSprite>();
+            TextMesh[] texts = current.GetComponentsInChildren<TextMesh>();
+            SpriteBlinkBlink[] blinkers = current.GetComponentsInChildren<SpriteBlinkBlink>();
+            for (int i = 0; i < blinkers.Length; i++)
             {
-                SpriteBlinkBlink spriteBlinkBlink = componentsInChildren3[i];
+                SpriteBlinkBlink spriteBlinkBlink = blinkers[i];
                 spriteBlinkBlink.enabled = false;
             }
             HOTween.To(current, 1f, new TweenParms().Prop("localScale", Vector3.one * 0.4f).OnComplete(delegate(TweenEvent x)
             {
                 UnityEngine.Object.Destroy(((object[])x.parms)[0] as GameObject);
             }, new object[] { current.gameObject }).Ease(EaseType.EaseInSine));
-            tk2dSprite[] array = componentsInChildren;
+            tk2dSprite[] array = sprites;
             for (int j = 0; j < array.Length; j++)
             {
-                tk2dSprite target = array[j];
-                HOTween.To(target, (UnityEngine.Random.value + 1f) * 0.5f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
+                tk2dSprite sprite = array[j];
+                HOTween.To(sprite, (UnityEngine.Random.value + 1f) * 0.5f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
             }
-            TextMesh[] array2 = componentsInChildren2;
+            TextMesh[] array2 = texts;
             for (int k = 0; k < array2.Length; k++)
             {
-                TextMesh target2 = array2[k];
-                HOTween.To(target2, (UnityEngine.Random.value + 1f) * 0.5f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
+                TextMesh text = array2[k];
+                HOTween.To(text, (UnityEngine.Random.value + 1f) * 0.5f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
             }
         }
         this._locationPlaces.Clear();
@@ -943,25 +943,25 @@ public class MenuScreen : UIScreen
     {
         // The lerp step is 0.5 * deltaTime * |offset|. At 60 fps with an offset of 6, that is
         // about 0.05 per update, so tiles with larger offsets reach their target colour faster.
-        float num = 0.5f * Time.deltaTime;
-        int num2 = Mathf.RoundToInt(level);
+        float step = 0.5f * Time.deltaTime;
+        int focusLevel = Mathf.RoundToInt(level);
         // Only half the rows are recoloured per frame, alternating between the top half and the
         // bottom half, so each tile fades every second frame. With 7 rows, frames alternate
         // between rows 0..2 and rows 3..6, because 7 / 2 = 3.
         this._backgroundLevelTempBackgroundSwitch = !this._backgroundLevelTempBackgroundSwitch;
-        int num3 = this._backgroundLevelTempBackgroundSwitch ? 0 : (this._backgrounds.GetLength(1) / 2);
-        int num4 = this._backgroundLevelTempBackgroundSwitch ? (this._backgrounds.GetLength(1) / 2) : this._backgrounds.GetLength(1);
+        int rowFrom = this._backgroundLevelTempBackgroundSwitch ? 0 : (this._backgrounds.GetLength(1) / 2);
+        int rowTo = this._backgroundLevelTempBackgroundSwitch ? (this._backgrounds.GetLength(1) / 2) : this._backgrounds.GetLength(1);
         for (int i = 0; i < this._backgrounds.GetLength(0); i++)
         {
-            for (int j = num3; j < num4; j++)
+            for (int j = rowFrom; j < rowTo; j++)
             {
                 Color color = this._backgrounds[i, j].Item1.color;
                 // Each tile targets the spectrum colour of the focused level plus its own fixed
                 // offset, so the grid shows a spread of neighbouring hues rather than one flat
                 // colour.
-                Color b = this._menu.GetSpectorColor(num2 + this._backgrounds[i, j].Item2).SetA(0.3f);
-                float d = num * Mathf.Abs((float)this._backgrounds[i, j].Item2);
-                this._backgrounds[i, j].Item1.color = new Color(Mathf.Lerp(color.r, b.r, d), Mathf.Lerp(color.g, b.g, d), Mathf.Lerp(color.b, b.b, d), 0.3f);
+                Color targetColor = this._menu.GetSpectorColor(focusLevel + this._backgrounds[i, j].Item2).SetA(0.3f);
+                float d = step * Mathf.Abs((float)this._backgrounds[i, j].Item2);
+                this._backgrounds[i, j].Item1.color = new Color(Mathf.Lerp(color.r, targetColor.r, d), Mathf.Lerp(color.g, targetColor.g, d), Mathf.Lerp(color.b, targetColor.b, d), 0.3f);
             }
         }
     }
@@ -969,8 +969,8 @@ public class MenuScreen : UIScreen
     public void LoadFirstLevelAtLocation(int location)
     {
         // First level of a location: with 20 per location, location 3 gives 41.
-        int num = (location - 1) * Labels.levelPerLocation + 1;
-        this.GetSubScreen<LoadingSubScreen>().Show(num);
-        AppManager.LoadGame(num);
+        int firstLevel = (location - 1) * Labels.levelPerLocation + 1;
+        this.GetSubScreen<LoadingSubScreen>().Show(firstLevel);
+        AppManager.LoadGame(firstLevel);
     }
 }
