@@ -546,16 +546,14 @@ public class MenuScreen : UIScreen
                 {
                     Ref.pool.Despawn(((object[])x.parms)[0] as Transform);
                 }, new object[] { current }).Ease(EaseType.EaseInSine));
-                tk2dSprite[] array = sprites;
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < sprites.Length; i++)
                 {
-                    tk2dSprite sprite = array[i];
+                    tk2dSprite sprite = sprites[i];
                     HOTween.To(sprite, (UnityEngine.Random.value + 1f) * 0.2f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
                 }
-                TextMesh[] array2 = texts;
-                for (int j = 0; j < array2.Length; j++)
+                for (int j = 0; j < texts.Length; j++)
                 {
-                    TextMesh text = array2[j];
+                    TextMesh text = texts[j];
                     HOTween.To(text, (UnityEngine.Random.value + 1f) * 0.2f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
                 }
             }
@@ -637,16 +635,14 @@ public class MenuScreen : UIScreen
                 {
                     tk2dSprite[] sprites = plane.GetComponentsInChildren<tk2dSprite>();
                     TextMesh[] texts = plane.GetComponentsInChildren<TextMesh>();
-                    tk2dSprite[] array3 = sprites;
-                    for (int j = 0; j < array3.Length; j++)
+                    for (int j = 0; j < sprites.Length; j++)
                     {
-                        tk2dSprite sprite = array3[j];
+                        tk2dSprite sprite = sprites[j];
                         sprite.color = Color.white;
                     }
-                    TextMesh[] array4 = texts;
-                    for (int k = 0; k < array4.Length; k++)
+                    for (int k = 0; k < texts.Length; k++)
                     {
-                        TextMesh textMesh = array4[k];
+                        TextMesh textMesh = texts[k];
                         textMesh.color = Color.white;
                     }
                     Transform container = plane.FindChild("Container");
@@ -687,8 +683,7 @@ public class MenuScreen : UIScreen
         {
             // When a location was picked, focus lands on the last plane, or on the one before it
             // if that last plane is locked.
-            int new_level = (!hasLockedPlane) ? count : (count - 1);
-            this._SetRoundLevel(new_level);
+            this._SetRoundLevel((!hasLockedPlane) ? count : (count - 1));
         }
         else
         {
@@ -828,16 +823,14 @@ public class MenuScreen : UIScreen
             {
                 UnityEngine.Object.Destroy(((object[])x.parms)[0] as GameObject);
             }, new object[] { current.gameObject }).Ease(EaseType.EaseInSine));
-            tk2dSprite[] array = sprites;
-            for (int j = 0; j < array.Length; j++)
+            for (int j = 0; j < sprites.Length; j++)
             {
-                tk2dSprite sprite = array[j];
+                tk2dSprite sprite = sprites[j];
                 HOTween.To(sprite, (UnityEngine.Random.value + 1f) * 0.5f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
             }
-            TextMesh[] array2 = texts;
-            for (int k = 0; k < array2.Length; k++)
+            for (int k = 0; k < texts.Length; k++)
             {
-                TextMesh text = array2[k];
+                TextMesh text = texts[k];
                 HOTween.To(text, (UnityEngine.Random.value + 1f) * 0.5f, new TweenParms().Prop("color", Color.white.SetA(0f)).Ease(EaseType.EaseInSine));
             }
         }
@@ -863,13 +856,11 @@ public class MenuScreen : UIScreen
     {
         if (this._isOpenLocation)
         {
-            float location = this._GetRoundLocation();
-            this._SetLocationPlane(location);
+            this._SetLocationPlane(this._GetRoundLocation());
         }
         else
         {
-            float level = this._GetRoundLevel();
-            this._SetLevelPlane(level);
+            this._SetLevelPlane(this._GetRoundLevel());
         }
     }
 
