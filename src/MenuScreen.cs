@@ -306,7 +306,7 @@ public class MenuScreen : UIScreen
 
     private void _AnimComplete(TweenEvent tween)
     {
-        this._AnimCompleteTr(((object[])tween.parms)[0] as Transform);
+        this._AnimCompleteTr(tween.parms[0] as Transform);
     }
 
     private void _AnimCompleteTr(Transform trInst)
@@ -317,7 +317,7 @@ public class MenuScreen : UIScreen
 
     private void _AnimCompleteHead(TweenEvent tween)
     {
-        Transform head = ((object[])tween.parms)[0] as Transform;
+        Transform head = tween.parms[0] as Transform;
         // The head bobs 20 units, forever, from wherever its entry tween ended.
         HOTween.To(head, 2f, new TweenParms().Prop("localPosition", head.localPosition + new Vector3(0f, 20f, 0f)).Ease(EaseType.EaseInOutSine).OnComplete(new TweenDelegate.TweenCallbackWParms(this._AnimComplete), new object[0]).Loops(-1, LoopType.Yoyo));
     }
@@ -544,7 +544,7 @@ public class MenuScreen : UIScreen
                 TextMesh[] texts = current.GetComponentsInChildren<TextMesh>();
                 HOTween.To(current, 0.4f, new TweenParms().Prop("localScale", Vector3.one * 0.4f).OnComplete(delegate(TweenEvent x)
                 {
-                    Ref.pool.Despawn(((object[])x.parms)[0] as Transform);
+                    Ref.pool.Despawn(x.parms[0] as Transform);
                 }, new object[] { current }).Ease(EaseType.EaseInSine));
                 for (int i = 0; i < sprites.Length; i++)
                 {
@@ -821,7 +821,7 @@ public class MenuScreen : UIScreen
             }
             HOTween.To(current, 1f, new TweenParms().Prop("localScale", Vector3.one * 0.4f).OnComplete(delegate(TweenEvent x)
             {
-                UnityEngine.Object.Destroy(((object[])x.parms)[0] as GameObject);
+                UnityEngine.Object.Destroy(x.parms[0] as GameObject);
             }, new object[] { current.gameObject }).Ease(EaseType.EaseInSine));
             for (int j = 0; j < sprites.Length; j++)
             {
