@@ -173,7 +173,7 @@ public class TutorialManager : MonoBehaviourExtension
 	
 	private void _NotComplete(TweenEvent e)
 	{
-		var sprite = (e.parms as object[])[0] as tk2dSprite;
+		var sprite = e.parms[0] as tk2dSprite;
 		HOTween.To(sprite, .3f, new TweenParms().AutoKill().Ease(EaseType.Linear).Prop("color", Color.white.SetA(0)).Delay(1.5f));
 	}
 	
@@ -282,6 +282,6 @@ public class TutorialManager : MonoBehaviourExtension
 				Prop("scale", Vector3.one * 2f).
 				Prop("color", touch.color.ZeroA()).
 				AutoKill().
-				OnComplete((x) => Destroy(((object[])x.parms)[0] as GameObject), touch.gameObject));
+				OnComplete((x) => Destroy(x.parms[0] as GameObject), touch.gameObject));
 	}
 }
