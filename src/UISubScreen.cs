@@ -180,7 +180,7 @@ public class UISubScreen : MonoBehaviourExtension {
 	}
 
 	protected void _Destroy(TweenEvent e){
-		Transform t = (e.parms as object[])[0] as Transform;
+		Transform t = e.parms[0] as Transform;
 		if (t != null) Destroy(t.gameObject);
 	}
 
