@@ -142,7 +142,7 @@ public class LevelManager : MonoBehaviourExtension
     /// <summary>
     /// Получены ли звезды
     /// </summary>
-    private bool[] _stars = new bool[3];
+    private bool[] _stars = new bool[STAR_MAX];
     /// <summary>
     /// Данные уровня
     /// </summary>
