@@ -824,17 +824,17 @@ public class LevelManager : MonoBehaviourExtension
         List<Vector2> list = new List<Vector2>();
         Vector2 source = point2 - point1;
         // The line is sampled once per PIXEL_SIZE. For example, a length of 35 with PIXEL_SIZE 10
-        // gives num = 3, so points at 0, 10, 20 and 30 are added and then the end point, five in
+        // gives steps = 3, so points at 0, 10, 20 and 30 are added and then the end point, five in
         // all.
-        int num = Mathf.FloorToInt(source.magnitude / (float)LevelManager.PIXEL_SIZE);
+        int steps = Mathf.FloorToInt(source.magnitude / (float)LevelManager.PIXEL_SIZE);
         // A line shorter than one pixel returns an empty list, and _CutByLines then does nothing
         // because conv is empty.
-        if (num > 0)
+        if (steps > 0)
         {
-            Vector2 a = source.normalized * (float)LevelManager.PIXEL_SIZE;
-            for (int i = 0; i < num + 1; i++)
+            Vector2 step = source.normalized * (float)LevelManager.PIXEL_SIZE;
+            for (int i = 0; i < steps + 1; i++)
             {
-                list.Add(point1 + a * (float)i);
+                list.Add(point1 + step * (float)i);
             }
             list.Add(point2);
         }
