@@ -826,15 +826,15 @@ public class LevelManager : MonoBehaviourExtension
         // The line is sampled once per PIXEL_SIZE. For example, a length of 35 with PIXEL_SIZE 10
         // gives steps = 3, so points at 0, 10, 20 and 30 are added and then the end point, five in
         // all.
-        int steps = Mathf.FloorToInt(source.magnitude / (float)LevelManager.PIXEL_SIZE);
+        int steps = Mathf.FloorToInt(source.magnitude / LevelManager.PIXEL_SIZE);
         // A line shorter than one pixel returns an empty list, and _CutByLines then does nothing
         // because conv is empty.
         if (steps > 0)
         {
-            Vector2 step = source.normalized * (float)LevelManager.PIXEL_SIZE;
+            Vector2 step = source.normalized * LevelManager.PIXEL_SIZE;
             for (int i = 0; i < steps + 1; i++)
             {
-                list.Add(point1 + step * (float)i);
+                list.Add(point1 + step * i);
             }
             list.Add(point2);
         }
@@ -1348,7 +1348,7 @@ public class LevelManager : MonoBehaviourExtension
             effect.color = new Color(1, 1, 1, 0);
             effect.SortingOrder = sortingOrder;
             HOTween.To(effect, 0.2f, new TweenParms().AutoKill(true).Prop("scale", Vector3.one * 1.7f).Loops(2, LoopType.Yoyo));
-            HOTween.To((object)effect, 0.4f, new TweenParms().AutoKill(true).Prop("color", Color.white).OnComplete(_StrongDespawn, strong).Loops(2, LoopType.Yoyo));
+            HOTween.To(effect, 0.4f, new TweenParms().AutoKill(true).Prop("color", Color.white).OnComplete(_StrongDespawn, strong).Loops(2, LoopType.Yoyo));
         }
         // Any strong pixel fades out over 0.8 s and is then despawned. The yellow pole is spawned
         // only when isAnimateYellow is set.
@@ -1448,7 +1448,7 @@ public class LevelManager : MonoBehaviourExtension
         effect.color = new Color(1, 1, 1, 0);
         effect.SortingOrder = sortingOrder;
         HOTween.To(effect, 0.2f, new TweenParms().AutoKill(true).Prop("scale", Vector3.one * factorScale).Delay(delay).Loops(2, LoopType.Yoyo));
-        HOTween.To((object)effect, 0.4f, new TweenParms().AutoKill(true).Prop("color", Color.white).Delay(delay).Loops(2, LoopType.Yoyo).OnComplete(_ArmorDespawn, shield));
+        HOTween.To(effect, 0.4f, new TweenParms().AutoKill(true).Prop("color", Color.white).Delay(delay).Loops(2, LoopType.Yoyo).OnComplete(_ArmorDespawn, shield));
     }
 
     #region Свойства
