@@ -1113,8 +1113,8 @@ public class LevelManager : MonoBehaviourExtension
     /// <returns></returns>
     private GameObject[] _RayCast(Vector2 start, Vector2 end)
     {
-        Vector2 turn = end - start;
-        RaycastHit[] raycast = Physics.RaycastAll(start, end - start, turn.magnitude);
+        Vector2 direction = end - start;
+        RaycastHit[] raycast = Physics.RaycastAll(start, end - start, direction.magnitude);
         if (raycast.Length > 0)
         {
             return raycast.Select(x => x.collider.gameObject).ToArray();
