@@ -331,7 +331,7 @@ public class Labels : Reference {
 	
 	public static int GetBarrierNeedStar(int level) {
 		// Barrier 1 needs floor(1 * 20 * 3 * 0.83) = 49 stars.
-		return Mathf.FloorToInt(GetBarrier(level) * levelPerStarBarrier * 3 * levelLocNeedStarFactor);
+		return Mathf.FloorToInt(GetBarrier(level) * levelPerStarBarrier * starPerLevel * levelLocNeedStarFactor);
 	}
 
 	public static bool IsEndBarrier(int level) {
