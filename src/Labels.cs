@@ -317,11 +317,11 @@ public class Labels : Reference {
 		}
 		
 		// The last level of a location maps to 60 instead of 0, so level 120 gives 60.
-		int calc = globalLevel % Labels.levelPerLocation;
-		if (calc == 0) {
-			calc = Labels.levelPerLocation;
+		int levelInLocation = globalLevel % Labels.levelPerLocation;
+		if (levelInLocation == 0) {
+			levelInLocation = Labels.levelPerLocation;
 		}
-		return calc;
+		return levelInLocation;
 	}
 	
 	public static int GetBarrier(int level) {
