@@ -59,8 +59,8 @@ public static class ClassExtension {
 	/// Unit vector of an Angle2D angle: AngleTo2(v.Angle2D()) points along v.
 	/// </summary>
 	public static Vector2 AngleTo2(float angle) {
-		float a = angle * Mathf.Deg2Rad;
-		return new Vector2(Mathf.Sin(a), -Mathf.Cos(a));
+		float radians = angle * Mathf.Deg2Rad;
+		return new Vector2(Mathf.Sin(radians), -Mathf.Cos(radians));
 	}
 
 	public static Vector3 PositionWorld(Touch t) {
