@@ -29,10 +29,10 @@ public class Utils : Ref
 			}
 			
 			Texture2D tex = def.materialInst.mainTexture as Texture2D;
-			IntVector2 texSize = new IntVector2(minUV.x * tex.width, minUV.y * tex.height);
-			IntVector2 texMaxSize = new IntVector2(maxUV.x * tex.width, maxUV.y * tex.height);
+			IntVector2 texMin = new IntVector2(minUV.x * tex.width, minUV.y * tex.height);
+			IntVector2 texMax = new IntVector2(maxUV.x * tex.width, maxUV.y * tex.height);
 			// Inclusive span: UVs over texels 10 to 41 give 32, and a step of 4 gives 8 cells.
-			IntVector2 size = texMaxSize - texSize + new IntVector2(1, 1);
+			IntVector2 size = texMax - texMin + new IntVector2(1, 1);
 			// Equal x on the first two UVs is treated as a sprite laid sideways in the texture, so
 			// the first index steps texture y and the second steps texture x.
 			if (def.uvs[0].x > def.uvs[1].x - 0.01f && def.uvs[0].x < def.uvs[1].x + 0.01f)
@@ -42,7 +42,7 @@ public class Utils : Ref
 				{
 					for (int xx = 0; xx < r.GetLength(0); xx++)
 					{
-						r[xx, yy] = tex.GetPixel(texSize.x + yy * pixelSize, texSize.y + xx * pixelSize);
+						r[xx, yy] = tex.GetPixel(texMin.x + yy * pixelSize, texMin.y + xx * pixelSize);
 					}
 				}
 			}
@@ -53,7 +53,7 @@ public class Utils : Ref
 				{
 					for (int yy = 0; yy < r.GetLength(1); yy++)
 					{
-						r[xx, yy] = tex.GetPixel(texSize.x + xx * pixelSize, texSize.y + yy * pixelSize);
+						r[xx, yy] = tex.GetPixel(texMin.x + xx * pixelSize, texMin.y + yy * pixelSize);
 					}
 				}
 			}
