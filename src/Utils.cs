@@ -100,12 +100,12 @@ public class Utils : Ref
 	public static Bounds GetSpriteBound(Transform obj)
 	{
 		// Sprite bounds are offset by world position only, ignoring rotation and scale.
-		List<Bounds> b = obj.GetComponentsInChildren<tk2dSprite>().Select(x => _AddVector(x.GetBounds(), x.transform.position)).ToList();
-		b.AddRange(obj.GetComponentsInChildren<TextMesh>().Select(x => x.GetBounds()));
+		List<Bounds> bounds = obj.GetComponentsInChildren<tk2dSprite>().Select(x => _AddVector(x.GetBounds(), x.transform.position)).ToList();
+		bounds.AddRange(obj.GetComponentsInChildren<TextMesh>().Select(x => x.GetBounds()));
 		// With no sprites or text, the result keeps these extreme, inverted corners.
 		Vector3 dMin = Vector3.one * float.MaxValue;
 		Vector3 dMax = Vector3.one * float.MinValue;
-		foreach (Bounds item in b)
+		foreach (Bounds item in bounds)
 		{
 			Vector3 min = item.min;
 			Vector3 max = item.max;
