@@ -327,7 +327,7 @@ public class BeginSubScreen : UISubScreen {
 		if(_isOpenBonus) {
 			// On the tutorial level, descriptions are shown and the digits and (in portrait) the
 			// Play button are dimmed until the first touch in _Update.
-			_isFirstShowBonus = (Ref.level.currentLevel == Labels.IsLevelTutorialBonus);
+			_isFirstShowBonus = (Ref.level.currentLevel == Labels.levelTutorialBonus);
 
 			for(int i = 0; i < _visualBonus.Count; i++) {
 				_visualBonus[i].Description(_isFirstShowBonus);
@@ -584,7 +584,7 @@ public class BeginSubScreen : UISubScreen {
 		}
 
 		if(_isFirstShowBonus) {
-			if(touches.Any(p => p.phase == TouchPhase.Began) && Ref.level.currentLevel == Labels.IsLevelTutorialBonus) {
+			if(touches.Any(p => p.phase == TouchPhase.Began) && Ref.level.currentLevel == Labels.levelTutorialBonus) {
 				for(int i = 0; i < _visualBonus.Count; i++) {
 					_visualBonus[i].HideDescription();
 				}

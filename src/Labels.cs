@@ -196,7 +196,7 @@ public class Labels : Reference {
 		return level <= 5;
 	}
 	
-	public static int IsLevelTutorialBonus {
+	public static int levelTutorialBonus {
 		get {
 			return 3;
 		}
@@ -296,7 +296,7 @@ public class Labels : Reference {
 	/// <summary>
 	/// Levels 1 and 2 get 0.9; later levels get 1.25 for a count of four or less and 1.45 above.
 	/// </summary>
-	public static float IsStarScoreFactorLevel(int level, int count) {
+	public static float GetStarScoreFactor(int level, int count) {
 		if (level < 3) {
 			return 0.9f;
 		} 

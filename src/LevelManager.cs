@@ -242,7 +242,7 @@ public class LevelManager : MonoBehaviourExtension
                 FindObjectsOfType<Enemy>().Sum(x => x.isLevelScoreStar ? x.score : 0) +
                 _gridLevel.pixelAllCounter
             ) *
-            Labels.IsStarScoreFactorLevel(currentLevel, bonusCount)
+            Labels.GetStarScoreFactor(currentLevel, bonusCount)
         );
 
     }
