@@ -508,16 +508,16 @@ public class MenuScreen : UIScreen
         {
             Transform plane = Ref.pool.Spawn(this.locationPlace.transform);
             plane.parent = scrollContainer;
-            plane.localPosition = new Vector3(((float)count) * LOCATION_PLACE_SPACE, 0f, 0f);
+            plane.localPosition = new Vector3(count * LOCATION_PLACE_SPACE, 0f, 0f);
             plane.localRotation = Quaternion.identity;
             UILocationPlane locationPlane = plane.GetComponent<UILocationPlane>();
             locationPlane.nLocation = i;
             locationPlane.click += new System.Action<int>(this._MenuScreenLocation_OnClick);
             this._locationPlaces.Add(plane);
-            HOTween.From(plane, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(((float)(location - 1)) * LOCATION_PLACE_SPACE, -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
+            HOTween.From(plane, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3((location - 1) * LOCATION_PLACE_SPACE, -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
             count++;
         }
-        this._scrollableArea.ContentLength = (float)(count - 1) * LOCATION_PLACE_SPACE;
+        this._scrollableArea.ContentLength = (count - 1) * LOCATION_PLACE_SPACE;
         this._SetRoundLocation(this._GetLocation());
         this._OnLevelScroll(null);
     }
@@ -618,7 +618,7 @@ public class MenuScreen : UIScreen
                 GameObject prefab = (!isCompleted) ? this.levelPlaceLock : this.levelPlace;
                 Transform plane = Ref.pool.Spawn(prefab.transform);
                 plane.parent = scrollContainer;
-                plane.localPosition = new Vector3(((float)(i - 1)) * LEVEL_PLACE_SPACE, 0f, 0f);
+                plane.localPosition = new Vector3((i - 1) * LEVEL_PLACE_SPACE, 0f, 0f);
                 plane.localRotation = Quaternion.identity;
                 this._levelPlaces.Add(plane);
                 plane.localScale = Vector3.one;
@@ -678,7 +678,7 @@ public class MenuScreen : UIScreen
                 HOTween.From(plane, UnityEngine.Random.value + 1f, new TweenParms().Prop("localPosition", new Vector3(plane.localPosition.x + UnityEngine.Random.Range(-320f, 320f), -height / 2f - 230f, 0f)).Delay(0.1f).Ease(EaseType.EaseOutBack));
             }
         }
-        this._scrollableArea.ContentLength = (float)(count - 1) * LEVEL_PLACE_SPACE;
+        this._scrollableArea.ContentLength = (count - 1) * LEVEL_PLACE_SPACE;
         if (isLocationPicked)
         {
             // When a location was picked, focus lands on the last plane, or on the one before it
@@ -734,12 +734,12 @@ public class MenuScreen : UIScreen
             if (this._isOpenLocation)
             {
                 int location = Mathf.RoundToInt(this._GetRoundLocation());
-                snapValue = ((float)(location - 1)) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
+                snapValue = (location - 1) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
             }
             else
             {
                 int level = Mathf.RoundToInt(this._GetRoundLevel());
-                snapValue = ((float)(level - 1)) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
+                snapValue = (level - 1) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
             }
             if (Mathf.Abs(this._scrollableArea.Value - snapValue) > 0.001f && !HOTween.IsTweening(this._scrollableArea))
             {
@@ -907,14 +907,14 @@ public class MenuScreen : UIScreen
     {
         // Converts a 1-based location to the scroll area's normalized Value. With 5 locations,
         // ContentLength is 2400, so location 3 gives 1200 / 2400 = 0.5.
-        this._scrollableArea.Value = (float)(location - 1) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
+        this._scrollableArea.Value = (location - 1) * LOCATION_PLACE_SPACE / this._scrollableArea.ContentLength;
     }
 
     private void _SetRoundLevel(int level)
     {
         // Same mapping for level planes spaced 320 apart. With 8 planes, ContentLength is 2240, so
         // level 4 gives 960 / 2240 ≈ 0.43.
-        this._scrollableArea.Value = (float)(level - 1) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
+        this._scrollableArea.Value = (level - 1) * LEVEL_PLACE_SPACE / this._scrollableArea.ContentLength;
     }
 
     private float _GetRoundLevel()
