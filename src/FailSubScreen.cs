@@ -454,13 +454,13 @@ public class FailSubScreen : UISubScreen
 			switch(_indexAnimate)
 			{
 			case 0:
-				Transform index0 = _screen.FindChild("Animate0");
-				Transform packman = index0.FindChild("Packman");
+				Transform animate0 = _screen.FindChild("Animate0");
+				Transform packman = animate0.FindChild("Packman");
 				packman.GetComponent<tk2dSpriteAnimator>().UpdateAnimation(deltaTime);
 				
 				for(int i = 0; i < 4; i++)
 				{
-					Transform point = index0.FindChild("Point"+i);
+					Transform point = animate0.FindChild("Point"+i);
 					// A dot disappears as soon as the walker passes it. Passing the last dot
 					// triggers the death, and _indexAnimate = -1 stops this check from running
 					// again.
@@ -532,8 +532,8 @@ public class FailSubScreen : UISubScreen
 				break;
 				
 			case 2:
-				Transform index2 = _screen.FindChild("Animate2");
-				Transform packing = index2.FindChild("Packman");
+				Transform animate2 = _screen.FindChild("Animate2");
+				Transform packing = animate2.FindChild("Packman");
 				packing.GetComponent<tk2dSpriteAnimator>().UpdateAnimation(deltaTime);
 				break;
 				
@@ -552,16 +552,16 @@ public class FailSubScreen : UISubScreen
 					float speed = 350 * _speedFactor;
 					float speedPlayer = 500;
 					
-					Transform index3 = _screen.FindChild("Animate3");
-					Transform lane1 = index3.FindChild("Down");
-					Transform lane2 = index3.FindChild("Up");
+					Transform animate3 = _screen.FindChild("Animate3");
+					Transform lane1 = animate3.FindChild("Down");
+					Transform lane2 = animate3.FindChild("Up");
 					
 					Vector3 leftPosition = _screen.FindChild("LeftPoint").localPosition;
 					Vector3 centerPosition = _screen.FindChild("CenterPoint").localPosition;
 					
-					Transform servant = index3.FindChild("Packman");
-					Transform[] blocks = index3.FindChilds("Block");
-					Transform life = index3.FindChild("Life");
+					Transform servant = animate3.FindChild("Packman");
+					Transform[] blocks = animate3.FindChilds("Block");
+					Transform life = animate3.FindChild("Life");
 					
 					//move road
 					lane1.localPosition = lane1.localPosition - new Vector3(speed * deltaTime, 0, 0);
@@ -797,7 +797,7 @@ public class FailSubScreen : UISubScreen
 	{
 		if(_speedFactor > 0)
 		{
-			Transform index3 = _screen.FindChild("Animate3");
+			Transform animate3 = _screen.FindChild("Animate3");
 			Vector3 centerPosition = _screen.FindChild("CenterPoint").localPosition;
 			Vector3 rightPosition = _screen.FindChild("RightPoint").localPosition;
 			
@@ -811,7 +811,7 @@ public class FailSubScreen : UISubScreen
 			if(_distanceLife < DISTANCE_TO_LIFE)
 			{
 				block = (Instantiate(prefabBlock) as GameObject).transform;
-				block.parent = index3;
+				block.parent = animate3;
 				block.gameObject.name = "Block";
 			}
 			else
@@ -823,7 +823,7 @@ public class FailSubScreen : UISubScreen
 				for(int i = 0; i < 3; i++)
 				{
 					Transform extraBlock = (Instantiate(prefabBlock) as GameObject).transform;
-					extraBlock.parent = index3;
+					extraBlock.parent = animate3;
 					extraBlock.gameObject.name = "Block";
 					
 					// Three blocks go 96 units behind the life, at 0, 1/3 and 2/3 of the lane
