@@ -88,7 +88,7 @@ public class LevelCamera:Reference {
 		Screen.autorotateToPortraitUpsideDown = enable;
 	}
 			
-	int _isNeedSetDeviceOrientation = -1;
+	int _pendingOrientationFrames = -1;
 
 	// Update is called once per frame
 	void Update() {
@@ -96,15 +96,15 @@ public class LevelCamera:Reference {
 		// of a level, and while the shop sub-screen is hidden.
 		if(AppManager.isMenu && !Application.isLoadingLevel && Time.timeSinceLevelLoad > 0.5f && !_shopSubScreen.isShow) {
 
-			if(_isNeedSetDeviceOrientation >= 0) {
+			if(_pendingOrientationFrames >= 0) {
 				
-				_isNeedSetDeviceOrientation++;
+				_pendingOrientationFrames++;
 
 				// The counter goes 0 after a rotation is seen, then 1, then 2 on later qualifying
 				// frames, so the new orientation is applied two frames after detection; -1 means
 				// nothing is pending.
-				if(_isNeedSetDeviceOrientation >= 2) {
-					_isNeedSetDeviceOrientation = -1;
+				if(_pendingOrientationFrames >= 2) {
+					_pendingOrientationFrames = -1;
 
 					_SetDeviceOrientation();
 
@@ -134,7 +134,7 @@ public class LevelCamera:Reference {
 						// listeners can prepare before the size changes.
 						Ref.mess.Send(GameEvent.PRE_PRE_SCREEN_RESIZE);
 						
-						_isNeedSetDeviceOrientation = 0;
+						_pendingOrientationFrames = 0;
 						
 						
 					}
