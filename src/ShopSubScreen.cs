@@ -42,22 +42,22 @@ public class ShopSubScreen : UISubScreen
 		_scrollableArea = trans.FindChild("LevelContainer").GetComponent<tk2dUIScrollableArea>();
 		_items = new List<Tuple<string, Transform>>();
 		bool			isDouble = Reference.Get<PortailScreen>().isLandscape;
-		var				list1 = Labels.shopItems.Where(p => Ref.iap.GetItem(p.id).isCrystal);
-		var				list2 = Labels.shopItems.Where(p => !Ref.iap.GetItem(p.id).isCrystal);
-		var				list2_1 = list2.Where(p => Ref.iap.IsBuyItem(p.id));
-		var				list2_2 = list2.Where(p => !Ref.iap.IsBuyItem(p.id));
+		var				crystalPacks = Labels.shopItems.Where(p => Ref.iap.GetItem(p.id).isCrystal);
+		var				otherItems = Labels.shopItems.Where(p => !Ref.iap.GetItem(p.id).isCrystal);
+		var				boughtItems = otherItems.Where(p => Ref.iap.IsBuyItem(p.id));
+		var				notBoughtItems = otherItems.Where(p => !Ref.iap.IsBuyItem(p.id));
 		_isDouble = isDouble;
 		// When crystals are already infinite, packs are left out and owned items come after those
 		// not yet bought.
 		if (!Ref.iap.isInfinityCrystals) {
-			foreach (var item in list1.OrderBy(p => p.shopPosition)) {
+			foreach (var item in crystalPacks.OrderBy(p => p.shopPosition)) {
 				AddItem(item, isDouble, true);
 			}
 		}
-		foreach (var item in list2_2.OrderBy(p => p.shopPosition)) {
+		foreach (var item in notBoughtItems.OrderBy(p => p.shopPosition)) {
 			AddItem(item, isDouble);
 		}
-		foreach (var item in list2_1.OrderBy(p => p.shopPosition)) {
+		foreach (var item in boughtItems.OrderBy(p => p.shopPosition)) {
 			AddItem(item, isDouble);
 		}
 		// The promo tile is added last so it follows all items in the layout order.
