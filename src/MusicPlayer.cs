@@ -24,13 +24,7 @@ public class MusicPlayer : MonoBehaviour
 
     public void PlayMenu ()
     {
-        // Cancels a fade from Stop so its completion callback cannot stop the music just
-        // requested, and restores the group volume that the fade lowered.
-        if (_musicTweener != null)
-        {
-            _musicTweener.Kill();
-        }
-        _groupMusic.volume = volume;
+        _CancelStopFade();
 
         // Only switches tracks when the mode changes; calling PlayMenu while menu music plays
         // leaves it running.
@@ -45,11 +39,7 @@ public class MusicPlayer : MonoBehaviour
 
     public void PlayGame ()
     {
-        if (_musicTweener != null)
-        {
-            _musicTweener.Kill();
-        }
-        _groupMusic.volume = volume;
+        _CancelStopFade();
 
         if (_track != null && !_isGame)
         {
@@ -58,6 +48,19 @@ public class MusicPlayer : MonoBehaviour
 
         _isPlay = true;
         _isGame = true;
+    }
+
+    /// <summary>
+    /// Cancels a fade from Stop so its completion callback cannot stop the music just requested,
+    /// and restores the group volume that the fade lowered.
+    /// </summary>
+    private void _CancelStopFade ()
+    {
+        if (_musicTweener != null)
+        {
+            _musicTweener.Kill();
+        }
+        _groupMusic.volume = volume;
     }
 
     /// <summary>
