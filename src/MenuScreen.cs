@@ -662,8 +662,9 @@ public class MenuScreen : UIScreen
                         costText.text = Labels.ITEM_COST_UNLOCK_BARRIER.ToString();
                         this._SetLevelPortail();
                         // A pooled plane may already hold the handler, so it is taken off first.
-                        plane.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem -= new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
-                        plane.FindChild("Container/LockStar").GetComponent<tk2dUIItem>().OnClickUIItem += new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
+                        tk2dUIItem lockStarItem = plane.FindChild("Container/LockStar").GetComponent<tk2dUIItem>();
+                        lockStarItem.OnClickUIItem -= new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
+                        lockStarItem.OnClickUIItem += new System.Action<tk2dUIItem>(this._BarrierUnlock_OnClick);
                     }
                     else
                     {
